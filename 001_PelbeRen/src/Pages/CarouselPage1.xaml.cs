@@ -1,0 +1,17 @@
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace PelbeRen.Pages
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class CarouselPage1 : ContentPage
+    {
+        /// <summary>
+        /// XAML is compiled at build time; this page has no code-behind logic beyond loading it.
+        /// </summary>
+        public CarouselPage1()
+        {
+            InitializeComponent();
+        }
+    }
+}

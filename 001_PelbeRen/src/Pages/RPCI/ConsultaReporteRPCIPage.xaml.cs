@@ -1,0 +1,30 @@
+using PelbeRen.Controls;
+using PelbeRen.Interfaces;
+using PelbeRen.ViewModels.RPCI;
+using PelbeRen.Classes;
+using Xamarin.Forms;
+using Xamarin.Forms.PlatformConfiguration;
+using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
+using Xamarin.Forms.Xaml;
+using Xamarin.CommunityToolkit.UI.Views;
+
+namespace PelbeRen.Pages.RPCI
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class ConsultaReporteRPCIPage : ContentPage
+    {
+        public ConsultaReporteRPCIPage()
+        {
+            InitializeComponent();
+            // Shows the navigation bar but hides its back button, so this page cannot be left
+            // through the bar.
+            Xamarin.Forms.NavigationPage.SetHasNavigationBar(this, true);
+            NavigationPage.SetHasBackButton(this, false);
+            BindingContext = new ConsultaReporteRPCIViewModel(Navigation);
+        }
+
+        protected override void OnAppearing()
+        {
+        }
+    }
+}

@@ -1,0 +1,6 @@
+namespace Services
+{
+	class IHTTPClientHandlerCreationService
+	{
+	}
+}
