@@ -2,7 +2,7 @@ using System;
 using System.Windows.Input;
 using Acr.UserDialogs;
 using PelbeRen.Classes;
-using PelbeRen.Classes.AppEnumerators;
+using static PelbeRen.Classes.AppEnumerators;
 using PelbeRen.Entities;
 using PelbeRen.Interfaces;
 using PelbeRen.Pages.Login;

@@ -6,14 +6,18 @@ using Firebase.Analytics;
 using PelbeRen.Interfaces;
 using Application = Android.App.Application;
 
+[assembly: Xamarin.Forms.Dependency(typeof(PelbeRen.Droid.Dependencies.AnalyticsDependenci))]
 namespace PelbeRen.Droid.Dependencies
 {
     /// <summary>
     /// Android implementation of IAnalytics. Every public method returns true on failure and false
     /// on success, so callers must treat true as the error case.
     /// </summary>
-    public class AnalyticsDependenci : IAnalytics
+    public class AnalyticsDependenci : IAnalytics, IAnalyticsService
     {
+        /// <summary>The shared code's name for AnalyticsLogEvent(string).</summary>
+        public void LogEvent(string eventName) => AnalyticsLogEvent(eventName);
+
         /// <summary>
         /// Starts false, so nothing is recorded until AnalyticsEnable succeeds; this class only
         /// tracks it, Firebase keeps its own collection setting.

@@ -1,8 +1,20 @@
+using System;
+
 namespace PelbeRen.Classes
 {
     public class AppConstants
     {
-        public static string WebApiUri = ""; //change this for your deployment
+        public static string WebApiUri = Environment.GetEnvironmentVariable("PELBEREN_SERVICIOS") ?? ""; //change this for your deployment
+
+        /// <summary>
+        /// The URL as written; with WebApiUri set, the same request sent to that base with the
+        /// original host as the first path segment.
+        /// </summary>
+        public static string Url(string url)
+        {
+            int host = url.IndexOf("://");
+            return WebApiUri == "" || host < 0 ? url : WebApiUri.TrimEnd('/') + "/" + url.Substring(host + 3);
+        }
 
         /// <summary>
         /// Connection for the notification hub, using the listen shared access policy named in it.

@@ -1,7 +1,6 @@
 using System;
 using System.Threading.Tasks;
 using PelbeRen.Entities;
-using Xamarin.CommunityToolkit.UI.Views;
 using System.Numerics;
 
 namespace PelbeRen.Classes
@@ -29,7 +28,7 @@ namespace PelbeRen.Classes
 				this.SetPageState(AppEnumerators.PageStateEnum.Processing);
 				// Only the first returned record is read; an empty result throws and falls into
 				// the catch path below.
-				var dato = await this.ServiceClient.ObtenervalidacionArco(this.CURP);
+				var dato = await ServiceClient.ObtenervalidacionArco(this.CURP);
 				model.cveCurp = dato[0].cveCurp;
 				model.numNss = dato[0].numNss;
 				model.fecNacimiento = dato[0].fecNacimiento;
@@ -51,7 +50,7 @@ namespace PelbeRen.Classes
 				if (model.arco == 0)
 				{
 					this.SetPageState(AppEnumerators.PageStateEnum.Processing);
-					var digital = await this.ServiceClient.DerechoArco(this.CURP, Correo);
+					var digital = await ServiceClient.DerechoArco(this.CURP, Correo);
 					// An empty descripcion means the request went through; any text is an error
 					// shown to the user and id stays unchanged.
 					if (String.IsNullOrEmpty(digital.descripcion))
@@ -73,10 +72,10 @@ namespace PelbeRen.Classes
             {
 				// On any failure the stale list entry for this CURP is cleared before filing again
 				// once.
-				this.ServiceClient.BorrarArcoLIsta(ServiciosRest.Servicios.BorrarArcolis, CURP);
+				ServiceClient.BorrarArcoLIsta(ServiciosRest.Servicios.BorrarArcolis, CURP);
 				try
                 {
-					var derecho = await this.ServiceClient.DerechoArco(this.CURP, Correo);
+					var derecho = await ServiceClient.DerechoArco(this.CURP, Correo);
 					id = derecho.persona.idAsignacionNss;
 
 					resultado = 0;

@@ -11,6 +11,7 @@ using System.Text;
 using System.Threading.Tasks;
 using PelbeRen.Entities;
 using PelbeRen.Entities.infoAppStore;
+using Persona = PelbeRen.Model.Discapacitados.Persona;
 using PelbeRen.Pages.ViolenciaFamiliar;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -2438,7 +2439,7 @@ namespace PelbeRen.Classes
             string resultText = string.Empty;
             string version = "";
             int maxRetry = 1;//MAX RETRY - 1 to avoid multiple calling
-            string page = "http://itunes.apple.com/lookup?bundleId=gob.mx.drarono.digital";
+            string page = AppConstants.Url("http://itunes.apple.com/lookup?bundleId=gob.mx.drarono.digital");
             for (int i = 1; i <= maxRetry; i++)
             {
                 try

@@ -54,6 +54,10 @@ namespace PelbeRen.Classes
         private static string sendNSSEmail = $"{newEndPoint}apimobile-utilerias/v3/utilerias?tipoOperacion=enviarNSS";
         private static string sendRightsEmail = $"{newEndPoint}apimobile-utilerias/v3/utilerias?tipoOperacion=enviarVigencia";
         private static string consultAvailability = $"{newEndPoint}apimobile-vigencia/v3/derechohabientes/";
+        private static string generarToken = $"{newEndPoint}apimobile-token/v3/tokens?tipoOperacion=generar";
+        private static string validarToken = $"{newEndPoint}apimobile-token/v3/tokens/";
+        private static string validaRegistro = $"{newEndPoint}apimobile-derechohabiente/v3/telefonos/";
+        private static string imagen = $"{newEndPoint}apimobile-utilerias/v3/imagenes/";
 
 
         /// <summary>
@@ -126,9 +130,15 @@ namespace PelbeRen.Classes
         /// <summary>
         /// Maps a service to its full URL, mostly by appending parameter to a fixed base. The
         /// appointment family below first Base64-encodes it. Cases that return a fixed URL ignore
-        /// parameter entirely. An unmapped value returns an empty string, not an exception.
+        /// parameter entirely. An unmapped value returns an empty string, not an exception. With
+        /// the services setting (AppConstants.WebApiUri) the URL goes to that base instead.
         /// </summary>
         public static string GetWebURI(Servicios method, string parameter)
+        {
+            return AppConstants.Url(GetRoute(method, parameter));
+        }
+
+        static string GetRoute(Servicios method, string parameter)
         {
             switch (method)
             {
@@ -159,6 +169,10 @@ namespace PelbeRen.Classes
                 case Servicios.ObtenVersion: return getVersion;
                 case Servicios.ObtenVersionStore: return getVersionStore;
                 case Servicios.ObtenDisponibilidadMP: return ObtenDisponibilidadMP(parameter);
+                case Servicios.GenerarToken: return generarToken;
+                case Servicios.ValidarToken: return validarToken + parameter;
+                case Servicios.ValidaRegistro: return validaRegistro + parameter;
+                case Servicios.Imagen: return imagen + parameter;
                 case Servicios.ChktLogin: return GetChktLogin(parameter);
                 case Servicios.ChktNavegacion: return ChktNavegacion();
                 case Servicios.RECISuscripcion: return RECISuscripcion(parameter);

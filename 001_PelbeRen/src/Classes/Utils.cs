@@ -13,12 +13,11 @@ namespace PelbeRen.Classes
     public class Utils
     {
         /// <summary>
-        /// The method only queues the alert on the UI thread and returns at once, so callers cannot
-        /// await it being dismissed.
+        /// Shows the alert on the UI thread; the task ends when it is dismissed.
         /// </summary>
-        public static void ShowMessageAsync(string message)
+        public static Task ShowMessageAsync(string message)
         {
-            Device.BeginInvokeOnMainThread(async () =>
+            return Device.InvokeOnMainThreadAsync(async () =>
             {
                 await Xamarin.Forms.Application.Current.MainPage.DisplayAlert("DRARONO Digital", message, "Aceptar");
             });

@@ -4,11 +4,13 @@ using Xamarin.Forms.Xaml;
 
 namespace PelbeRen.Controls
 {
-    public class CustomTabButtons : StackLayout
+    public class CustomTabs : StackLayout
     {
-        public CustomTabButtons()
+        public CustomTabs()
         {
         }
+
+        public CustomTabButton SelectedTabButton { get; set; }
     }
 
     public class CustomTabButton : Button

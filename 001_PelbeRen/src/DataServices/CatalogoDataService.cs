@@ -1,3 +1,4 @@
+using PelbeRen.Classes;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -19,7 +20,7 @@ namespace PelbeRen.DataServices
 
         public CatalogoDataService()
         {
-            var baseUrl = "https://api.example/";
+            var baseUrl = AppConstants.Url("https://api.example/");
 
             HttpClientHandler clientHandler = new HttpClientHandler();
 

@@ -1,3 +1,4 @@
+using PelbeRen.Classes;
 using System;
 using System.Net.Http;
 using System.Net.Http.Headers;
@@ -18,7 +19,7 @@ namespace PelbeRen.DataServices
         /// </summary>
         public EncuestasDataService()
         {
-            var baseUrl = "https://api.example/";
+            var baseUrl = AppConstants.Url("https://api.example/");
 
             HttpClientHandler clientHandler = new HttpClientHandler();
 

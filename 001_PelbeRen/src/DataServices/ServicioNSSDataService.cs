@@ -1,3 +1,4 @@
+using PelbeRen.Classes;
 using System;
 using System.Net.Http;
 using System.Net.Http.Headers;
@@ -15,7 +16,7 @@ namespace PelbeRen.DataServices
 
         public ServicioNSSDataService()
         {
-            var baseUrl = "https://api.example/";
+            var baseUrl = AppConstants.Url("https://api.example/");
 
             HttpClientHandler clientHandler = new HttpClientHandler();
 

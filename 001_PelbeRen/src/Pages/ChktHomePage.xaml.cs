@@ -1,5 +1,4 @@
 using SkiaSharp;
-using SkiaSharp.Views.Forms;
 using Microcharts;
 using PelbeRen.ViewModels;
 using Xamarin.Forms;

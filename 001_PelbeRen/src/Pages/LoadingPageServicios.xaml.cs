@@ -1,6 +1,6 @@
 using PelbeRen.ViewModels;
 using Xamarin.Forms;
-using PelbeRen.Classes.AppEnumerators;
+using static PelbeRen.Classes.AppEnumerators;
 
 namespace PelbeRen.Pages
 {

@@ -1,5 +1,5 @@
 using PelbeRen.Classes;
-using PelbeRen.Classes.Enumerators;
+using static PelbeRen.Classes.Enumerators;
 using PelbeRen.CombosItems;
 using PelbeRen.Entities;
 using PelbeRen.Interfaces;

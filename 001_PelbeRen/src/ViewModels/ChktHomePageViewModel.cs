@@ -3,7 +3,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using FFImageLoading;
-using FFImageLoading.Forms;
 using Plugin.FirebaseAnalytics;
 using Xamarin.Forms;
 using PelbeRen.Classes;

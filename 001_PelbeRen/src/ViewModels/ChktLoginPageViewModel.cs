@@ -6,7 +6,7 @@ using System.Windows.Input;
 using Acr.UserDialogs;
 using PelbeRen.Classes;
 using PelbeRen.Classes.CHKTFase4;
-using PelbeRen.Classes.Enumerators;
+using static PelbeRen.Classes.Enumerators;
 using PelbeRen.Classes.Menu;
 using PelbeRen.Entities;
 using PelbeRen.Interfaces;

@@ -4,7 +4,7 @@ using System.Windows.Input;
 using Xamarin.Forms;
 
 using PelbeRen.Classes;
-using PelbeRen.Classes.Enumerators;
+using static PelbeRen.Classes.Enumerators;
 using PelbeRen.Interfaces;
 using PelbeRen.Pages;
 using Plugin.FirebaseAnalytics;

@@ -7,7 +7,7 @@ using System.Reflection;
 
 using PelbeRen.Pages;
 using PelbeRen.Classes;
-using PelbeRen.Classes.Enumerators;
+using static PelbeRen.Classes.Enumerators;
 using Plugin.FirebaseAnalytics;
 using PelbeRen.Interfaces;
 

@@ -14,7 +14,6 @@ using Xamarin.Forms.Xaml;
 using Xamarin.Forms.Internals;
 using Plugin.FirebaseAnalytics;
 using Xamarin.Essentials;
-using SkiaSharp.Views.Forms;
 using SkiaSharp;
 
 namespace PelbeRen.ViewModels

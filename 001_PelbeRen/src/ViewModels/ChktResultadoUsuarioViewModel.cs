@@ -16,7 +16,6 @@ using Xamarin.Forms.Internals;
 using System.Collections.Generic;
 using Plugin.FirebaseAnalytics;
 using Xamarin.Essentials;
-using SkiaSharp.Views.Forms;
 using SkiaSharp;
 
 namespace PelbeRen.ViewModels

@@ -16,7 +16,7 @@ namespace PelbeRen.ViewModels
     public class HomeViewModel : ObservableObject
     {
 
-        const String URL_Carrusel = "https://carousel-cms.example/apmid-cms/v1/carrusel/consultarCarrusels";
+        static readonly String URL_Carrusel = Classes.AppConstants.Url("https://carousel-cms.example/apmid-cms/v1/carrusel/consultarCarrusels");
 
         INavigation _navigation;
 

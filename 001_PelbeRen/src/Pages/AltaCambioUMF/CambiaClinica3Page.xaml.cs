@@ -1,5 +1,3 @@
-using Xamarin.CommunityToolkit.Helpers;
-using Xamarin.CommunityToolkit.UI.Views;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using PelbeRen.Entities;

@@ -1,7 +1,5 @@
 using System;
 using Acr.UserDialogs;
-using Xamarin.CommunityToolkit.Helpers;
-using Xamarin.CommunityToolkit.UI.Views;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using PelbeRen.Interfaces;

@@ -13,7 +13,6 @@ using PelbeRen.Model;
 using PelbeRen.Model.Discapacitados;
 using Plugin.Permissions;
 using Plugin.FirebaseAnalytics;
-using Xamarin.Forms.Maps;
 using PelbeRen.ViewModels.Discapacitados;
 using PelbeRen.ViewModels;
 

@@ -3,7 +3,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Plugin.Permissions.Abstractions;
 using Plugin.Permissions;
-using static Xamarin.Essentials.Permissions;
 using PelbeRen.Classes;
 
 namespace PelbeRen.Pages.InstalacionesDRARONO

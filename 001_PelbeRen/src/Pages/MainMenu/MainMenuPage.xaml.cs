@@ -4,7 +4,7 @@ using PelbeRen.Classes;
 using PelbeRen.Services.SAT2;
 using PelbeRen.ViewModels.MainMenu;
 using Xamarin.Forms;
-using PelbeRen.Classes.AppEnumerators;
+using static PelbeRen.Classes.AppEnumerators;
 using PelbeRen.Interfaces;
 using PelbeRen.Entities;
 using Newtonsoft.Json;

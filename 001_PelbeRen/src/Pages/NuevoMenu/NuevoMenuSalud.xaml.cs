@@ -1,7 +1,7 @@
 using PelbeRen.Classes;
-using PelbeRen.Classes.AppEnumerators;
+using static PelbeRen.Classes.AppEnumerators;
 using PelbeRen.Classes.CHKTFase4;
-using PelbeRen.Classes.Enumerators;
+using static PelbeRen.Classes.Enumerators;
 using PelbeRen.Classes.Menu;
 using PelbeRen.Entities;
 using PelbeRen.Interfaces;

@@ -6,7 +6,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.PlatformConfiguration;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 using Xamarin.Forms.Xaml;
-using Xamarin.CommunityToolkit.UI.Views;
 
 namespace PelbeRen.Pages.RPCI
 {

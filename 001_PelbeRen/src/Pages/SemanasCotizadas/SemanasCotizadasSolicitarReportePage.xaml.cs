@@ -1,5 +1,4 @@
 using PelbeRen.ViewModels.SemanasCotizadas;
-using Plugin.InputKit.Shared.Controls;
 using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

@@ -14,7 +14,7 @@ namespace PelbeRen.Pages.ViolenciaFamiliar
     public class CentrosDeAyudaViewModel
     {
         public ObservableCollection<CentroAyudaModel> Options { get; set; }
-        string URL_CENTROS_AYUDA = "https://vfam.example/msv-evaluacion-directorio/v1/directorio/centroAtencionVictima?idMunicipio=";
+        string URL_CENTROS_AYUDA = Classes.AppConstants.Url("https://vfam.example/msv-evaluacion-directorio/v1/directorio/centroAtencionVictima?idMunicipio=");
         public CentrosDeAyudaViewModel(int municipioId)
         {
 

@@ -18,8 +18,8 @@ namespace PelbeRen.Pages.ViolenciaFamiliar
         ILocalStorage _localStorage;
         AppModel _appModel;
 
-        private string URL_ENTIDADES = "https://directorio-api.example/msv-evaluacion-directorio/v1/directorio/entidadesConCentrosVictimas";
-        private string URL_LOCALIDADES = "https://directorio-api.example/msv-evaluacion-directorio/v1/directorio/municipiosConCentrosVictimas/";
+        private string URL_ENTIDADES = Classes.AppConstants.Url("https://directorio-api.example/msv-evaluacion-directorio/v1/directorio/entidadesConCentrosVictimas");
+        private string URL_LOCALIDADES = Classes.AppConstants.Url("https://directorio-api.example/msv-evaluacion-directorio/v1/directorio/municipiosConCentrosVictimas/");
 
         public DirectorioCentrosAyudaPage()
         {

@@ -1,4 +1,3 @@
-using FFImageLoading.Forms;
 using Microcharts;
 using Plugin.FirebaseAnalytics;
 using SkiaSharp;

@@ -20,14 +20,14 @@ namespace PelbeRen.Pages.ViolenciaFamiliar
         private ILocalStorage _localStorage;
         AppModel _appModel;
 
-        String URL_ENTIDADES = "https://directorio.example/msv-evaluacion-directorio/v1/directorio/entidadesConCentrosVictimas";
-        String URL_LOCALIDADES = "https://directorio.example/msv-evaluacion-directorio/v1/directorio/localidades/";
-        String URL_ENCUESTA = "https://cuestionario.example/msv-cuestionario/v1/encuesta/deteccion-violencia";
-        String URL_VALIDAR_USUARIO = "https://usuario.example/msv-usuario/v1/usuario/";
-        String URL_INSERTAR_USUARIO = "https://usuario.example/msv-usuario/v1/usuario/alta";
-        String URL_INICIAR_ENCUESTA = "https://cuestionario.example/msv-cuestionario/v1/encuesta/deteccion-violencia/iniciarCuestionario/";
-        String URL_ENVIAR_RESPUESTAS = "https://cuestionario.example/msv-cuestionario/v1/encuesta/deteccion-violencia/enviarRespuestas";
-        String URL_FINALIZAR_ENCUESTA = "https://directorio.example/msv-evaluacion-directorio/v1/evaluacion/deteccion-violencia/finalizar/";
+        String URL_ENTIDADES = Classes.AppConstants.Url("https://directorio.example/msv-evaluacion-directorio/v1/directorio/entidadesConCentrosVictimas");
+        String URL_LOCALIDADES = Classes.AppConstants.Url("https://directorio.example/msv-evaluacion-directorio/v1/directorio/localidades/");
+        String URL_ENCUESTA = Classes.AppConstants.Url("https://cuestionario.example/msv-cuestionario/v1/encuesta/deteccion-violencia");
+        String URL_VALIDAR_USUARIO = Classes.AppConstants.Url("https://usuario.example/msv-usuario/v1/usuario/");
+        String URL_INSERTAR_USUARIO = Classes.AppConstants.Url("https://usuario.example/msv-usuario/v1/usuario/alta");
+        String URL_INICIAR_ENCUESTA = Classes.AppConstants.Url("https://cuestionario.example/msv-cuestionario/v1/encuesta/deteccion-violencia/iniciarCuestionario/");
+        String URL_ENVIAR_RESPUESTAS = Classes.AppConstants.Url("https://cuestionario.example/msv-cuestionario/v1/encuesta/deteccion-violencia/enviarRespuestas");
+        String URL_FINALIZAR_ENCUESTA = Classes.AppConstants.Url("https://directorio.example/msv-evaluacion-directorio/v1/evaluacion/deteccion-violencia/finalizar/");
 
         Encuesta _encuesta = new Encuesta();
         /// <summary>

@@ -16,9 +16,9 @@ namespace PelbeRen.Pages.ViolenciaFamiliar
     {
         private ILocalStorage _localStorage;
         private AppModel _appModel;
-        private string URL_ENCUESTA = "https://msvfam-cuestionario.drarono.gob.mx/msv-cuestionario/v1/encuesta/grado-violencia";
-        private string URL_ENVIAR_ENCUESTA_VIOLENCIA = "https://msvfam-cuestionario.drarono.gob.mx/msv-cuestionario/v1/encuesta/grado-violencia/enviarRespuestas";
-        private string URL_FINALIZAR_ENCUESTA_VIOLENCIA = @"https://msvfam-evaluacion-directorio.drarono.gob.mx/msv-evaluacion-directorio/v1/evaluacion/grado-violencia/finalizar/";
+        private string URL_ENCUESTA = Classes.AppConstants.Url("https://msvfam-cuestionario.drarono.gob.mx/msv-cuestionario/v1/encuesta/grado-violencia");
+        private string URL_ENVIAR_ENCUESTA_VIOLENCIA = Classes.AppConstants.Url("https://msvfam-cuestionario.drarono.gob.mx/msv-cuestionario/v1/encuesta/grado-violencia/enviarRespuestas");
+        private string URL_FINALIZAR_ENCUESTA_VIOLENCIA = Classes.AppConstants.Url(@"https://msvfam-evaluacion-directorio.drarono.gob.mx/msv-evaluacion-directorio/v1/evaluacion/grado-violencia/finalizar/");
         private Encuesta _encuesta = new Encuesta();
 
         public ViolenciaFamiliarC2Page()

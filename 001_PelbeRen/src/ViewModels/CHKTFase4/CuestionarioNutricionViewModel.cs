@@ -1,6 +1,5 @@
-using FFImageLoading.Forms;
 using PelbeRen.Entities;
-using PelbeRen.Entities.PacienteChkt;
+using static PelbeRen.Entities.PacienteChkt;
 using PelbeRen.Interfaces;
 using PelbeRen.Pages;
 using Plugin.FirebaseAnalytics;

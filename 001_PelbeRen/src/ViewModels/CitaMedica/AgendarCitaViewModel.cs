@@ -10,7 +10,6 @@ using PelbeRen.Entities;
 using PelbeRen.Interfaces;
 using PelbeRen.Pages;
 using PelbeRen.Pages.CitaMedica;
-using Xamarin.CommunityToolkit.Extensions;
 using Xamarin.Forms;
 
 namespace PelbeRen.ViewModels.CitaMedica

@@ -7,7 +7,6 @@ using Xamarin.Forms;
 using Plugin.FirebaseAnalytics;
 using PelbeRen.Interfaces;
 using PelbeRen.Pages;
-using Xamarin.CommunityToolkit.Extensions;
 using PelbeRen.Pages.CitaMedica;
 using PelbeRen.Classes;
 using Xamarin.Essentials;

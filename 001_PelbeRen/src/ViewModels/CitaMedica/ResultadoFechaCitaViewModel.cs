@@ -1,5 +1,5 @@
 using PelbeRen.Classes;
-using PelbeRen.Classes.AppEnumerators;
+using static PelbeRen.Classes.AppEnumerators;
 using PelbeRen.Entities;
 using PelbeRen.Interfaces;
 using PelbeRen.Pages;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using PelbeRen.Interfaces;
 using System.Windows.Input;
 using Plugin.FirebaseAnalytics;
-using Xamarin.CommunityToolkit.UI.Views.Options;
 using PelbeRen.Classes;
 using PelbeRen.Entities;
 using Xamarin.Forms;

@@ -22,8 +22,8 @@ namespace PelbeRen.ViewModels.NoDerechohabiencia
         INavigation _navigation;
         private ILocalStorage _localStorage;
         private AppModel _appModel;
-        private string URL_VIGENCIA = "https://mobile-api.example/mscmov-derechohabiencia-rest/derechohabiencia/v1/ws/consultaVigencia/";//URL DEL SERVICIO
-        private string URL_CONSTANCIA = "https://mobile-api.example/mscmov-derechohabiencia-rest/derechohabiencia/v1/ws/obtenerConstanciaExpose?";//URL DEL SERVICIO
+        private string URL_VIGENCIA = Classes.AppConstants.Url("https://mobile-api.example/mscmov-derechohabiencia-rest/derechohabiencia/v1/ws/consultaVigencia/");//URL DEL SERVICIO
+        private string URL_CONSTANCIA = Classes.AppConstants.Url("https://mobile-api.example/mscmov-derechohabiencia-rest/derechohabiencia/v1/ws/obtenerConstanciaExpose?");//URL DEL SERVICIO
 
         public ICommand CommandRealizarConsulta { get; set; }
         public ICommand CommandDescargar { get; set; }

@@ -61,7 +61,7 @@ namespace PelbeRen.ViewModels.RPCI
                 SetPageState(AppEnumerators.PageStateEnum.Processing);
                 // The PDF address is built from the session NSS, so downloading needs a signed-in
                 // session with an NSS.
-                var url = new Uri("https://reports.example/msreci-reportes/api/reporte/pdf/" + _appModel.InfoSesion.NSS);
+                var url = new Uri(Classes.AppConstants.Url("https://reports.example/msreci-reportes/api/reporte/pdf/") + _appModel.InfoSesion.NSS);
 
                 // Android hands the link to the system launcher; other platforms open it in the
                 // in-app browser with the given toolbar colors.

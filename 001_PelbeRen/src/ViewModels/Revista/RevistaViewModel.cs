@@ -23,7 +23,7 @@ namespace PelbeRen.ViewModels.Revista
     {
 
         #region Instancia
-        const string URL_Revistas = "https://revistas.example/mscmov-cmsrevista/apmid-cms/v1/revista/consultarRevistas";
+        static readonly string URL_Revistas = Classes.AppConstants.Url("https://revistas.example/mscmov-cmsrevista/apmid-cms/v1/revista/consultarRevistas");
 
         INavigation _navigation = null;
 

@@ -1,5 +1,5 @@
 using PelbeRen.Classes;
-using PelbeRen.Classes.Utils;
+using static PelbeRen.Classes.Utils;
 using PelbeRen.Interfaces;
 using PelbeRen.Pages.SemanasCotizadas;
 using PelbeRen.Pages;

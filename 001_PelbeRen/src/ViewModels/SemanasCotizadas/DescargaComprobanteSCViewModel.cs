@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Windows.Input;
 using PelbeRen.Classes;
-using PelbeRen.Classes.Utils;
+using static PelbeRen.Classes.Utils;
 using PelbeRen.Interfaces;
 using PelbeRen.Pages;
 using PelbeRen.Validaciones;

@@ -4,7 +4,7 @@ using System.Windows.Input;
 using Acr.UserDialogs;
 using Xamarin.Forms;
 using PelbeRen.Classes;
-using PelbeRen.Classes.Utils;
+using static PelbeRen.Classes.Utils;
 using PelbeRen.Entities;
 using PelbeRen.Interfaces;
 using PelbeRen.Pages;

@@ -3,7 +3,7 @@ using System.Text;
 using System.Windows.Input;
 using Acr.UserDialogs;
 using PelbeRen.Classes;
-using PelbeRen.Classes.Utils;
+using static PelbeRen.Classes.Utils;
 using PelbeRen.Interfaces;
 using PelbeRen.Pages;
 using PelbeRen.Pages.SemanasCotizadas;
