@@ -3,7 +3,6 @@ using PelbeRen.Controls;
 using PelbeRen.DataServices;
 using PelbeRen.Interfaces;
 using PelbeRen.Model.Discapacitados;
-using PelbeRen.Util;
 using PelbeRen.ViewModels.Discapacitados;
 using Plugin.FirebaseAnalytics;
 using System;

@@ -59,6 +59,8 @@ namespace PelbeRen.ViewModels.Discapacitados
         public Model.Discapacitados.Renapo Renapo { get; set; }
         // Lista de instituciones que se mostrarán en la encuesta.
         public List<string> Instituciones { get; set; }
+        // Institución seleccionada del combobox de instituciones.
+        public string InstitutoID { get; set; }
         // Indice seleccionado del combobox de instituciones.
         public int InstitucionSeleccionada
         {
