@@ -1,5 +1,4 @@
 using PelbeRen.Entities;
-using PelbeRen.Entities.Discapacitados;
 using PelbeRen.Global;
 using PelbeRen.Pages.Discapacitados;
 using PelbeRen.ViewModels.Discapacitados;

@@ -5,7 +5,6 @@ using PelbeRen.Classes;
 using static PelbeRen.Classes.AppEnumerators;
 using PelbeRen.Entities;
 using PelbeRen.Interfaces;
-using PelbeRen.Pages.Login;
 using Plugin.FirebaseAnalytics;
 using Xamarin.Forms;
 using Xamarin.Essentials;

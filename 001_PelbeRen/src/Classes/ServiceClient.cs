@@ -153,8 +153,8 @@ namespace PelbeRen.Classes
 
         /// <summary>
         /// The reverse of the GET helper: a success returns the status text (for example
-        /// "StatusCode: 204"), and a failure returns the response body. sendEmail, sendRightsEmail
-        /// and RegistroNuevo branch on that difference.
+        /// "StatusCode: 204"), and a failure returns the response body. sendEmail and
+        /// sendRightsEmail branch on that difference.
         /// </summary>
         private static async Task<string> PerformPostRequestAsync(ServiciosRest.Servicios method, object entity)
         {
@@ -2291,7 +2291,7 @@ namespace PelbeRen.Classes
                     // page is built but not sent; the request body is the serialized
                     // DatosPeticion.
                     var page = string.Format("identificador={0},tipoIdentificador={1},aplicacionOrigen={2},tipoAplicacion={3}", DatosPeticion.identificador, DatosPeticion.tipoIdentificador, DatosPeticion.aplicacionOrigen, DatosPeticion.tipoAplicacion);
-                    string content = await PerformPostRequestAsync(ServiciosRest.Servicios.GenerarToken, DatosPeticion);
+                    string content = await PostRequestAsync(ServiciosRest.Servicios.GenerarToken, DatosPeticion);
                     result = JsonConvert.DeserializeObject<RespuestaToken>(content);
                     if (result.identificador != null && result.token != null)
                     {
@@ -2711,7 +2711,7 @@ namespace PelbeRen.Classes
                 {
                     try
                     {
-                        string content = await PerformPostRequestAsync(ServiciosRest.Servicios.ChktNavegacion, datosPaciente);
+                        string content = await PostRequestAsync(ServiciosRest.Servicios.ChktNavegacion, datosPaciente);
 
                         if (content != null)
                             result = JsonConvert.DeserializeObject<PacienteChkt>(content);
@@ -2776,11 +2776,11 @@ namespace PelbeRen.Classes
             var result = new RECISuscrito();
             try
             {
-                string content = await PerformPostRequestAsync(ServiciosRest.Servicios.RECISuscripcion, datosRegistro);
+                string content = await PostRequestAsync(ServiciosRest.Servicios.RECISuscripcion, datosRegistro);
 
-                // A success from this POST overload yields status text, so text without
-                // "StatusCode:" is a non-success body parsed for its message. A 406 means the NSS
-                // already has an active subscription.
+                // This POST helper returns the body on success and the status text on failure, so
+                // text without "StatusCode:" is the reply parsed for suscrito/message. A 406 means
+                // the NSS already has an active subscription.
                 if (content.Contains("StatusCode:") == false)
                 {
                     result = JsonConvert.DeserializeObject<RECISuscrito>(content);
@@ -3104,9 +3104,9 @@ namespace PelbeRen.Classes
         }
 
         /// <summary>
-        /// async void: callers cannot await completion, and any error is swallowed here.
+        /// Any error is swallowed here.
         /// </summary>
-        public static async void EnviarEncuestaVF(RespuestasCuestionario respuestasCuestionario)
+        public static async Task EnviarEncuestaVF(RespuestasCuestionario respuestasCuestionario)
         {
             try
             {
@@ -3156,7 +3156,7 @@ namespace PelbeRen.Classes
             }
         }
 
-        public static async void EnviarRespuestasVF(CuestionarioGradoViolencia respuestasCuestionario)
+        public static async Task EnviarRespuestasVF(CuestionarioGradoViolencia respuestasCuestionario)
         {
             try
             {

@@ -12,7 +12,7 @@ namespace PelbeRen.Entities
     {
         /// <summary>
         /// Most members start as empty instances so screens can read them without null checks. The
-        /// InstalacionesFilters lists start null.
+        /// InstalacionesFiltersCI, COVID and MARSS lists start null.
         /// </summary>
         public InfoAltaCambioUMF InfoAltaCambioUMF { get; set; } = new InfoAltaCambioUMF();
 
@@ -56,7 +56,7 @@ namespace PelbeRen.Entities
 
         public ResultadosVPH resultadosVPH { get; set; } = new ResultadosVPH();
 
-        public List<int> InstalacionesFilters { get; set; }
+        public List<int> InstalacionesFilters { get; set; } = new List<int>();
 
         public List<int> InstalacionesFiltersCI { get; set; }
 
@@ -405,7 +405,7 @@ namespace PelbeRen.Entities
         public bool sel_cancer_mama;
         public bool sel_cancer_cr;
         public Recordatorio recordatorio;
-        public ChktCruce base_cruce;
+        public BaseCruce base_cruce;
         public string id { get; set; }
 
         /// <summary>
@@ -438,7 +438,7 @@ namespace PelbeRen.Entities
         public bool alertas;        
     }
 
-    public class ChktCruce
+    public class BaseCruce
     {
         public string id { get; set; }
         public string paciente_id;

@@ -89,9 +89,15 @@ namespace PelbeRen.Entities
     }
 
     /// <summary>
-    /// Body of the detection-questionnaire post (EnviarEncuestaVF, which nothing calls yet).
+    /// Body of the detection-questionnaire post (EnviarEncuestaVF): the nine answers with the
+    /// record and the location they belong to.
     /// </summary>
     public class RespuestasCuestionario
     {
+        public string curp { get; set; }
+        public int? idRegistroCuestionario { get; set; }
+        public int? idEntidad { get; set; }
+        public int? idLocalidad { get; set; }
+        public List<RespuestasDTO> listRespuestaInDTO { get; set; }
     }
 }

@@ -1,5 +1,4 @@
 using PelbeRen.Global;
-using PelbeRen.Services;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

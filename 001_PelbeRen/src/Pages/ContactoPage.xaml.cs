@@ -1,7 +1,6 @@
 using PelbeRen.Classes;
 using PelbeRen.Entities;
 using PelbeRen.Global;
-using PelbeRen.Services;
 using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

@@ -7,7 +7,6 @@ using System.Threading.Tasks;
 using Acr.UserDialogs;
 using PelbeRen.Classes;
 using static PelbeRen.Classes.AppEnumerators;
-using PelbeRen.Classes.Communs;
 using PelbeRen.Classes.CHKTFase4;
 using static PelbeRen.Classes.Enumerators;
 using PelbeRen.Entities;
@@ -185,7 +184,7 @@ namespace PelbeRen.Pages
             // state.
             if (string.IsNullOrEmpty(_appModel.InfoSesion.NSS) && string.IsNullOrEmpty(_appModel.paciente.curp))
             {
-                _appModel.InfoSesion = new Classes.Communs.Sesion();
+                _appModel.InfoSesion = new Sesion();
                 _appModel.paciente = new Paciente();
 
                 _localStorage.SaveLocalData(_appModel);

@@ -11,16 +11,12 @@ using PelbeRen.ViewModels;
 using PelbeRen.Interfaces;
 using PelbeRen.Entities;
 using PelbeRen.Classes;
-using PelbeRen.Pages.Encuesta;
 using PelbeRen.Pages.InstalacionesDRARONO;
-using PelbeRen.Pages.Util;
 using PelbeRen.Pages.COVID;
 using PelbeRen.Pages.CitaMedica;
-using PelbeRen.Pages.Restablecer;
 using PelbeRen.Pages.Revista;
 using System.Globalization;
 using System.Threading;
-using PelbeRen.Pages.CanalTeDRARONO;
 using UserDialogs = Acr.UserDialogs.UserDialogs;
 
 namespace PelbeRen.Pages
@@ -35,6 +31,7 @@ namespace PelbeRen.Pages
         {
             InitializeComponent();
             NavigationPage.SetHasBackButton(this, false);
+            BindingContext = new HomePageViewModel(Navigation);
             
             this.Appearing += (sender, e) =>
             {
@@ -258,7 +255,7 @@ namespace PelbeRen.Pages
                                     {
                                         _appModel.pacienteCHKT = validaChkt;
                                         _localStorage.SaveLocalData(_appModel);
-                                        Page page = CHKTFase4.NavegacionCHKT.Navegacion();
+                                        Page page = Classes.CHKTFase4.NavegacionCHKT.Navegacion();
                                         await Navigation.PushAsync(page);
                                     }
                                     else
@@ -311,7 +308,7 @@ namespace PelbeRen.Pages
                                     {
                                         _appModel.pacienteCHKT = validaChkt;
                                         _localStorage.SaveLocalData(_appModel);
-                                        Page page = CHKTFase4.NavegacionCHKT.Navegacion();
+                                        Page page = Classes.CHKTFase4.NavegacionCHKT.Navegacion();
                                         await Navigation.PushAsync(page);
                                     }
                                     else
@@ -436,7 +433,7 @@ namespace PelbeRen.Pages
                         }
                         else
                         {
-                            await Navigation.PushAsync(new PelbeRen.Pages.ViolenciaFamiliar.MenuViolenciaFamiliarPage());
+                            await Navigation.PushAsync(new PelbeRen.Pages.NuevoViolenciaFamiliar.MenuViolenciaFamiliarPage());
                         }
                         break;
                     case PelbeRen.Models.PAGES.CONSTANCIA_SEMANAS_COTIZADAS:

@@ -182,7 +182,7 @@ namespace PelbeRen.Pages
                                     // DatosBusqueda reads App.global, so App.global has to be
                                     // recreated just before this call.
                                     DatosBusqueda();
-                                    displayPage = (Page)Activator.CreateInstance(typeof(ChktBienvenidaPage));
+                                    displayPage = (Page)Activator.CreateInstance(typeof(ChktBienvenidaPage), false);
                                     Detail = new NavigationPage(displayPage);
                                 }
                             }
@@ -235,7 +235,7 @@ namespace PelbeRen.Pages
 
                         App.global = new ChktGlobalData();
                         DatosBusqueda();
-                        displayPage = (Page)Activator.CreateInstance(typeof(ChktBienvenidaPage));
+                        displayPage = (Page)Activator.CreateInstance(typeof(ChktBienvenidaPage), false);
                         Detail = new NavigationPage(displayPage);
                     }
                 }

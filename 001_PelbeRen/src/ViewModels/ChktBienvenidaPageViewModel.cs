@@ -1,6 +1,6 @@
 using PelbeRen.Classes;
+using ValidacionesCHKT = PelbeRen.Classes.ValidacionesCHKT;
 using static PelbeRen.Classes.Enumerators;
-using PelbeRen.CombosItems;
 using PelbeRen.Entities;
 using PelbeRen.Interfaces;
 using PelbeRen.Pages;

@@ -159,7 +159,7 @@ namespace PelbeRen.ViewModels
             }
             // The date is put into the page's script as a quoted string literal in place of the
             // marker comment.
-            JScript = JScript.Replace("/**AQUI**/", "\"" +  App.recordatorio.fecha + "\"");
+            JScript = JScript.Replace("/**Aqui**/", "\"" +  App.recordatorio.fecha + "\"");
             wCalendario.Html = JScript;
 
             // This assumes a year-first layout of at least 16 characters: year at 0–3, month at

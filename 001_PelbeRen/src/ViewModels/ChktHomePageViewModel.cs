@@ -6,6 +6,7 @@ using FFImageLoading;
 using Plugin.FirebaseAnalytics;
 using Xamarin.Forms;
 using PelbeRen.Classes;
+using ValidacionesCHKT = PelbeRen.Classes.ValidacionesCHKT;
 using PelbeRen.Entities;
 using PelbeRen.Interfaces;
 using PelbeRen.Pages;

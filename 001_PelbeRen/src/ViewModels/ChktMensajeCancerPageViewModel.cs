@@ -233,6 +233,7 @@ namespace PelbeRen.ViewModels
 
         public bool IsRunning
         {
+            get { return IsRunning_vm; }
             set
             {
                 IsRunning_vm = value;

@@ -10,14 +10,9 @@ using PelbeRen.Pages;
 using PelbeRen.Interfaces;
 using static PelbeRen.Classes.AppEnumerators;
 using PelbeRen.Entities;
-using PelbeRen.Pages.AccountCreation;
-using PelbeRen.Dependencies;
-using PelbeRen.Assets.Resources;
 using PelbeRen.Models;
 using Newtonsoft.Json;
-using PelbeRen.Pages.TestScreenings;
 using Plugin.FirebaseAnalytics;
-using PelbeRen.Assets.Resources.appPrivacy;
 
 namespace PelbeRen.ViewModels
 {
@@ -954,11 +949,9 @@ namespace PelbeRen.ViewModels
                 this.OnPropertyChanged("bProgramaRecordatorioVisible");
             }
         }
-        /// <summary>
-        /// Write-only property. It only raises the change notification so the view can bind to it.
-        /// </summary>
         public bool IsRunning
         {
+            get { return IsRunning_vm; }
             set
             {
                 IsRunning_vm = value;

@@ -192,7 +192,7 @@ namespace PelbeRen.ViewModels
 
                     ltitulo_vm = "1ra visita a PREVENIMSS";
 
-                    text = text.Replace("/**AQUI**/", '"' + fecha + '"');
+                    text = text.Replace("/**Aqui**/", '"' + fecha + '"');
                     isAvailable_vm = false;
                     plineatiempo_vm = 0.13;
 

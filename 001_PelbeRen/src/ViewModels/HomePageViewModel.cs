@@ -4,7 +4,6 @@ using Xamarin.Forms;
 using PelbeRen.Interfaces;
 using PelbeRen.Classes;
 using PelbeRen.Entities;
-using PelbeRen.Globalization;
 using PelbeRen.Pages;
 using PelbeRen.Pages.InstalacionesDRARONO;
 using PelbeRen.Models;
@@ -20,7 +19,6 @@ using PelbeRen.Pages.AltaCambioUMF;
 using System.Threading.Tasks;
 using PelbeRen.Pages.CitaMedica;
 using System.Threading;
-using PelbeRen.Pages.NacimientoDefuncion;
 using System.Linq;
 using System.Windows.Input;
 using PermissionStatus = Plugin.Permissions.Abstractions.PermissionStatus;
@@ -91,7 +89,7 @@ namespace PelbeRen.ViewModels
                 if (string.IsNullOrEmpty(_appModel.InfoSesion.NSS))
                 {
 
-                    await _navigation.PushAsync(new AltaCambioUMF.ConsultaCURPPage(ModoLogin.MisCitas, Acceso.Normal));
+                    await _navigation.PushAsync(new Pages.AltaCambioUMF.ConsultaCURPPage(ModoLogin.MisCitas, Acceso.Normal));
                 }
                 else
                 {

@@ -10,7 +10,6 @@ using PelbeRen.Interfaces;
 using PelbeRen.Pages;
 using PelbeRen.Classes;
 using PelbeRen.Entities;
-using PelbeRen.Globalization;
 using static PelbeRen.Classes.AppEnumerators;
 using PelbeRen.Pages.Tutorial;
 using System.Windows.Input;

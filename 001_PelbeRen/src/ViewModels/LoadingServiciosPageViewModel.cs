@@ -5,7 +5,6 @@ using PelbeRen.Interfaces;
 using PelbeRen.Pages;
 using PelbeRen.Classes;
 using PelbeRen.Entities;
-using PelbeRen.Globalization;
 using static PelbeRen.Classes.AppEnumerators;
 using PelbeRen.Pages.AltaCambioUMF;
 using PelbeRen.Pages.CitaMedica;

@@ -3,7 +3,6 @@ using Xamarin.Forms;
 using PelbeRen.Interfaces;
 using PelbeRen.Classes;
 using PelbeRen.Entities;
-using PelbeRen.Globalization;
 using System.Windows.Input;
 
 namespace PelbeRen.ViewModels

@@ -8,6 +8,8 @@ namespace PelbeRen.Classes.MenuContentView
     [ContentProperty("MenuContentViewCtrl")]
     public partial class MenuContentView : ContentView
     {
+        public View MenuContentViewCtrl { get => Content; set => Content = value; }
+
         public MenuContentView()
         {
             InitializeComponent();

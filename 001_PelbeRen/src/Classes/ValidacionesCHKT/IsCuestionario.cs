@@ -6,9 +6,7 @@ using System.Net.Http;
 using PelbeRen.Models;
 using System.Net.Mail;
 using System.Net.Mime;
-using PelbeRen.Views;
 using static PelbeRen.Classes.ServiciosRest;
-using PelbeRen.GenericClasses;
 using Newtonsoft.Json;
 using SQLite;
 

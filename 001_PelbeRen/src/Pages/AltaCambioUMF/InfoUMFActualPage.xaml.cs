@@ -4,7 +4,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using PelbeRen.Classes;
 using PelbeRen.ViewModels.AltaCambioUMF;
-using PelbeRen.Pages.Registro30;
 using Acr.UserDialogs;
 
 using static PelbeRen.Classes.AppEnumerators;

@@ -2,7 +2,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using PelbeRen.Classes;
 using PelbeRen.ViewModels.AltaCambioUMF;
-using PelbeRen.BusinessProcess;
 using Acr.UserDialogs;
 using static PelbeRen.Classes.AppEnumerators;
 

@@ -1,5 +1,4 @@
 using System;
-using PelbeRen.ViewModels.Base;
 using Xamarin.Forms;
 using PelbeRen.ViewModels.COVID;
 using PelbeRen.Classes;

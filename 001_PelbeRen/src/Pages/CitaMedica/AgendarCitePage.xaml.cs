@@ -1,6 +1,5 @@
 using PelbeRen.Entities;
 using PelbeRen.Interfaces;
-using PelbeRen.UserControls;
 using PelbeRen.ViewModels.CitaMedica;
 using System;
 using System.Collections.Generic;

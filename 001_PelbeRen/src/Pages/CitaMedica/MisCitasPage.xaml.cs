@@ -4,7 +4,6 @@ using Acr.UserDialogs;
 using FFImageLoading.Svg.Forms;
 using PelbeRen.Classes;
 using PelbeRen.Entities;
-using PelbeRen.UserControls;
 using PelbeRen.ViewModels;
 using PelbeRen.ViewModels.CitaMedica;
 using Xamarin.Forms;

@@ -1,6 +1,5 @@
 using PelbeRen.Classes;
 using PelbeRen.Entities;
-using PelbeRen.UserControls;
 using PelbeRen.ViewModels.CitaMedica;
 using System;
 using Xamarin.Forms;

@@ -1,6 +1,5 @@
 using FFImageLoading.Svg.Forms;
 using PelbeRen.Classes;
-using PelbeRen.UserControls;
 using PelbeRen.ViewModels.ConsultaInmueblesCP;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

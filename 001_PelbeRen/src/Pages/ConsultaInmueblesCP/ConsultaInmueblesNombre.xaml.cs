@@ -1,5 +1,4 @@
 using FFImageLoading.Svg.Forms;
-using PelbeRen.UserControls;
 using PelbeRen.ViewModels.ConsultaInmueblesCP;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

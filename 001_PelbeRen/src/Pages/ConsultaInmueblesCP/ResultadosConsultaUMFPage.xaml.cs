@@ -1,6 +1,5 @@
 using FFImageLoading.Svg.Forms;
 using PelbeRen.Entities;
-using PelbeRen.UserControls;
 using PelbeRen.ViewModels.ConsultarInmueblesCP;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

@@ -1,4 +1,3 @@
-using PelbeRen.Pages.Base;
 using PelbeRen.ViewModels.MainMenu;
 using System;
 using Xamarin.Forms;

@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using PelbeRen.Classes;
-using PelbeRen.Services.SAT2;
 using PelbeRen.ViewModels.MainMenu;
 using Xamarin.Forms;
 using static PelbeRen.Classes.AppEnumerators;

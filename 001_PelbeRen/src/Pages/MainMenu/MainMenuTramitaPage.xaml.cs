@@ -1,10 +1,8 @@
-using PelbeRen.Pages.Base;
 using PelbeRen.ViewModels.MainMenu;
 using System;
 using System.Linq;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using PelbeRen.Services.SAT2;
 using PelbeRen.Classes;
 using PelbeRen.Entities;
 using Newtonsoft.Json;

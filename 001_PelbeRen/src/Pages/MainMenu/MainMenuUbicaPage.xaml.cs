@@ -1,8 +1,6 @@
-using PelbeRen.Pages.Base;
 using PelbeRen.ViewModels.MainMenu;
 using System;
 using Xamarin.Forms;
-using PelbeRen.Services.SAT2;
 using Xamarin.Forms.Xaml;
 using PelbeRen.Entities;
 using PelbeRen.Classes;

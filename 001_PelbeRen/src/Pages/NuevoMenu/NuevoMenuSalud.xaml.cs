@@ -8,10 +8,8 @@ using PelbeRen.Interfaces;
 using PelbeRen.Models;
 using PelbeRen.Pages.AltaCambioUMF;
 using PelbeRen.Pages.CitaMedica;
-using PelbeRen.Pages.Educacion;
 using PelbeRen.Pages.NuevoViolenciaFamiliar;
 using PelbeRen.Pages.Salud;
-using PelbeRen.Pages.Vacunas;
 using PelbeRen.ViewModels.Discapacitados;
 using Plugin.FirebaseAnalytics;
 using System;
@@ -466,13 +464,11 @@ namespace PelbeRen.Pages.NuevoMenu
 
         protected override void OnAppearing()
         {
+            GarbagePageCollector.RemoveAllPages(Navigation);
             // Places a HomePage beneath this page every time it appears, so going back leads home.
             Navigation.InsertPageBefore(new HomePage(), this);
             NavigationPage.SetHasNavigationBar(this, true);
             NavigationPage.SetHasBackButton(this, true);
-            // Receives the navigation field, which is never assigned in this class, rather than
-            // the page's Navigation property.
-            GarbagePageCollector.RemoveAllPages(navigation);
         }
 
     }

@@ -18,7 +18,7 @@ namespace PelbeRen.Pages.RPCI
             // Shows the navigation bar but hides its back button, so this page cannot be left
             // through the bar.
             Xamarin.Forms.NavigationPage.SetHasNavigationBar(this, true);
-            NavigationPage.SetHasBackButton(this, false);
+            Xamarin.Forms.NavigationPage.SetHasBackButton(this, false);
             BindingContext = new ConsultaReporteRPCIViewModel(Navigation);
         }
 

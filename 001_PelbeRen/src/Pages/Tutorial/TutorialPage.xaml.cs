@@ -75,7 +75,7 @@ namespace PelbeRen.Pages.Tutorial
         protected void SkipButton_Clicked(object sender, EventArgs args)
         {
 
-            Application.Current.MainPage = new MasterPage();
+            Xamarin.Forms.Application.Current.MainPage = new MasterPage();
         }
     }
 }

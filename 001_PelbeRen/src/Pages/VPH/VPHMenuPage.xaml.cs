@@ -4,7 +4,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Plugin.FirebaseAnalytics;
 using Xamarin.Essentials;
-using PelbeRen.Utility;
 
 namespace PelbeRen.Pages.VPH
 {

@@ -4,6 +4,7 @@ using System.Collections.ObjectModel;
 using System.Net.Http;
 using System.Threading.Tasks;
 using PelbeRen.Pages.ViolenciaFamiliar.Models;
+using PelbeRen.Hepers;
 
 namespace PelbeRen.Pages.ViolenciaFamiliar
 {

@@ -1,5 +1,6 @@
 using FFImageLoading.Svg.Forms;
 using PelbeRen.Entities;
+using PelbeRen.Hepers;
 using PelbeRen.Interfaces;
 using System;
 using System.Collections.Generic;

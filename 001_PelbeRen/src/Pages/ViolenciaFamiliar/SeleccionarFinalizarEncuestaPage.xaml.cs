@@ -1,4 +1,3 @@
-using PelbeRen.Models.Administrativos;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

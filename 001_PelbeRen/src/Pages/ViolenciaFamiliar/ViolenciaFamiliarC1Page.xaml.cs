@@ -1,6 +1,7 @@
 using PelbeRen.Classes;
 using PelbeRen.Constants;
 using PelbeRen.Entities;
+using PelbeRen.Hepers;
 using PelbeRen.Interfaces;
 using PelbeRen.Pages.ViolenciaFamiliar.Models;
 using System;

@@ -1,5 +1,6 @@
 using PelbeRen.Constants;
 using PelbeRen.Entities;
+using PelbeRen.Hepers;
 using PelbeRen.Interfaces;
 using PelbeRen.Pages.ViolenciaFamiliar.Models;
 using System;

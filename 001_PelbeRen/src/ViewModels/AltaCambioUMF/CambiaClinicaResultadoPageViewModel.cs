@@ -37,16 +37,13 @@ namespace PelbeRen.ViewModels.AltaCambioUMF
         #endregion
 
         #region Observables
-        /// <summary>
-        /// This setter raises no change notification, so the title must be set before the view
-        /// binds.
-        /// </summary>
         public string TituloPageResultado
         {
             get => _tituloPageResultado;
             set
             {
                 _tituloPageResultado = value;
+                OnPropertyChanged(nameof(TituloPageResultado));
             }
         }
         public string NombreCompleto
@@ -301,7 +298,7 @@ namespace PelbeRen.ViewModels.AltaCambioUMF
                 _appModel.RespuestaPersona.correoElectronico = _appModel.InfoSesion.Correo;
             }
             ButtonVisible = false;
-            _tituloPageResultado = "Alta/Cambio Clínica";
+            TituloPageResultado = "Alta/Cambio Clínica";
             string varNombre, varPaterno, varMaterno;
             varNombre = _appModel.RespuestaPersona.respuesta.persona.nombre;
             varPaterno = _appModel.RespuestaPersona.respuesta.persona.primerApellido;

@@ -228,8 +228,8 @@ namespace PelbeRen.ViewModels.CHKT
             ChktPacienteCuestionarioL pccp = await ChktServices.GetPacienteCuestionario(App.global.paciente.getId(), "000000000000000000000011").ConfigureAwait(false);
             ChktPacienteCuestionarioL cccr = await ChktServices.GetPacienteCuestionario(App.global.paciente.getId(), "000000000000000000000013").ConfigureAwait(false);
 
-            ChktPacienteCuestionarioL pccpc = App.global.pcpcp;
-            ChktPacienteCuestionarioL pccmc = App.global.pcpcm;
+            PacienteCuestionario pccpc = App.global.pcpcp;
+            PacienteCuestionario pccmc = App.global.pcpcm;
 
 
 
@@ -321,11 +321,9 @@ namespace PelbeRen.ViewModels.CHKT
             }
         }
 
-        /// <summary>
-        /// This has no getter, so a binding can never read IsRunning through this property.
-        /// </summary>
         public new bool IsRunning
         {
+            get { return IsRunning_vm; }
             set
             {
                 IsRunning_vm = value;

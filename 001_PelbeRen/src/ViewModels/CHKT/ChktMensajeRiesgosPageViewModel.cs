@@ -130,6 +130,7 @@ namespace PelbeRen.ViewModels.CHKT
 
         public bool IsRunning
         {
+            get { return IsRunning_vm; }
             set
             {
                 IsRunning_vm = value;

@@ -122,6 +122,7 @@ namespace PelbeRen.ViewModels.CHKT
 
         public bool IsRunning
         {
+            get { return IsRunning_vm; }
             set
             {
                 IsRunning_vm = value;

@@ -205,7 +205,7 @@ namespace PelbeRen.ViewModels.CHKTCuestionarios
             IsRunning = true;
             // The completion record is posted before the cross query, and neither result is
             // checked before moving on.
-            Task<PacienteCuestionario> tpc = ChktServices.PostPacienteCuestionario(pc);
+            Task<ChktPacienteCuestionario> tpc = ChktServices.PostPacienteCuestionario(pc);
             await tpc;
             //Cruzar
             String parameters = string.Format("?calcular=0&sexo={0}&edad={1}&diabetes={2}&hipertension={3}&cancermama={4}&cancerprostata={5}",

@@ -80,7 +80,7 @@ namespace PelbeRen.ViewModels.CHKTCuestionarios
 
             ImagenPorcionesCommand = new Command(async () =>
             {
-                await navigation.PushAsync(new ChktImagenPorciones(navigation));
+                await navigation.PushModalAsync(new ChktImagenPorciones(navigation));
             });
 
             HomePageCommand = new Command(async () =>
@@ -175,7 +175,7 @@ namespace PelbeRen.ViewModels.CHKTCuestionarios
             };
             SetPageState(AppEnumerators.PageStateEnum.Processing);
             IsRunning = true;
-            Task<PacienteCuestionario> tpc = ChktServices.PostPacienteCuestionario(pc);
+            Task<ChktPacienteCuestionario> tpc = ChktServices.PostPacienteCuestionario(pc);
             await tpc;
             //Cruzar
             String parameters = string.Format("?cancercr_alcohol={0}&cancercr_carnes={1}&cancercr_diagnosticado={2}&cancercr_familiares={3}&cancercr_verduras={4}&calcular=1",

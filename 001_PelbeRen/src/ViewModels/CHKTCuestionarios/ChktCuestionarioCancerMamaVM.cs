@@ -167,7 +167,6 @@ namespace PelbeRen.ViewModels.CHKTCuestionarios
         /// </summary>
         private async void Continuar()
         {
-            CancerMama = false;
             // When HormonalVisible is false, OnSelectedIndexChange has already set phormonalCM to
             // 1, so the hidden question never blocks saving.
             if (pFamiliaresCM == -1 || pestudioCM == -1 || pmastografiaCM == -1 || pmenstruandoCM == -1 || (HormonalVisible == true && phormonalCM == -1))
@@ -176,6 +175,7 @@ namespace PelbeRen.ViewModels.CHKTCuestionarios
                     "Conteste todas las preguntas", "Aceptar");
                 return;
             }
+            CancerMama = false;
 
             PacienteCuestionario pacuestionario = new PacienteCuestionario();
             pacuestionario.paciente_id = App.global.paciente.getId();

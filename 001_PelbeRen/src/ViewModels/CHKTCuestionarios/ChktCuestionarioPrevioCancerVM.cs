@@ -10,7 +10,6 @@ using PelbeRen.Classes;
 using System.Threading.Tasks;
 using Plugin.Geolocator;
 using Plugin.Geolocator.Abstractions;
-using PelbeRen.Methods;
 using PelbeRen.Interfaces;
 using PelbeRen.Pages.CHKTCuestionarios;
 using Xamarin.Forms.Xaml;
@@ -229,11 +228,11 @@ namespace PelbeRen.ViewModels.CHKTCuestionarios
         /// </summary>
         async void BotonSi()
         {
-            // Men keep respuestaPrevio from an earlier tap or its default of 0 here, because it is
-            // set to 1 only after Continuar has started.
+            // The answer is set before Continuar reads it, for men and women alike.
             if (App.global.paciente.sexo == "Hombre")
             {
                 App.global.CuestionarioCancerProstataPrevio = true;
+                respuestaPrevio = 1;
                 Continuar();
                 await inavigation.PushAsync(new ChktCuestionarioCancerProstata());
             }

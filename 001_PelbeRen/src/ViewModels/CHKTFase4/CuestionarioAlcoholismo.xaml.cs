@@ -393,8 +393,7 @@ namespace PelbeRen.ViewModels.CHKTFase4
 
                 int i = 0;
                 PelbeRen.Entities.PacienteChkt.SdRespuesta RespChkt = new Entities.PacienteChkt.SdRespuesta();
-                // Only the first three questions get text, and only question 1 gets a picker list.
-                // Each picker item's key is its position j, which is the index Continuar later
+                // Only question 1 gets a picker list. Each picker item's key is its position j, which is the index Continuar later
                 // uses in sdMultirespuesta.
                 foreach (var item in _appModel.pacienteCHKT.pantalla.cuestionario.sdPregunta)
                 {
@@ -419,6 +418,12 @@ namespace PelbeRen.ViewModels.CHKTFase4
                             var respuestasP2 = new List<PickerItem>();
                             p2 = _appModel.pacienteCHKT.pantalla.cuestionario.sdPregunta[i].refContenido;
                             break;
+                        case 3:
+                            p3 = _appModel.pacienteCHKT.pantalla.cuestionario.sdPregunta[i].refContenido;
+                            break;
+                        case 4:
+                            p4 = _appModel.pacienteCHKT.pantalla.cuestionario.sdPregunta[i].refContenido;
+                            break;
 
                     }
                     i++;
@@ -441,9 +446,7 @@ namespace PelbeRen.ViewModels.CHKTFase4
             try
             {
                 SetPageState(AppEnumerators.PageStateEnum.Processing);
-                // Only the first three answers are checked and sent; r3 and r4 are never read
-                // here.
-                if (r0 != -1 && r1 != -1 && r2 != -1 )
+                if (r0 != -1 && r1 != -1 && r2 != -1 && r3 != -1 && r4 != -1)
                 {
 
                     int i = 0;
@@ -459,7 +462,7 @@ namespace PelbeRen.ViewModels.CHKTFase4
 
 
                                 // The selected index goes straight into sdMultirespuesta, so r0 to
-                                // r2 must be valid positions in that question's answer list.
+                                // r4 must be valid positions in that question's answer list.
                                 // Otherwise the indexer throws and the whole submit is dropped by
                                 // the catch.
                                 cuestionarioContestado.sdRespuesta.Add(new PelbeRen.Entities.PacienteChkt.SdRespuesta
@@ -485,6 +488,20 @@ namespace PelbeRen.ViewModels.CHKTFase4
                                 {
                                     refValor = _appModel.pacienteCHKT.pantalla.cuestionario.sdPregunta[i].refNombreCampo,
                                     refRespuesta = _appModel.pacienteCHKT.pantalla.cuestionario.sdPregunta[i].sdMultirespuesta[r2].refValor
+                                });
+                                break;
+                            case 3:
+                                cuestionarioContestado.sdRespuesta.Add(new PelbeRen.Entities.PacienteChkt.SdRespuesta
+                                {
+                                    refValor = _appModel.pacienteCHKT.pantalla.cuestionario.sdPregunta[i].refNombreCampo,
+                                    refRespuesta = _appModel.pacienteCHKT.pantalla.cuestionario.sdPregunta[i].sdMultirespuesta[r3].refValor
+                                });
+                                break;
+                            case 4:
+                                cuestionarioContestado.sdRespuesta.Add(new PelbeRen.Entities.PacienteChkt.SdRespuesta
+                                {
+                                    refValor = _appModel.pacienteCHKT.pantalla.cuestionario.sdPregunta[i].refNombreCampo,
+                                    refRespuesta = _appModel.pacienteCHKT.pantalla.cuestionario.sdPregunta[i].sdMultirespuesta[r4].refValor
                                 });
                                 break;
 

@@ -1,5 +1,4 @@
 using PelbeRen.Classes;
-using PelbeRen.Classes.CHKTFase0;
 using PelbeRen.Entities;
 using PelbeRen.Interfaces;
 using System;

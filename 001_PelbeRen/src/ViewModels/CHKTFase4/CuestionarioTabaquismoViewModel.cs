@@ -173,8 +173,6 @@ namespace PelbeRen.ViewModels.CHKTFase4
                         break;
                 }
 
-                // Only the first three questions get text. With four questions, p3 stays null even
-                // though slot 3 stays visible.
                 int i = 0;
                 foreach (var item in _appModel.pacienteCHKT.pantalla.cuestionario.sdPregunta)
                 {
@@ -194,6 +192,12 @@ namespace PelbeRen.ViewModels.CHKTFase4
                             break;
                         case 2:
                             p2 = _appModel.pacienteCHKT.pantalla.cuestionario.sdPregunta[i].refContenido;
+                            break;
+                        case 3:
+                            p3 = _appModel.pacienteCHKT.pantalla.cuestionario.sdPregunta[i].refContenido;
+                            break;
+                        case 4:
+                            p4 = _appModel.pacienteCHKT.pantalla.cuestionario.sdPregunta[i].refContenido;
                             break;
                         default:
 
@@ -220,9 +224,7 @@ namespace PelbeRen.ViewModels.CHKTFase4
             try
             {
                 SetPageState(AppEnumerators.PageStateEnum.Processing);
-                // Only r0..r2 are checked; r3 and r4 are never read here, so a fourth or fifth
-                // answer is not sent.
-                if (r0 != -1 && r1 != -1 && r2 != -1)
+                if (r0 != -1 && r1 != -1 && r2 != -1 && r3 != -1 && r4 != -1)
                 {
 
                     int i = 0;
@@ -261,6 +263,20 @@ namespace PelbeRen.ViewModels.CHKTFase4
                                 {
                                     refValor = _appModel.pacienteCHKT.pantalla.cuestionario.sdPregunta[i].refNombreCampo,
                                     refRespuesta = _appModel.pacienteCHKT.pantalla.cuestionario.sdPregunta[i].sdMultirespuesta[r2].refValor
+                                });
+                                break;
+                            case 3:
+                                cuestionarioContestados.sdRespuesta.Add(new SdRespuesta()
+                                {
+                                    refValor = _appModel.pacienteCHKT.pantalla.cuestionario.sdPregunta[i].refNombreCampo,
+                                    refRespuesta = _appModel.pacienteCHKT.pantalla.cuestionario.sdPregunta[i].sdMultirespuesta[r3].refValor
+                                });
+                                break;
+                            case 4:
+                                cuestionarioContestados.sdRespuesta.Add(new SdRespuesta()
+                                {
+                                    refValor = _appModel.pacienteCHKT.pantalla.cuestionario.sdPregunta[i].refNombreCampo,
+                                    refRespuesta = _appModel.pacienteCHKT.pantalla.cuestionario.sdPregunta[i].sdMultirespuesta[r4].refValor
                                 });
                                 break;
                             default:

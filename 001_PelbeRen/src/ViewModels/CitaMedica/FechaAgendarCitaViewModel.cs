@@ -214,7 +214,7 @@ namespace PelbeRen.ViewModels.CitaMedica
             {
                 // Passed on as a short date string in the device's current culture, not es-MX.
                 SelectedFechaCita = Convert.ToString(DateSelect.ToShortDateString());
-                await _navigation.PushAsync(new ResultadoFechaCitaPage(SelectedFechaCita, acceso));
+                await _navigation.PushAsync(new ResultadoFechaCitaPage(SelectedFechaCita, acceso, null));
             }
         });
         SetPageState(AppEnumerators.PageStateEnum.Waiting);

@@ -5,7 +5,6 @@ using PelbeRen.Classes;
 using PelbeRen.Entities;
 using PelbeRen.Interfaces;
 using PelbeRen.Pages;
-using PelbeRen.Pages.About;
 using PelbeRen.Pages.Tutorial;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;

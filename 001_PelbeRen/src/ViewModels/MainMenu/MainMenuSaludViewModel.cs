@@ -6,7 +6,6 @@ using System.Threading.Tasks;
 using System.Windows.Input;
 using PelbeRen.ViewModels.Discapacitados;
 using PelbeRen.Classes;
-using PelbeRen.Classes.PreguntasContingencia;
 using PelbeRen.Entities;
 using PelbeRen.Interfaces;
 using PelbeRen.Pages;
@@ -16,7 +15,6 @@ using PelbeRen.Pages.COVID;
 using PelbeRen.Pages.Discapacitados;
 using PelbeRen.Pages.InstalacionesDRARONO;
 using PelbeRen.Pages.Salud;
-using PelbeRen.Pages.Urgencias;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

@@ -161,13 +161,13 @@ namespace PelbeRen.ViewModels.NuevoViolenciaFamiliar
                             _appModel.InfoAltaCambioUMF.modoLogin = AppEnumerators.ModoLogin.ObtenConsultaNSS;
                             _appModel.paciente = new Paciente();
 
-                            // The menu is rebuilt with vaccination access only when an NSS came
+                            // The menu is rebuilt for a signed-in user only when an NSS came
                             // back. The model is saved both here and just below, so an empty NSS
                             // still gets persisted.
                             if (!string.IsNullOrEmpty(res_persona.persona.nss))
                             {
                                 _localStorage.SaveLocalData(_appModel);
-                                master.menuPage.Menu.ItemsSource = new Classes.Menu.MenuListData(showConsultaVacunacion: true);
+                                master.menuPage.Menu.ItemsSource = new Classes.Menu.MenuListData(true);
                             }
 
                             _localStorage.SaveLocalData(_appModel);

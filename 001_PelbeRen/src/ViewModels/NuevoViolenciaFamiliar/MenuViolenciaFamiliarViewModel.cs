@@ -242,7 +242,7 @@ namespace PelbeRen.ViewModels.NuevoViolenciaFamiliar
             // a new one is appended. Otherwise the existing entry is updated in place.
             if (infoViolencia.curp == null)
             {
-                infoViolencia.curp = personaVF.curp;
+                infoViolencia.curp = _appModel.InfoSesion.CURP;
                 infoViolencia.personaVF = persona;
 
                 _appModel.InfoViolencia.Add(infoViolencia);

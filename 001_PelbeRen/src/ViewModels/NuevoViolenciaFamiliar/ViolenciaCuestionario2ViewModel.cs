@@ -205,7 +205,7 @@ namespace PelbeRen.ViewModels.NuevoViolenciaFamiliar
                     SetPageState(AppEnumerators.PageStateEnum.Processing);
                     // The answers come from infoViolencia, which SeleccionarOpcion keeps current.
                     // The record id links this call to the finalize call below.
-                    var result = ServiceClient.EnviarRespuestasVF(new CuestionarioGradoViolencia()
+                    await ServiceClient.EnviarRespuestasVF(new CuestionarioGradoViolencia()
                     {
                         curp = infoViolencia.curp,
                         idRegistroCuestionario = infoViolencia.idRegistroCuestionario,

@@ -6,7 +6,6 @@ using PelbeRen.Classes;
 using static PelbeRen.Classes.Utils;
 using PelbeRen.Interfaces;
 using PelbeRen.Pages;
-using PelbeRen.Validaciones;
 using Plugin.FirebaseAnalytics;
 using Plugin.XamarinFormsSaveOpenPDFPackage;
 using Xamarin.Essentials;

@@ -10,7 +10,6 @@ using PelbeRen.Interfaces;
 using PelbeRen.Pages;
 using PelbeRen.Classes.Menu;
 using PelbeRen.Pages.SemanasCotizadas;
-using PelbeRen.Validaciones;
 using Xamarin.Essentials;
 using Plugin.FirebaseAnalytics;
 using System.Linq;

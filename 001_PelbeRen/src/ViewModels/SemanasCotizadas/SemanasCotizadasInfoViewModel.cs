@@ -7,7 +7,6 @@ using PelbeRen.Entities;
 using PelbeRen.Interfaces;
 using PelbeRen.Pages;
 using PelbeRen.Pages.SemanasCotizadas;
-using PelbeRen.Validaciones;
 using Xamarin.Forms;
 using Plugin.FirebaseAnalytics;
 

@@ -7,7 +7,6 @@ using static PelbeRen.Classes.Utils;
 using PelbeRen.Interfaces;
 using PelbeRen.Pages;
 using PelbeRen.Pages.SemanasCotizadas;
-using PelbeRen.Validaciones;
 using Xamarin.Forms;
 using Plugin.FirebaseAnalytics;
 using System.Collections.Generic;

@@ -1,14 +1,12 @@
 using System;
 //Forms
 using Xamarin.Forms;
-using PelbeRen.Pages.NacimientoDefuncion.Defuncion;
 using PelbeRen.Interfaces;
 using PelbeRen.Classes;
 using PelbeRen.Pages;
 using PelbeRen.Pages.AltaCambioUMF;
 using PelbeRen.Entities;
 using PelbeRen.Pages.MainMenu;
-using PelbeRen.Globalization;
 using PelbeRen.Pages.VPH;
 using System.Windows.Input;
 

@@ -1,0 +1,18 @@
+// Stand-in for Android's launcher: it starts the institute's services stand-in on 127.0.0.1, points
+// the app at it (PELBEREN_SERVICIOS), creates the app's MainActivity and calls OnCreate as Android
+// would, then pumps the main thread, printing each page that comes to the top and each dialog,
+// until it is stopped (Ctrl+C).
+// dotnet run --project stubs/PelbeRen.Launcher [-- --port 5080]
+using System;
+using PelbeRen.Droid;
+using PelbeRen.Servicios;
+using Xamarin.Forms.Platform.Android;
+
+int port = args.Length == 2 && args[0] == "--port" ? int.Parse(args[1]) : 5080;
+using var servicios = ServiciosStandIn.Start(port);
+Environment.SetEnvironmentVariable("PELBEREN_SERVICIOS", servicios.BaseUrl);
+Console.WriteLine("services stand-in: " + servicios.BaseUrl);
+
+new MainActivity().PerformCreate(null);
+while (true)
+    Host.PumpUntil(() => false, TimeSpan.FromHours(1));
