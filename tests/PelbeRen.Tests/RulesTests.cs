@@ -17,7 +17,10 @@ namespace PelbeRen.Tests
         public void AppointmentRouteCarriesItsParametersInBase64()
         {
             string parameters = "{Nss:'1234567890',Tipo:'1',Folio: 'Zm9saW8=123'}";
+            string saved = AppConstants.WebApiUri;
+            AppConstants.WebApiUri = "";
             string url = ServiciosRest.GetWebURI(ServiciosRest.Servicios.Appointment, parameters);
+            AppConstants.WebApiUri = saved;
 
             const string route = "https://movil.drarono.gob.mx/OSB_CMD_Rest3/service/agendacita/";
             Assert.StartsWith(route, url);
