@@ -212,7 +212,7 @@ namespace PelbeRen
                     else
                     {
                         EMAILDATARESPONSE = await ServiceClient.sendAppointmenEmail("1", NSS, nombre, Paterno, Materno, Correo,
-                        "Confirmación de Cita Médica", UMF.Substring(7), Consultorio.Substring(12), Fecha.Substring(6) + Hora.Substring(8, 6));
+                        "Confirmación de Cita Médica", UMF.Substring(7), Consultorio.Substring(20), Fecha.Substring(6) + Hora.Substring(8, 6));
                     }
                     if (EMAILDATARESPONSE.status)
                     {
@@ -225,10 +225,10 @@ namespace PelbeRen
                 }
                 else
                 {
-                    // Consultorio.Substring(12) still needs at least 12 characters; a shorter
+                    // Consultorio.Substring(20) still needs at least 20 characters; a shorter
                     // value throws and is reported by the catch below as a slow server.
                     EMAILDATARESPONSE = await ServiceClient.sendAppointmenEmail("1", NSS, nombre, Paterno, Materno, Correo,
-                        "Confirmación de Cita Médica", UMF.Substring(7), Consultorio.Substring(12), Fecha.Substring(6) + Hora.Substring(8, 6));
+                        "Confirmación de Cita Médica", UMF.Substring(7), Consultorio.Substring(20), Fecha.Substring(6) + Hora.Substring(8, 6));
                     if (EMAILDATARESPONSE.status)
                     {
                         Utils.ShowMessageAsync("Se ha enviado la información a tu correo electrónico: \n" + Correo);
@@ -354,13 +354,13 @@ namespace PelbeRen
 
                     cfg.Add("Hospitalizado",async () => await CancelarCitaRes(cfg.Options[1].Text));
 
-                    cfg.Add("Cambio de cita",async () => await CancelarCitaRes(cfg.Options[0].Text));
+                    cfg.Add("Cambio de cita",async () => await CancelarCitaRes(cfg.Options[2].Text));
 
-                    cfg.Add("Cita en otro servicio",async () => await CancelarCitaRes(cfg.Options[1].Text));
+                    cfg.Add("Cita en otro servicio",async () => await CancelarCitaRes(cfg.Options[3].Text));
 
-                    cfg.Add("Ya recibió atención",async () => await CancelarCitaRes(cfg.Options[0].Text));
+                    cfg.Add("Ya recibió atención",async () => await CancelarCitaRes(cfg.Options[4].Text));
 
-                    cfg.Add("Otro", async () => await CancelarCitaRes(cfg.Options[1].Text));
+                    cfg.Add("Otro", async () => await CancelarCitaRes(cfg.Options[5].Text));
                     if (cancel)
                         cfg.SetCancel("Cancelar");
 

@@ -182,6 +182,8 @@ static class Canalmovil
         }
         if (string.IsNullOrEmpty(p.Nss))
             return J(new { code = 404, description = "La persona no cuenta con NSS", reasonPhrase = "Not Found",
+                // ServiceClient reads a body without "persona" as a bare Persona: the person's data beside description.
+                fechaNacimiento = p.FechaNacimiento, nombre = p.Nombre, primerApellido = p.PrimerApellido, segundoApellido = p.SegundoApellido, sexo = p.Sexo,
                 respuesta = new { codigo = 404, descripcion = "La persona no cuenta con NSS", estatus = "FAIL",
                     persona = new { fechaNacimiento = p.FechaNacimiento, nombre = p.Nombre, nss = Array.Empty<string>(), primerApellido = p.PrimerApellido,
                                     segundoApellido = p.SegundoApellido, sexo = p.Sexo } } }, 404);

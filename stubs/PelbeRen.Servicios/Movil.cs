@@ -56,6 +56,9 @@ static class Movil
                                  fechaCita = x.Fecha.ToString("dd/MM/yyyy HH:mm"), sPac = x.SPac, materno = p.SegundoApellido, nombre = p.Nombre,
                                  paterno = p.PrimerApellido, modulo = x.Modulo, unidad = st.PorClave(x.Clave)?.Nombre };
                 }).ToList();
+            // The app reads a success as "there is a list" (it reopens the list page from its cache and
+            // fetches again while that cache is empty), so no appointments is an answer with an error code.
+            if (lista.Count == 0) return J(new { codigoError = "1", mensajeError = "No tienes citas agendadas.", listaDisponibles = Array.Empty<object>() });
             return J(new { codigoError = "0", mensajeError = "", fechaupdt = DateTime.Now.ToString("dd/MM/yyyy HH:mm"), listaDisponibles = lista });
         });
         r.Get(H, Osb + "cancelacita/{**datos}", q =>

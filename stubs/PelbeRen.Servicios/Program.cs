@@ -90,6 +90,7 @@ public sealed class Rutas
     public void Post(string hosts, string path, Func<Req, IResult> f) => Add("POST", hosts, path, q => Task.FromResult(f(q)));
     public void Delete(string hosts, string path, Func<Req, IResult> f) => Add("DELETE", hosts, path, q => Task.FromResult(f(q)));
     public void Patch(string hosts, string path, Func<Req, IResult> f) => Add("PATCH", hosts, path, q => Task.FromResult(f(q)));
+    public void Put(string hosts, string path, Func<Req, IResult> f) => Add("PUT", hosts, path, q => Task.FromResult(f(q)));
     /// <summary>For handlers that wait; they take the store's lock themselves.</summary>
     public void GetAsync(string hosts, string path, Func<Req, Task<IResult>> f) => Add("GET", hosts, path, f, false);
 

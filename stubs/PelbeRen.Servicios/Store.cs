@@ -40,7 +40,7 @@ public class CentroAyuda { public int Id; public string Institucion, Servicio, D
 public class Revista { public int Id, Anio; public string Edicion, Mes, Descripcion, Link, Img; }
 public class Carrusel { public int Id, Imagen; public int? Funcionalidad; public string Url, NombreFuncionalidad, Desde, Hasta, Img; }
 public class GrupoPreguntas { public int Tipo; public string Nombre; public List<string> Preguntas = new(); }
-public class PantallaChkt { public string Vista, Encabezado, Titulo, Si, Sexo; public List<PreguntaChkt> Preguntas = new(); public MensajeChkt Mensaje; }
+public class PantallaChkt { public string Vista, Encabezado, Titulo, Si, Sexo, Requiere; public List<PreguntaChkt> Preguntas = new(); public MensajeChkt Mensaje; }
 public class PreguntaChkt { public string Contenido, Campo; public List<List<string>> Opciones = new(); }
 public class MensajeChkt { public string Titulo, Dh, Nodh; }
 
@@ -58,6 +58,9 @@ public class Datos
     public List<Carrusel> Carrusel = new();
     public List<GrupoPreguntas> Deteccion = new(), Grado = new();
     public List<PantallaChkt> Chkt = new();
+    public List<PacienteChktDato> PacientesChkt = new();
+    public List<CuestionarioChkt> CuestionariosChkt = new();
+    public List<MensajeChktDato> MensajesChkt = new();
 }
 
 // What the app writes, kept in memory.
@@ -77,6 +80,8 @@ public class RegistroVF
 public class EstadoChkt
 {
     public string Curp, Email, Vista, Telefono, FecEnvioCorreo, Embarazo;
+    public bool CorreoEnviado;
+    public Dictionary<string, string> Respuestas = new();
     public List<string> Temas = new();
     public List<JsonObject> Cuestionarios = new();
 }
@@ -98,6 +103,7 @@ public class Store
     internal readonly List<JsonObject> encuestas = new();
     internal readonly Dictionary<string, EstadoChkt> chkt = new();
     internal readonly List<JsonObject> chktPosts = new();
+    internal readonly Dictionary<string, PacienteChktAdulto> chktAdultos = new();   // CURP → CHKT (20+) patient
     int secuencia = 1000;
 
     Store(Datos d)
@@ -147,6 +153,8 @@ public class Store
     public IReadOnlyList<JsonObject> EncuestasDiscapacidad => Snap(encuestas);
     public IReadOnlyList<EstadoChkt> PacientesChkt => Snap(chkt.Values);
     public IReadOnlyList<JsonObject> ChktEnviados => Snap(chktPosts);
+    /// <summary>The CHKT (20+) patient of a CURP, as the stand-in keeps it (null if not registered).</summary>
+    public PacienteChktAdulto PacienteChkt(string curp) { lock (this) return chktAdultos.GetValueOrDefault(curp ?? ""); }
     /// <summary>The SMS code last sent to a phone identifier such as "+525512345678" (what the person would read).</summary>
     public string CodigoSms(string identificador) { lock (this) return sms.LastOrDefault(s => s.Identificador == identificador)?.Codigo; }
 

@@ -222,7 +222,8 @@ namespace Xamarin.Forms.Platform.Android
         public Task<Stream> GetStreamAsync(Uri uri, CancellationToken cancellationToken) =>
             Task.FromResult<Stream>(new MemoryStream());
 
-        public IIsolatedStorageFile GetUserStoreForApplication() => null;
+        public IIsolatedStorageFile GetUserStoreForApplication() => store;
+        static readonly MemoryStorage store = new MemoryStorage();
 
         public void OpenUriAction(Uri uri) => Console.WriteLine("open: " + uri);
 
@@ -239,6 +240,32 @@ namespace Xamarin.Forms.Platform.Android
 
         public SizeRequest GetNativeSize(VisualElement view, double widthConstraint, double heightConstraint) =>
             new SizeRequest(new Size(0, 0));
+    }
+
+    /// <summary>The app's isolated storage (image caches of UriImageSource), kept in memory.</summary>
+    class MemoryStorage : IIsolatedStorageFile
+    {
+        readonly ConcurrentDictionary<string, byte[]> files = new ConcurrentDictionary<string, byte[]>();
+        readonly ConcurrentDictionary<string, bool> directories = new ConcurrentDictionary<string, bool>();
+
+        public Task CreateDirectoryAsync(string path) { directories[path] = true; return Task.CompletedTask; }
+        public Task<bool> GetDirectoryExistsAsync(string path) => Task.FromResult(directories.ContainsKey(path));
+        public Task<bool> GetFileExistsAsync(string path) => Task.FromResult(files.ContainsKey(path));
+        public Task<DateTimeOffset> GetLastWriteTimeAsync(string path) => Task.FromResult(DateTimeOffset.Now);
+        public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access) => OpenFileAsync(path, mode, access, FileShare.None);
+        public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access, FileShare share)
+        {
+            if (access == FileAccess.Read)
+                return files.TryGetValue(path, out var data) ? Task.FromResult<Stream>(new MemoryStream(data, false)) : throw new FileNotFoundException(path);
+            return Task.FromResult<Stream>(new Saved(path, files));
+        }
+
+        class Saved : MemoryStream
+        {
+            readonly string path; readonly ConcurrentDictionary<string, byte[]> files;
+            public Saved(string path, ConcurrentDictionary<string, byte[]> files) { this.path = path; this.files = files; }
+            protected override void Dispose(bool disposing) { if (disposing) files[path] = ToArray(); base.Dispose(disposing); }
+        }
     }
 
     /// <summary>Animations finish at once: there is nothing to draw.</summary>

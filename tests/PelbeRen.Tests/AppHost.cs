@@ -26,6 +26,10 @@ namespace PelbeRen.Tests
 
         public static StandInServer Server { get { Start(); return server; } }
 
+        /// <summary>Until the stand-in starts, any request goes to a closed port on this machine.</summary>
+        [System.Runtime.CompilerServices.ModuleInitializer]
+        internal static void KeepRequestsHere() => Environment.SetEnvironmentVariable("PELBEREN_SERVICIOS", "http://127.0.0.1:9/");
+
         public static TimeSpan Wait = TimeSpan.FromSeconds(30);
 
         static void Start()

@@ -3054,7 +3054,7 @@ namespace PelbeRen.Classes
             try
             {
                 var result = new PersonaVF();
-                string content = await PerformPostRequestAsync(ServiciosRest.Servicios.AgregarPersonaVF, personaVF);
+                string content = await PostRequestAsync(ServiciosRest.Servicios.AgregarPersonaVF, personaVF);
 
                 result = JsonConvert.DeserializeObject<PersonaVF>(content);
                 return result;

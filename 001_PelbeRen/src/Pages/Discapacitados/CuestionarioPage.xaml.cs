@@ -144,6 +144,10 @@ namespace PelbeRen.Pages.Discapacitados
 
                     BindingContext = preguntaSiguiente;
 
+                    // Swapping the pickers' ItemsSource pushed -1 into the question just left;
+                    // its saved flags give its answer back.
+                    MarcarRespuesta(pregunta);
+
                     // Reaching the last question changes the button caption to "Finalizar".
                     if (numeroPregunta == App.censoDiscapacidadViewModel.Preguntas.Count)
                     {

@@ -411,7 +411,8 @@ namespace PelbeRen.Pages.Discapacitados
             App.censoDiscapacidadViewModel.CodigoPostal = encuestaPendiente.CodigoPostal ?? string.Empty;
             App.censoDiscapacidadViewModel.CurpDiscapacitado = encuestaPendiente.CurpDiscapacitado ?? string.Empty;
             App.censoDiscapacidadViewModel.EmailDiscapacitado = encuestaPendiente.EmailDiscapacitado ?? string.Empty;
-            App.censoDiscapacidadViewModel.InstitucionSeleccionada = encuestaPendiente.InstitucionSeleccionada;
+            // Sent as the picker index + 1 (CuestionarioPage), so the stored value is one higher.
+            App.censoDiscapacidadViewModel.InstitucionSeleccionada = encuestaPendiente.InstitucionSeleccionada - 1;
             App.censoDiscapacidadViewModel.NombreDiscapacitado = encuestaPendiente.NombreDiscapacitado ?? string.Empty;
             App.censoDiscapacidadViewModel.ParentescoSeleccionado = encuestaPendiente.ParentescoSeleccionado;
             App.censoDiscapacidadViewModel.RespuestaDependiente = encuestaPendiente.RespuestaDependiente;

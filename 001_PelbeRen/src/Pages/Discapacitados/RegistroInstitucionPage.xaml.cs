@@ -92,7 +92,7 @@ namespace PelbeRen.Pages.Discapacitados
             // The entry allows at most five characters, so a length under five after trimming
             // means incomplete. Dots are checked because the numeric keyboard can still enter
             // them.
-            if (String.IsNullOrEmpty(this.entryCP.Text.Trim()) 
+            if (String.IsNullOrEmpty(this.entryCP.Text?.Trim()) 
                 || this.entryCP.Text.Trim().Length<5 
                 || this.entryCP.Text.Contains(".") 
                 || this.entryCP.Text == "00000")

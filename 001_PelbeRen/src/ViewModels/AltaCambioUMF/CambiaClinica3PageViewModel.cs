@@ -138,7 +138,7 @@ namespace PelbeRen.ViewModels.AltaCambioUMF
                 if (respuestaServerAsigancion.status)
                 {
                     /* Actualizamos consultorio para la página posterior */
-                    RespuestaUMFActual respuestaUMFActual = await ServiceClient.GetUMFActualAsync(_appModel.InfoAltaCambioUMF.NSS);
+                    RespuestaUMFActual respuestaUMFActual = await ServiceClient.GetUMFActualAsync(_appModel.InfoSesion.NSS);
                     if (respuestaUMFActual.status)
                     {
                         _appModel.InfoAltaCambioUMF.UMFNuevaNombre = respuestaUMFActual.respuesta.inmuebles.nombre;

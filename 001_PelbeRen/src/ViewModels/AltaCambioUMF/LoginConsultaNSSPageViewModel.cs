@@ -103,7 +103,10 @@ namespace PelbeRen
                     ResPersona nssRes = await ServiceClient.GetNSSAsync(CURP, CorreoElectronico);
                     IsRunning = false;
 
-                    if (nssRes.persona.status && string.IsNullOrEmpty(nssRes.descripcion))
+                    // A person without an NSS comes back as a failure whose body carries the
+                    // person's data beside the description (as the no-coverage sign-in reads it).
+                    bool sinNss = !nssRes.persona.status && !string.IsNullOrEmpty(nssRes.descripcion) && nssRes.descripcion.ToUpper().Contains("LA PERSONA NO CUENTA CON NSS");
+                    if ((nssRes.persona.status && string.IsNullOrEmpty(nssRes.descripcion)) || sinNss)
                     {
                         _appModel.InfoSesion.CURP = CURP;
                         _appModel.InfoSesion.Correo = CorreoElectronico;

@@ -267,7 +267,7 @@ namespace PelbeRen.ViewModels.CitaMedica
                         // itself with refresh turned off, so the new instance shows the cached
                         // list it just saved.
                         GarbagePageCollector.RemoveAllPages(_navigation);
-                        await _navigation.PushAsync(new MisCitasPage(AppEnumerators.ModoLogin.MisCitas, true, false, _appModel.InfoSesion.Correo));
+                        await _navigation.PushAsync(new MisCitasPage(AppEnumerators.ModoLogin.MisCitas, Titular, false, _appModel.InfoSesion.Correo));
                     }
                     else
                     {

@@ -18,9 +18,9 @@ namespace PelbeRen.ViewModels.NuevoViolenciaFamiliar
     /// <summary>
     /// Detection questionnaire: three Sí/No questions for each type of violence (psychological,
     /// physical, sexual), one type at a time, with "¿Quién lo hizo?" for each Sí. Each type's
-    /// answers are kept on the device as it is completed, so an interrupted questionnaire resumes at
-    /// the first unanswered type. After the third type the nine answers are sent and the detection
-    /// points decide between the second questionnaire and the result page.
+    /// answers are kept on the device and sent as it is completed, so an interrupted questionnaire
+    /// resumes at the first unanswered type. After the third type the detection points decide
+    /// between the second questionnaire and the result page.
     /// </summary>
     public class ViolenciaCuestionarioViewModel : ObservableObject
     {
@@ -28,7 +28,7 @@ namespace PelbeRen.ViewModels.NuevoViolenciaFamiliar
         private AppModel _appModel;
         private INavigation _navigation;
 
-        private string URL_ENCUESTA = AppConstants.Url("https://vfam.drarono.gob.mx/msv-cuestionario/v1/encuesta/deteccion-violencia");
+        private string URL_ENCUESTA = AppConstants.Url("https://cuestionario.example/msv-cuestionario/v1/encuesta/deteccion-violencia");
 
         private InfoViolencia infoViolencia;
 
@@ -223,6 +223,8 @@ namespace PelbeRen.ViewModels.NuevoViolenciaFamiliar
 
                 GuardarRespuestas(_paso, respuestas);
 
+                await EnviarRespuestas(respuestas);
+
                 if (_paso < 2)
                 {
                     _paso++;
@@ -230,7 +232,7 @@ namespace PelbeRen.ViewModels.NuevoViolenciaFamiliar
                     return;
                 }
 
-                await EnviarEncuesta();
+                await FinalizarEncuesta();
             }
             catch (Exception ex)
             {
@@ -241,10 +243,10 @@ namespace PelbeRen.ViewModels.NuevoViolenciaFamiliar
         }
 
         /// <summary>
-        /// Sends the nine answers with the record and its location, then reads the detection
-        /// points: none ends at the result page, any opens the second questionnaire.
+        /// Sends one type's answers with the record and its location, so the service keeps the
+        /// questionnaire in progress (status 1, with its location) and it can be resumed.
         /// </summary>
-        private async Task EnviarEncuesta()
+        private async Task EnviarRespuestas(List<RespuestasDTO> respuestas)
         {
             SetPageState(AppEnumerators.PageStateEnum.Processing);
 
@@ -267,9 +269,21 @@ namespace PelbeRen.ViewModels.NuevoViolenciaFamiliar
                 idRegistroCuestionario = infoViolencia.idRegistroCuestionario,
                 idEntidad = idEntidad,
                 idLocalidad = idLocalidad,
-                listRespuestaInDTO = Respuestas(0).Concat(Respuestas(1)).Concat(Respuestas(2)).ToList()
+                listRespuestaInDTO = respuestas
             });
 
+            SetPageState(AppEnumerators.PageStateEnum.Waiting);
+        }
+
+        /// <summary>
+        /// Once the three types are sent, reads the detection points: none ends at the result
+        /// page, any opens the second questionnaire.
+        /// </summary>
+        private async Task FinalizarEncuesta()
+        {
+            SetPageState(AppEnumerators.PageStateEnum.Processing);
+
+            var curp = _appModel.InfoSesion.CURP;
             var resultado = await ServiceClient.FinalizarEncuestaVF(infoViolencia.idRegistroCuestionario);
 
             if (resultado == null || resultado.puntosDeteccionViolencia == null)

@@ -22,8 +22,8 @@ namespace PelbeRen.ViewModels.NuevoViolenciaFamiliar
         private AppModel _appModel;
         private INavigation _navigation;
 
-        private string URL_ENTIDADES = AppConstants.Url("https://vfam.drarono.gob.mx/msv-evaluacion-directorio/v1/directorio/entidadesConCentrosVictimas");
-        private string URL_LOCALIDADES = AppConstants.Url("https://vfam.drarono.gob.mx/msv-evaluacion-directorio/v1/directorio/localidades/");
+        private string URL_ENTIDADES = AppConstants.Url("https://directorio.example/msv-evaluacion-directorio/v1/directorio/entidadesConCentrosVictimas");
+        private string URL_LOCALIDADES = AppConstants.Url("https://directorio.example/msv-evaluacion-directorio/v1/directorio/localidades/");
 
         /// <summary>
         /// Location of the member's last questionnaire, chosen again once its lists have loaded.

@@ -160,6 +160,8 @@ namespace PelbeRen.ViewModels.Revista
                     Model_Revista.link = List_Revista[0].link;
                     Model_Revista.imgOut = List_Revista[0].imgOut;
                     Model_Revista.img = List_Revista[0].img;
+                    // The fields are filled after the new object was announced, so it is announced again.
+                    OnPropertyChanged("Model_Revista");
                     #endregion
 
                     #region Todas las demas revistas
