@@ -96,7 +96,7 @@ namespace Xamarin.Forms.Platform.Android
             }
         }
 
-        static void Write(string line)
+        internal static void Write(string line)
         {
             lock (Log) Log.Add(line);
             Console.WriteLine(line);
@@ -225,7 +225,7 @@ namespace Xamarin.Forms.Platform.Android
         public IIsolatedStorageFile GetUserStoreForApplication() => store;
         static readonly MemoryStorage store = new MemoryStorage();
 
-        public void OpenUriAction(Uri uri) => Console.WriteLine("open: " + uri);
+        public void OpenUriAction(Uri uri) => Host.Write("open: " + uri);
 
         public void StartTimer(TimeSpan interval, Func<bool> callback)
         {

@@ -152,8 +152,11 @@ namespace PelbeRen.Tests
 
             Type("Código postal", "03100");
             AppHost.Tap("Buscar");
-            AppHost.WaitFor<ResultadosConsultaUMFPage>();
+            var resultados = AppHost.WaitFor<ResultadosConsultaUMFPage>();
             Assert.Equal("UMF 28 DEL VALLE", AppHost.Shown());
+            var vm = (ViewModels.ConsultarInmueblesCP.ResultadosConsultaUMFCPViewModel)resultados.BindingContext;
+            AppHost.Run(vm.ComoLlegarCommand, vm.UMF.inmuebles[0]);
+            Assert.Contains($"open: https://www.google.com/maps/dir/Current+Location/{vm.UMF.inmuebles[0].latitud},{vm.UMF.inmuebles[0].longitud}", Host.Log);
         }
 
         [Fact]
