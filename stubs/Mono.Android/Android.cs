@@ -60,8 +60,6 @@ namespace Android.App
     public sealed class ActivityAttribute : Attribute
     {
         public string Label { get; set; }
-        public string Icon { get; set; }
-        public string Theme { get; set; }
         public bool MainLauncher { get; set; }
         public ConfigChanges ConfigurationChanges { get; set; }
     }

@@ -13,6 +13,8 @@ using var servicios = ServiciosStandIn.Start(port);
 Environment.SetEnvironmentVariable("PELBEREN_SERVICIOS", servicios.BaseUrl);
 Console.WriteLine("services stand-in: " + servicios.BaseUrl);
 
+// The app's data folder exists on a phone; App reads it without creating it.
+Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create);
 new MainActivity().PerformCreate(null);
 while (true)
     Host.PumpUntil(() => false, TimeSpan.FromHours(1));

@@ -91,16 +91,12 @@ public sealed class Rutas
     public void Delete(string hosts, string path, Func<Req, IResult> f) => Add("DELETE", hosts, path, q => Task.FromResult(f(q)));
     public void Patch(string hosts, string path, Func<Req, IResult> f) => Add("PATCH", hosts, path, q => Task.FromResult(f(q)));
     public void Put(string hosts, string path, Func<Req, IResult> f) => Add("PUT", hosts, path, q => Task.FromResult(f(q)));
-    /// <summary>For handlers that wait; they take the store's lock themselves.</summary>
-    public void GetAsync(string hosts, string path, Func<Req, Task<IResult>> f) => Add("GET", hosts, path, f, false);
-
-    void Add(string verb, string hosts, string path, Func<Req, Task<IResult>> f, bool locked = true)
+    void Add(string verb, string hosts, string path, Func<Req, Task<IResult>> f)
     {
         foreach (var host in hosts.Split(' ', StringSplitOptions.RemoveEmptyEntries))
             app.MapMethods("/" + host + path, new[] { verb }, async (HttpContext c) =>
             {
                 var q = await Req.Read(c, host);
-                if (!locked) return await f(q);
                 lock (St) return f(q).Result;
             });
     }

@@ -20,7 +20,7 @@ static class Rpci
             if (p == null) return J(new { suscrito = false, message = $"No se encontró información del trabajador con NSS {q.R("nss")}." }, 404);
             return J(new { suscrito = p.Rpci.Suscrito, message = p.Rpci.Suscrito ? "El trabajador se encuentra suscrito al programa RECI" : NoSuscrito });
         });
-        // The app's POST helper reads the body only on a non-2xx reply (see services.md §6.2).
+        // The app reads the body of a 2xx reply; on any other it reads the status (406: already subscribed).
         r.Post(H, sus, q =>
         {
             var p = st.PorNss(q.B("nss"));

@@ -114,16 +114,7 @@ static class Violencia
             return J(Info(reg));
         });
         foreach (var ruta in new[] { "finalizarV2/{id}", "finalizar/{id}" })
-            r.GetAsync(H, Eva + "evaluacion/grado-violencia/" + ruta, async q =>
-            {
-                // The app posts the answers without waiting (services.md §6.6), so wait briefly for them.
-                for (int i = 0; i < 60; i++)
-                {
-                    lock (st) { var x = PorId(st, q.R("id")); if (x == null || x.Grado.Count >= st.D.Grado.Sum(g => g.Preguntas.Count)) break; }
-                    await Task.Delay(50);
-                }
-                lock (st) return Grado(st, PorId(st, q.R("id")), q.R("id"));
-            });
+            r.Get(H, Eva + "evaluacion/grado-violencia/" + ruta, q => Grado(st, PorId(st, q.R("id")), q.R("id")));
 
         // Directory of help centres. Municipality ids are state*1000 + municipality (e.g. 9003).
         r.Get(H, Eva + "directorio/entidadesConCentrosVictimas", q =>

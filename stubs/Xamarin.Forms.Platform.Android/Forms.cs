@@ -19,15 +19,12 @@ namespace Xamarin.Forms
 {
     public static class Forms
     {
-        public static bool IsInitialized { get; private set; }
-
         public static void Init(Android.Content.Context activity, Bundle bundle)
         {
             Device.PlatformServices = new Platform.Android.HeadlessPlatformServices();
             Device.SetIdiom(TargetIdiom.Phone);
             DependencyService.Register<ISystemResourcesProvider, Platform.Android.SystemResourcesProvider>();
             Platform.Android.Host.Start();
-            IsInitialized = true;
         }
     }
 }

@@ -37,7 +37,9 @@ namespace PelbeRen.Tests
             lock (gate)
             {
                 if (server != null) return;
-                Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(Path.GetTempPath(), "pelberen-tests-" + Guid.NewGuid().ToString("N")));
+                string data = Path.Combine(Path.GetTempPath(), "pelberen-tests-" + Guid.NewGuid().ToString("N"));
+                Directory.CreateDirectory(data);
+                Environment.SetEnvironmentVariable("XDG_DATA_HOME", data);
                 server = ServiciosStandIn.Start();
                 Environment.SetEnvironmentVariable("PELBEREN_SERVICIOS", server.BaseUrl);
                 AppConstants.WebApiUri = server.BaseUrl;
