@@ -16,5 +16,7 @@ Console.WriteLine("services stand-in: " + servicios.BaseUrl);
 // The app's data folder exists on a phone; App reads it without creating it.
 Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create);
 new MainActivity().PerformCreate(null);
-while (true)
-    Host.PumpUntil(() => false, TimeSpan.FromHours(1));
+// Ctrl+C (or a stop signal) stops the services stand-in's host; the launcher then ends too.
+var stopping = servicios.App.Lifetime.ApplicationStopping;
+while (!stopping.IsCancellationRequested)
+    Host.PumpUntil(() => stopping.IsCancellationRequested, TimeSpan.FromSeconds(1));
