@@ -4,10 +4,12 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using PelbeRen.Classes;
+using PelbeRen.Classes.Menu;
 using PelbeRen.Droid;
 using PelbeRen.Droid.Dependencies;
 using PelbeRen.Entities;
 using PelbeRen.Pages;
+using PelbeRen.Pages.NuevoMenu;
 using PelbeRen.Servicios;
 using PelbeRen.ViewModels;
 using Xamarin.Forms;
@@ -44,6 +46,9 @@ namespace PelbeRen.Tests
                 Environment.SetEnvironmentVariable("PELBEREN_SERVICIOS", server.BaseUrl);
                 AppConstants.WebApiUri = server.BaseUrl;
                 new MainActivity().PerformCreate(null);
+                // A first start: nothing stored, so the tutorial comes up; the person skips it.
+                WaitFor<Pages.Tutorial.TutorialPage>();
+                Tap("Omitir");
                 WaitForHome();
             }
         }
@@ -98,6 +103,23 @@ namespace PelbeRen.Tests
                 if (element is Button button) ((IButtonController)button).SendClicked();
                 else foreach (var tap in element.GestureRecognizers.OfType<TapGestureRecognizer>()) tap.SendTapped(element);
             });
+        }
+
+        /// <summary>Opens the drawer and taps the side-menu row with the title.</summary>
+        public static void Menu(string title)
+        {
+            var master = (MasterPage)Application.Current.MainPage;
+            int row = ((IEnumerable<MasterPageItem>)master.menuPage.Menu.ItemsSource).ToList().FindIndex(i => i.Title == title);
+            Host.Run(async () => { master.IsPresented = true; master.menuPage.Menu.NotifyRowTapped(row); });
+        }
+
+        /// <summary>Opens Salud in the side menu and taps its row with the title.</summary>
+        public static void HealthMenu(string title)
+        {
+            Menu("Salud");
+            var salud = WaitFor<NuevoMenuSalud>();
+            int row = salud.MenuItemsSalud.ToList().FindIndex(i => i.Title == title);
+            Host.Run(async () => salud.listaview.NotifyRowTapped(row));
         }
 
         /// <summary>Runs a view model's command on the main thread, as its button would.</summary>

@@ -68,7 +68,7 @@ namespace PelbeRen.Tests
         {
             AppHost.Home(Sesion(MariaNss, MariaCurp, MariaCorreo));
             var before = Ids();
-            OpenHealthMenu("Cita dental");
+            AppHost.HealthMenu("Cita dental");
             var persona = Vm<AgendarCitaViewModel>(AppHost.WaitFor<AgendarCitaPage>());
             Assert.Equal("Agendar Cita Dental", AppHost.Top.Title);
             AppHost.Pump(() => persona.Beneficiarios != null);
@@ -115,7 +115,7 @@ namespace PelbeRen.Tests
             string idCita = AppHost.Server.Store.Citas.Single(c => c.Curp == AnaCurp && c.Fecha == DateTime.ParseExact(slot.sFecha, "dd/MM/yyyy HH:mm", null)).IdCita;
 
             AppHost.Home(Sesion(AnaNss, AnaCurp, AnaCorreo));
-            OpenHealthMenu("Mis citas");
+            AppHost.HealthMenu("Mis citas");
             AppHost.Pump(() => Vm<MisCitasViewModel>(AppHost.Top)?.listCitas?.Count > 0 && !Vm<MisCitasViewModel>(AppHost.Top).Actualizar);
             var page = (MisCitasPage)AppHost.Top;
             var item = Vm<MisCitasViewModel>(page).listCitas.Single(c => c.IdCita == idCita);
@@ -152,7 +152,7 @@ namespace PelbeRen.Tests
             Assert.True(Call(() => ServiceClient.AppointmentUMFAsync("x", "090103012151", slot.iConsRel, slot.iConsTurn, slot.sFecha, "x", MariaNss.Substring(0, 10), DiegoCurp)).status);
 
             AppHost.Home();
-            OpenHealthMenu("Mis citas");
+            AppHost.HealthMenu("Mis citas");
             var login = Vm<LoginMisCitasViewModel>(AppHost.WaitFor<ConsultaCURPPage>());
             Host.Run(async () => { login.CURP = MariaCurp; login.CorreoElectronico = MariaCorreo; });
             AppHost.Tap("Continuar");
@@ -209,7 +209,7 @@ namespace PelbeRen.Tests
             Assert.IsType<ConsultaCURPPage>(AppHost.Top);
 
             AppHost.Home();
-            OpenHealthMenu("Mis citas");
+            AppHost.HealthMenu("Mis citas");
             Vm<LoginMisCitasViewModel>(AppHost.WaitFor<ConsultaCURPPage>());
             Assert.Equal("Verifica que la información se encuentre completa.", Said(() => AppHost.Tap("Continuar")));
         }
@@ -253,7 +253,7 @@ namespace PelbeRen.Tests
         public void DentalBookingWithoutADentalModuleGoesBackToTheDate()
         {
             AppHost.Home(Sesion(AnaNss, AnaCurp, AnaCorreo));
-            OpenHealthMenu("Cita dental");
+            AppHost.HealthMenu("Cita dental");
             var persona = Vm<AgendarCitaViewModel>(AppHost.WaitFor<AgendarCitaPage>());
             AppHost.Pump(() => persona.Beneficiarios != null);
             Host.Run(async () => persona.SelectedBeneficiario = AnaCurp);
@@ -267,7 +267,7 @@ namespace PelbeRen.Tests
         public void NoAppointmentsIsSaidAndLeadsToChoosingWhose()
         {
             AppHost.Home(Sesion("38189004567", "NACP900125MVZVRT02", "patricia.navarro@correo.example"));
-            Assert.Equal("No tienes citas agendadas.", Said(() => { OpenHealthMenu("Mis citas"); AppHost.WaitFor<ObtenerCitasPage>(); }));
+            Assert.Equal("No tienes citas agendadas.", Said(() => { AppHost.HealthMenu("Mis citas"); AppHost.WaitFor<ObtenerCitasPage>(); }));
         }
 
         // ---- helpers ----
@@ -296,16 +296,6 @@ namespace PelbeRen.Tests
             const string prefix = "alert: DRARONO Digital | ";
             Assert.StartsWith(prefix, line);
             return line.Substring(prefix.Length, line.LastIndexOf(" [", StringComparison.Ordinal) - prefix.Length);
-        }
-
-        /// <summary>Opens Salud in the side menu and taps the entry.</summary>
-        static void OpenHealthMenu(string entry)
-        {
-            var master = (MasterPage)Application.Current.MainPage;
-            Host.Run(async () => master.menuPage.Menu.SelectedItem = ((IEnumerable<MasterPageItem>)master.menuPage.Menu.ItemsSource).First(i => i.Title == "Salud"));
-            var salud = AppHost.WaitFor<NuevoMenuSalud>();
-            int index = salud.MenuItemsSalud.IndexOf(salud.MenuItemsSalud.First(i => i.Title == entry));
-            Host.Run(async () => salud.listaview.NotifyRowTapped(index));
         }
 
         /// <summary>

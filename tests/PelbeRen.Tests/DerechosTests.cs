@@ -124,9 +124,8 @@ namespace PelbeRen.Tests
         [Fact]
         public void PhoneIsRegisteredWithTheSmsCode()
         {
-            var home = HomeAs(Ana, "ana.torres@correo.example", AnaNss, "ANA SOFIA|TORRES|DIAZ");
-            // Nothing in the app pushes this page (an orphan); it is opened as its menu entry would.
-            Host.Run(() => home.Navigation.PushAsync(new AltaCambioTelefono()));
+            HomeAs(Ana, "ana.torres@correo.example", AnaNss, "ANA SOFIA|TORRES|DIAZ");
+            AppHost.Menu("Alta o cambio de teléfono");
             AppHost.WaitFor<AltaCambioTelefono>();
             Assert.Contains("Te invitamos a registrar tu número de celular", AppHost.Shown());
             Type("Ingresa tu número celular", "5587654321");
@@ -146,8 +145,8 @@ namespace PelbeRen.Tests
         [Fact]
         public void PhoneChangeChecksTheNumberAndTheCode()
         {
-            var home = HomeAs(Maria, MariaCorreo, MariaNss, "MARIA GUADALUPE|LOPEZ|HERNANDEZ", "+525512345678");
-            Host.Run(() => home.Navigation.PushAsync(new AltaCambioTelefono()));
+            HomeAs(Maria, MariaCorreo, MariaNss, "MARIA GUADALUPE|LOPEZ|HERNANDEZ", "+525512345678");
+            AppHost.Menu("Alta o cambio de teléfono");
             AppHost.WaitFor<AltaCambioTelefono>();
             Assert.Contains("Tu número registrado es:\n********5678", AppHost.Shown());
 
@@ -308,9 +307,8 @@ namespace PelbeRen.Tests
         [Fact]
         public void HpvResultsListNewestFirstAndShowEachSample()
         {
-            var home = HomeAs(Maria, MariaCorreo, MariaNss, "MARIA GUADALUPE|LOPEZ|HERNANDEZ");
-            // Nothing in the app pushes this page (an orphan); it is opened as its menu entry would.
-            Host.Run(() => home.Navigation.PushAsync(new InfoVPHPage()));
+            HomeAs(Maria, MariaCorreo, MariaNss, "MARIA GUADALUPE|LOPEZ|HERNANDEZ");
+            AppHost.HealthMenu("Resultados VPH");
             AppHost.WaitFor<InfoVPHPage>();
             int mark = Host.Log.Count;
             Type("NSS", MariaNss);
@@ -330,8 +328,8 @@ namespace PelbeRen.Tests
         [Fact]
         public void HpvLookUpNeedsAKnownNssWithResults()
         {
-            var home = AppHost.Home();
-            Host.Run(() => home.Navigation.PushAsync(new InfoVPHPage()));
+            AppHost.Home();
+            AppHost.HealthMenu("Resultados VPH");
             AppHost.WaitFor<InfoVPHPage>();
             var boton = AppHost.Find<Button>(AppHost.Top, b => b.Text == "Continuar");
             Type("NSS", "1203851234");

@@ -65,18 +65,18 @@ namespace PelbeRen.Tests
         public void SideMenuOpensEachEntryAsANewDetailAndCloses()
         {
             AppHost.Home();
-            Assert.Equal(new[] { "Salud", "Tramita", "Revista Familia DRARONO", "Información" }, MenuItems().Select(i => i.Title));
+            Assert.Equal(new[] { "Salud", "Tramita", "Ubica", "Revista Familia DRARONO", "Información" }, MenuItems().Select(i => i.Title));
 
             var salud = HealthMenu();
             Assert.Equal(new[] { typeof(HomePage), typeof(NuevoMenuSalud) }, salud.Navigation.NavigationStack.Select(p => p.GetType()));
             Assert.False(Master.IsPresented);
-            Menu("Tramita");
+            AppHost.Menu("Tramita");
             Assert.Single(AppHost.WaitFor<MenuTramita>().Navigation.NavigationStack);
-            Menu("Revista Familia DRARONO");
+            AppHost.Menu("Revista Familia DRARONO");
             AppHost.WaitFor<Pages.Revista.RevistaPage>();
-            Menu("Información");
+            AppHost.Menu("Información");
             var info = AppHost.WaitFor<MenuInformacion>();
-            Menu("Información");
+            AppHost.Menu("Información");
             Assert.NotSame(info, AppHost.WaitFor<MenuInformacion>());
         }
 
@@ -301,27 +301,23 @@ namespace PelbeRen.Tests
             Assert.IsType<HomePage>(Open("Inicio"));
         }
 
-        /// <summary>No caller opens the tutorial (the first-run branch of the splash never runs); it
-        /// is shown here as that branch would show it.</summary>
+        /// <summary>A first start, with no stored model, shows the tutorial after the splash.</summary>
         [Fact]
         public void TutorialSkipOpensTheShell()
         {
             AppHost.Home();
-            Host.Run(async () => Application.Current.MainPage = new NavigationPage(new Pages.Tutorial.TutorialPage()));
+            System.IO.File.Delete(System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "AppModel.json"));
+            Host.Run(async () => Application.Current.MainPage = new LoadingPage());
             AppHost.WaitFor<Pages.Tutorial.TutorialPage>();
             AppHost.Tap("Omitir");
             AppHost.Pump(() => Application.Current.MainPage is MasterPage && AppHost.Top is HomePage);
         }
 
-        /// <summary>No menu item opens Prevención (NuevoMenuSalud has no item with that title); it is
-        /// pushed here as that branch would push it.</summary>
         [Fact]
         public void PrevencionGoesHome()
         {
             AppHost.Home();
-            var salud = HealthMenu();
-            Host.Run(() => salud.Navigation.PushAsync(new Pages.Salud.SaludPage()));
-            AppHost.WaitFor<Pages.Salud.SaludPage>();
+            Assert.IsType<Pages.Salud.SaludPage>(HealthItem("Prevención"));
             Assert.Contains("Prevención", AppHost.Shown());
             Assert.IsType<HomePage>(Open("Inicio"));
             Assert.Single(AppHost.Top.Navigation.NavigationStack);
@@ -334,13 +330,13 @@ namespace PelbeRen.Tests
             Assert.Equal("Cerrar sesión", MenuItems().Last().Title);
 
             Host.QueueAnswer(false);
-            Menu("Cerrar sesión");
+            AppHost.Menu("Cerrar sesión");
             AppHost.Settle();
             Assert.Equal(Jose, Stored().InfoSesion.CURP);
             Assert.Contains(MenuItems(), i => i.Title == "Cerrar sesión");
 
             var home = AppHost.Top;
-            Menu("Cerrar sesión");
+            AppHost.Menu("Cerrar sesión");
             Assert.Contains("alert: DRARONO Digital | ¿Estás seguro de cerrar tu sesión? [Aceptar|Cancelar]", AppHost.Dialogs);
             AppHost.Pump(() => AppHost.Top is HomePage && AppHost.Top != home);
             var model = Stored();
@@ -379,7 +375,7 @@ namespace PelbeRen.Tests
             AppHost.Settle();
             Assert.Same(home, AppHost.Top);
 
-            Menu("Tramita");
+            AppHost.Menu("Tramita");
             var tramita = AppHost.WaitFor<MenuTramita>();
             AppHost.Tap("Reporte Personalizado de Cotización al DRARONO");
             AppHost.Settle();
@@ -420,16 +416,9 @@ namespace PelbeRen.Tests
 
         static List<MasterPageItem> MenuItems() => ((IEnumerable<MasterPageItem>)Master.menuPage.Menu.ItemsSource).ToList();
 
-        /// <summary>Opens the drawer and taps the side-menu row with the title.</summary>
-        static void Menu(string title)
-        {
-            int row = MenuItems().FindIndex(i => i.Title == title);
-            Host.Run(async () => { Master.IsPresented = true; Master.menuPage.Menu.NotifyRowTapped(row); });
-        }
-
         static NuevoMenuSalud HealthMenu()
         {
-            Menu("Salud");
+            AppHost.Menu("Salud");
             return AppHost.WaitFor<NuevoMenuSalud>();
         }
 
@@ -444,7 +433,7 @@ namespace PelbeRen.Tests
         static Page Informacion(string boton)
         {
             AppHost.Home();
-            Menu("Información");
+            AppHost.Menu("Información");
             AppHost.WaitFor<MenuInformacion>();
             return Open(boton);
         }
@@ -453,7 +442,7 @@ namespace PelbeRen.Tests
         static MenuTramita Tramita(string curp)
         {
             if (curp == null) AppHost.Home(); else HomeAs(curp);
-            Menu("Tramita");
+            AppHost.Menu("Tramita");
             return AppHost.WaitFor<MenuTramita>();
         }
 

@@ -141,8 +141,9 @@ namespace PelbeRen.Tests
         [Fact]
         public void FindsClinicsByPostalCode()
         {
-            var home = AppHost.Home();
-            Host.Run(() => home.Navigation.PushAsync(new MainMenuUbicaPage()));
+            AppHost.Home();
+            AppHost.Menu("Ubica");
+            AppHost.WaitFor<MainMenuUbicaPage>();
             AppHost.Tap("Clínica por código postal");
             AppHost.WaitFor<ConsultaInmueblesCpPage>();
             Type("Código postal", "4500");

@@ -28,6 +28,7 @@ namespace PelbeRen.ViewModels
         private ILocalStorage _localStorage;
         private AppModel _appModel;
         private Position savedPosition;
+        private bool _sinModeloGuardado;
 
         public ICommand NextPageCommand { get; set; }
 
@@ -69,6 +70,7 @@ namespace PelbeRen.ViewModels
                 else
                 {
                     _appModel = new AppModel();
+                    _sinModeloGuardado = true;
                 }
 
                 // A name without an NSS means an incomplete session, which is reset before the app
@@ -117,9 +119,9 @@ namespace PelbeRen.ViewModels
             }
             finally
             {
-                // The tutorial is shown only when no model was loaded, replacing the main page set
-                // earlier.
-                if(_appModel == null)
+                // The tutorial is shown only when no model was stored (the first start), replacing
+                // the main page set earlier.
+                if(_sinModeloGuardado)
                 {
                     NavigationPage nav = new NavigationPage(new TutorialPage());
                     Application.Current.MainPage = nav;

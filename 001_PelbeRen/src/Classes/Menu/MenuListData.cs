@@ -1,6 +1,8 @@
 using PelbeRen.Entities;
 using PelbeRen.Pages.InstalacionesDRARONO;
+using PelbeRen.Pages.MainMenu;
 using PelbeRen.Pages.NuevoMenu;
+using PelbeRen.Pages.RegistroNumTelefonico;
 using PelbeRen.Pages.Revista;
 using System;
 using System.Collections.Generic;
@@ -24,10 +26,12 @@ namespace PelbeRen.Classes.Menu
 
             Add(new MasterPageItem() { Title = "Salud", IconSource = "ic_salud.png", TargetType = typeof(NuevoMenuSalud) });
             Add(new MasterPageItem() { Title = "Tramita", IconSource = "ic_tramita.png", TargetType = typeof(MenuTramita) });
+            Add(new MasterPageItem() { Title = "Ubica", IconSource = "ic_ubica.png", TargetType = typeof(MainMenuUbicaPage) });
             Add(new MasterPageItem() { Title = "Revista Familia DRARONO", IconSource = "ic_Revista_lateral.png", TargetType = typeof(RevistaPage) });
             Add(new MasterPageItem() { Title = "Información", IconSource = "ic_info_menu.png", TargetType = typeof(MenuInformacion) });
             if (login)
             {
+                Add(new MasterPageItem() { Title = "Alta o cambio de teléfono", IconSource = "ic_telefono.png", TargetType = typeof(AltaCambioTelefono) });
                 Add(new MasterPageItem() { Title = "Cerrar sesión", IconSource = "Sesion.png" });
             }
         }

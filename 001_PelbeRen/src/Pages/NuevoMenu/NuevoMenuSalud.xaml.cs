@@ -62,6 +62,8 @@ namespace PelbeRen.Pages.NuevoMenu
             MenuItemsSalud.Add(new MasterPageItem { Title = "Cita dental", IconSource = "Cita_dental.png" });
             MenuItemsSalud.Add(new MasterPageItem { Title = "CHKT en línea", IconSource = "icono_CHKT_menu.png" });
             MenuItemsSalud.Add(new MasterPageItem { Title = "Código infarto", IconSource = "menucodigoinfarto.png" });
+            MenuItemsSalud.Add(new MasterPageItem { Title = "Prevención", IconSource = "menuprevencion.png" });
+            MenuItemsSalud.Add(new MasterPageItem { Title = "Resultados VPH", IconSource = "menuvph.png" });
             MenuItemsSalud.Add(new MasterPageItem { Title = "Registro de discapacidad", IconSource = "RegistroDiscapacidades.png" });
             MenuItemsSalud.Add(new MasterPageItem { Title = "Violencia familiar y sexual", IconSource = "icon_violencia.png" });
             BindingContext = this;
@@ -417,6 +419,10 @@ namespace PelbeRen.Pages.NuevoMenu
                     else if (item.Title.Equals("Prevención"))
                     {
                         await Navigation.PushAsync(new SaludPage());
+                    }
+                    else if (item.Title.Equals("Resultados VPH"))
+                    {
+                        await Navigation.PushAsync(new VPH.InfoVPHPage());
                     }
                         
                     else if (item.Title.Equals("Registro de discapacidad"))
