@@ -95,6 +95,9 @@ namespace PelbeRen.Tests
             Host.Run(async () => irp.FindByName<Switch>("switchReg").IsToggled = true);
             Escribe(irp, "CurpDiscapacitado", Luis);
             Escribe(irp, "EmailDiscapacitado", "luis.gomez@correo.example");
+            var parentesco = irp.FindByName<Picker>("pickerParentesco");
+            Assert.True(parentesco.IsVisible);
+            Host.Run(async () => parentesco.SelectedIndex = parentesco.Items.IndexOf("OTRO"));
             AppHost.Tap("Iniciar");
 
             var rip = AppHost.WaitFor<RegistroInstitucionPage>();
@@ -116,6 +119,7 @@ namespace PelbeRen.Tests
             Assert.Equal((Ana, "luis.gomez@correo.example", "", "1"),
                          (S(e, "CurpUsuarioSesion"), S(e, "EmailDiscapacitado"), S(e, "NSS"), S(e, "InstitucionSeleccionada")));
             Assert.Equal("false", S(e, "EsEncuestaPendiente"));
+            Assert.Equal("5", S(e, "ParentescoSeleccionado"));
             Assert.Equal("4,4,4,4,4,4,4,4", Dificultades(e));
         }
 

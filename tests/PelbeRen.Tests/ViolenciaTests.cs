@@ -65,7 +65,7 @@ namespace PelbeRen.Tests
             Assert.True(AppHost.Top.FindByName<Grid>("gridGraficas").IsVisible);
             var shown = AppHost.Shown();
             Assert.Contains("10\nPsicológica severa", shown);
-            Assert.Contains("Económica", shown);
+            Assert.Contains("12\nEconómica severa", shown);
             Assert.Contains("violencia moderada", shown);
             var registro = AppHost.Server.Store.RegistrosVF.Last(r => r.Curp == Maria);
             Assert.Equal((9, 9014, 1, 4), (registro.Entidad, registro.Localidad, registro.Puntos, registro.Estatus));

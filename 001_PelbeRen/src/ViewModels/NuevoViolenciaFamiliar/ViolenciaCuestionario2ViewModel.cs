@@ -276,9 +276,15 @@ namespace PelbeRen.ViewModels.NuevoViolenciaFamiliar
                             {
                                 tempRes.L3 = response.resultados[2].tipoViolencia.tipoViolencia;
                             }
-                            // The fourth result always shows its type name as sent, with no
-                            // severity suffix.
-                            tempRes.L4 = response.resultados[3].tipoViolencia.tipoViolencia;
+
+                            if ((response.resultados[3].indiceSeveridad) >= 2)
+                            {
+                                tempRes.L4 = response.resultados[3].tipoViolencia.tipoViolencia + " severa";
+                            }
+                            else
+                            {
+                                tempRes.L4 = response.resultados[3].tipoViolencia.tipoViolencia;
+                            }
 
                             tempRes.Mensaje = response.mensaje;
                             tempRes.IndiceSeveridad = response.indiceSeveridadViolenciaPareja;
