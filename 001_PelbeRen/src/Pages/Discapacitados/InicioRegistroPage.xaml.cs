@@ -74,7 +74,6 @@ namespace PelbeRen.Pages.Discapacitados
             CurpDiscapacitado.IsVisible = false;
             etqCorreo.IsVisible = false;
             EmailDiscapacitado.IsVisible = false;
-            etqParentesco.IsVisible = false;
             pickerParentesco.IsVisible = false;
             // Hidden fields keep any CURP or e-mail already typed. They are ignored only because
             // the flag is now false.
@@ -88,7 +87,6 @@ namespace PelbeRen.Pages.Discapacitados
             CurpDiscapacitado.IsVisible = true;
             etqCorreo.IsVisible = true;
             EmailDiscapacitado.IsVisible = true;
-            etqParentesco.IsVisible = true;
             pickerParentesco.IsVisible = true;
             App.censoDiscapacidadViewModel.EsEncuestaDeOtraPersona = true;
         }
