@@ -172,11 +172,16 @@ namespace PelbeRen.Tests
             Alert(() => AppHost.Tap("Ver mapa"), "Los inmuebles mostrados son los disponibles en 40 kms a la redonda");
             AppHost.WaitFor<InstalacionesPage>();
             Assert.Equal(new[] { 3, 7 }, new LocalStorage().ReadLocalData().InstalacionesFilters);
+            Assert.Equal("FARMACIA UMF 12\nAV. MIGUEL ANGEL DE QUEVEDO 100\nHOSPITAL GENERAL DE ZONA 1 SUR\nCALZADA DE TLALPAN 3000", MarssFacilities());
 
             AppHost.Tap("Filtrar inmuebles");
             filtro = AppHost.WaitFor<InstalacionesFilterPage>();
             Assert.True(FilterSwitch(filtro, "Hospitales").IsToggled && FilterSwitch(filtro, "Farmacias").IsToggled);
             Assert.False(FilterSwitch(filtro, "Guarderías").IsToggled);
+
+            Host.Run(async () => { FilterSwitch(filtro, "Farmacias").IsToggled = false; FilterSwitch(filtro, "Guarderías").IsToggled = true; });
+            AppHost.Tap("Guardar");
+            Assert.Equal("GUARDERIA 45\nAV. UNIVERSIDAD 1500\nHOSPITAL GENERAL DE ZONA 1 SUR\nCALZADA DE TLALPAN 3000", MarssFacilities());
         }
 
         /// <summary>Missing input, an unknown CURP, an ARCO-blocked person and one without NSS on the clinic sign-in.</summary>
@@ -322,6 +327,17 @@ namespace PelbeRen.Tests
             action();
             AppHost.Pump(() => Dialogs(mark).Any(d => d.Contains(text)));
             return Dialogs(mark).First(d => d.Contains(text));
+        }
+
+        /// <summary>Home, the MARSS tile, and the facilities its map lists once the service has answered.</summary>
+        static string MarssFacilities()
+        {
+            AppHost.Tap("Inicio");
+            AppHost.WaitFor<HomePage>();
+            AppHost.Tap("Módulo Atención Respitatoria (MARSS)");
+            AppHost.WaitFor<MapaPorFiltros>();
+            AppHost.Pump(() => AppHost.Shown().Contains("HOSPITAL"));
+            return AppHost.Shown();
         }
     }
 }

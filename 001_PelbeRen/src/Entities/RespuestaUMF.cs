@@ -67,5 +67,13 @@ namespace PelbeRen.Entities
         public string estatus { get; set; }
         public string codigo { get; set; }
         public string descripcion { get; set; }
+        public List<ItemsInmueble> inmuebles { get; set; }
+    }
+
+    public class ItemsInmueble
+    {
+        public string nombre { get; set; }
+        public string direccion { get; set; }
+        public int categoria { get; set; }
     }
 }

@@ -16,5 +16,10 @@ namespace PelbeRen.Pages.InstalacionesDRARONO
             InitializeComponent();
             BindingContext = new InstalacionesPageViewModel(this, Navigation);
         }
+
+        protected override void OnAppearing()
+        {
+            ((InstalacionesPageViewModel)BindingContext).CargarInstalaciones();
+        }
     }
 }

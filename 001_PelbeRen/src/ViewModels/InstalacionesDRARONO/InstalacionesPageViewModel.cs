@@ -54,8 +54,27 @@ namespace PelbeRen.ViewModels.InstalacionesDRARONO
             _page = page;
             _navigation = navigation;
             _localStorage = DependencyService.Get<ILocalStorage>();
-            // The local app data is loaded here, but this class does not read it anywhere.
+        }
+
+        private List<ItemsInmueble> _instalaciones = new List<ItemsInmueble>();
+        public List<ItemsInmueble> Instalaciones
+        {
+            get { return _instalaciones; }
+            set { _instalaciones = value; OnPropertyChanged(); }
+        }
+
+        /// <summary>
+        /// Run on each appearance: the facilities around the device whose kind is in the saved
+        /// filter. Every entry opens the same filter page, which saves InstalacionesFilters.
+        /// </summary>
+        public async void CargarInstalaciones()
+        {
             _appModel = _localStorage.ReadLocalData();
+            var respuesta = await ServiceClient.GetInstalacionesAsync();
+            if (respuesta.status && respuesta.respuesta.inmuebles?.Count > 0)
+                Instalaciones = respuesta.respuesta.inmuebles.FindAll(i => _appModel.InstalacionesFilters.Contains(i.categoria));
+            else
+                Utils.ShowMessageAsync(respuesta.respuesta?.descripcion ?? "El servidor esta tardando más de lo normal. Intenta más tarde.");
         }
     }
 }
