@@ -164,10 +164,10 @@ public class MensajeChktDato { public string Codigo, Titulo, Descripcion; }
 
 /// <summary>A CHKT patient (20+) as the stand-in keeps it: its status, self-reported antecedents, the
 /// answers sent to its cross record, the risks last computed from them, its questionnaire
-/// completions (newest first), its reminder and lab date.</summary>
+/// completions (newest first), its reminder and lab date; the phones and address given on registration.</summary>
 public class PacienteChktAdulto
 {
-    public string Id, CruceId, Curp, Email, Estatus, FechaRegistro, FechaAtencionLab;
+    public string Id, CruceId, Curp, Email, Estatus, FechaRegistro, FechaAtencionLab, TelefonoCasa, TelefonoCel, Direccion;
     public bool Pd, Ph, SelMama, SelProstata, SelCr;
     public HashSet<string> Diagnosticos = new();
     public Dictionary<string, string> Respuestas = new();
@@ -222,6 +222,18 @@ static class ChktAdultos
                 ? st.chktAdultos.Values.FirstOrDefault(x => string.Equals(x.Email, email, StringComparison.OrdinalIgnoreCase))
                 : st.chktAdultos.GetValueOrDefault(curp.ToUpperInvariant());
             return J(new { data = a == null ? new JsonObject() : Paciente(st, a), error = false });
+        });
+        // Registration of a person in the institute's records: a new patient from the body, with a new id.
+        r.Post(H, Pac, q =>
+        {
+            var p = st.PorCurp(q.B("curp"));
+            if (p == null) return J(new { data = (object)null, error = true, message = $"No se encontraron datos para la CURP {q.B("curp")}." }, 404);
+            var a = st.chktAdultos[p.Curp] = new PacienteChktAdulto
+            {
+                Id = NuevoId(0xa), CruceId = NuevoId(0xc), Curp = p.Curp, Email = q.B("email")?.Trim().ToLowerInvariant(), Estatus = "statusInicial",
+                FechaRegistro = q.B("fecha_registro"), TelefonoCasa = q.B("telefono_casa"), TelefonoCel = q.B("telefono_cel"), Direccion = q.B("direccion")
+            };
+            return J(new { data = Paciente(st, a), error = false });
         });
         // The patient's next appointment booked in the stand-in (nursing / family doctor), if any.
         r.Get(H, Pac + "/{id}/citas", q =>
@@ -354,7 +366,7 @@ static class ChktAdultos
         {
             id = a.Id, curp = p.Curp, nombre = p.Nombre, apaterno = p.PrimerApellido, amaterno = p.SegundoApellido,
             fecha_nacimiento = p.FechaNacimiento, entidad_nacimiento = p.Curp.Substring(11, 2), sexo = p.Sexo == "M" ? "Mujer" : "Hombre",
-            telefono_casa = "", telefono_cel = p.Telefono?.Replace("+52", "") ?? "", direccion = "", email = a.Email,
+            telefono_casa = a.TelefonoCasa ?? "", telefono_cel = a.TelefonoCel ?? p.Telefono?.Replace("+52", "") ?? "", direccion = a.Direccion ?? "", email = a.Email,
             vigencia = vigente, nss = p.Nss ?? "",
             consultorio = c == null ? null : $"Consultorio {st.ConsultorioDe(p)} {Store.TurnoNombre(st.TurnoDe(p))}, {c.Nombre}",
             usuario_movil = true, estatus_notificacion = a.Estatus, estatus_derechohabiente = vigente ? "vigente" : "no vigente",

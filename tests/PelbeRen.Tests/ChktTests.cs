@@ -55,6 +55,25 @@ namespace PelbeRen.Tests
             AppHost.Run(vm.ContinuarCommand);
             AppHost.Pump(() => App.global.paciente.telefono_cel == "2225550102");
             Assert.Equal(("LUIS FERNANDO", "Hombre", "PL", true), (App.global.paciente.nombre, App.global.paciente.sexo, App.global.paciente.entidad_nacimiento, App.global.paciente.usuario_movil));
+            AppHost.WaitFor<ChktBienvenidaPage>();
+        }
+
+        [Fact]
+        public void PersonWithNssRegistersAndReachesTheWelcome()
+        {
+            const string hector = "HEVM910203HNLRLR06";
+            Login(hector, "hector.herrera@correo.example");
+
+            AppHost.WaitFor<ChktRegistroPage>();
+            AppHost.Pump(() => AppHost.Shown().Contains("Teléfono celular*"));
+            var vm = Vm<ChktRegistroPageViewModel>();
+            vm.etelcasa = "8115550101"; vm.etelcelular = "8115550102";
+            AppHost.Run(vm.ContinuarCommand);
+
+            AppHost.WaitFor<ChktBienvenidaPage>();
+            Assert.Contains("19119102034", AppHost.Shown());
+            var a = AppHost.Server.Store.PacienteChkt(hector);
+            Assert.Equal(("hector.herrera@correo.example", "8115550102"), (a.Email, a.TelefonoCel));
         }
 
         [Fact]
@@ -98,7 +117,7 @@ namespace PelbeRen.Tests
         }
 
         [Fact]
-        public void ChktHomeLeadsToTheQuestionnairesAndToBookingAnAppointment()
+        public void ChktHomeLeadsToTheQuestionnairesToBookingAnAppointmentAndOutToTheHomePage()
         {
             var home = HomeChkt();
             Assert.True(home.btnAgendarVisible);
@@ -110,6 +129,12 @@ namespace PelbeRen.Tests
 
             AppHost.Tap("Agendar cita");
             AppHost.WaitFor<PelbeRen.Pages.CitaMedica.AgendarCitaPage>();
+            Host.Run(async () => await AppHost.Top.Navigation.PopAsync());
+            AppHost.WaitFor<ChktHomePage>();
+
+            AppHost.Tap("Cerrar sesión");
+            AppHost.WaitFor<HomePage>();
+            Assert.Single(AppHost.Top.Navigation.NavigationStack);
         }
 
         [Fact]

@@ -12,7 +12,7 @@ namespace PelbeRen.Classes
     /// Client of the CHKT back end (patients, questionnaires, cross calculations, messages and
     /// reminders). Every reply is the JSON envelope of the matching Chkt* entity. A failed call
     /// (no connection, timeout, error status) gives null, except where the callers read the
-    /// envelope directly: GetPaciente then answers error = true, and GetPPD, GetCita and the
+    /// envelope directly: GetPaciente and PostPaciente then answer error = true, and GetPPD, GetCita and the
     /// reminder calls an envelope whose data is null.
     /// </summary>
     public static class ChktServices
@@ -28,6 +28,12 @@ namespace PelbeRen.Classes
         public static async Task<ChktPaciente> GetPaciente(string curp, string email)
         {
             JToken json = await GetAsync(Pacientes + "?curp=" + Uri.EscapeDataString(curp ?? "") + "&email=" + Uri.EscapeDataString(email ?? ""));
+            return json?.ToObject<ChktPaciente>() ?? new ChktPaciente { error = true };
+        }
+
+        public static async Task<ChktPaciente> PostPaciente(Paciente paciente)
+        {
+            JToken json = await SendAsync(HttpMethod.Post, Pacientes, paciente);
             return json?.ToObject<ChktPaciente>() ?? new ChktPaciente { error = true };
         }
 

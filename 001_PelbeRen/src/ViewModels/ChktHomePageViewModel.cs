@@ -121,12 +121,12 @@ namespace PelbeRen.ViewModels
                     inavigation.PushAsync(new ChktMensajeResultadoPage(true));
                 });
 
-                CloseSessionCommand = new Command(() =>
+                CloseSessionCommand = new Command(async () =>
                 {
-                    // Clearing the global session before popping to root means any later code that
-                    // reads App.global will hit null.
+                    // Clears the global session, then goes home as HomePageCommand does.
                     App.global = null;
-                    inavigation.PopToRootAsync();
+                    await inavigation.PushAsync(new HomePage());
+                    GarbagePageCollector.RemoveAllPages(navigation);
                 });
 
                 AgendarCitaPageCommand = new Command(async() =>

@@ -310,7 +310,8 @@ namespace PelbeRen.ViewModels
             }
         }
         /// <summary>
-        /// Checks required fields and phone lengths, then copies the entries to the shared patient.
+        /// Checks required fields and phone lengths, copies the entries to the shared patient, then
+        /// registers it and opens the welcome page.
         /// Mother's surname, address and birth state are not required.
         /// </summary>
         private async void Continuar()
@@ -351,7 +352,21 @@ namespace PelbeRen.ViewModels
                         App.global.paciente.usuario_movil = true;
                         SetPageState(AppEnumerators.PageStateEnum.Processing);
                         IsRunning = true;
-
+                        ChktPaciente respuesta = await ChktServices.PostPaciente(App.global.paciente);
+                        IsRunning = false;
+                        if (respuesta.error)
+                        {
+                            await Application.Current.MainPage.DisplayAlert("CHKT En línea", "Por el momento los servicios CHKT no se encuentran disponibles, inténtalo más tarde.", "Aceptar");
+                        }
+                        else
+                        {
+                            // The reply, with the id the server gave, is the patient from now on.
+                            App.global.paciente = respuesta.data;
+                            App.global.paciente.setId(respuesta.data.getId());
+                            _appModel.paciente = App.global.paciente;
+                            ilocalStorage.SaveLocalData(_appModel);
+                            await inavigation.PushAsync(new ChktBienvenidaPage(false));
+                        }
                         SetPageState(AppEnumerators.PageStateEnum.Waiting);
                 }
             }

@@ -141,11 +141,12 @@ namespace PelbeRen.ViewModels.CHKTCuestionarios
             IsRunning = false;
             Descripcion = icuestionario.data.descripcion;
             // Questions are taken by fixed position: 0 diabetes, 1 hypertension, 2 prostate, 3
-            // breast, 5 colorectal, 6 none. The list must hold at least 7 items or this throws.
+            // breast, 4 cervix, 5 colorectal, 6 none. The list must hold at least 7 items or this throws.
             tDiabetes = icuestionario.data.preguntas[0].contenido;
             tHipertension = icuestionario.data.preguntas[1].contenido;
             tProstata = icuestionario.data.preguntas[2].contenido;
             tMama = icuestionario.data.preguntas[3].contenido;
+            tCervix = icuestionario.data.preguntas[4].contenido;
             tColonrecto = icuestionario.data.preguntas[5].contenido;
             tNinguna = icuestionario.data.preguntas[6].contenido;
 
