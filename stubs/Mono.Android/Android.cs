@@ -2,7 +2,6 @@
 // here): only the members the app's Android side uses. There is no Android: an Activity is a plain
 // object that the launcher stand-in starts through PerformCreate.
 using System;
-using System.Collections.Generic;
 
 namespace Android.Content
 {
@@ -25,12 +24,9 @@ namespace Android.OS
 {
     public class Bundle
     {
-        readonly Dictionary<string, string> strings = new Dictionary<string, string>();
-
-        public void PutString(string key, string value) => strings[key] = value;
-
-        /// <summary>Reads back a value put in; null when there is none.</summary>
-        public string GetString(string key) => strings.TryGetValue(key, out string value) ? value : null;
+        public void PutString(string key, string value)
+        {
+        }
     }
 }
 

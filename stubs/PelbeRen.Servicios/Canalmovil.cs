@@ -149,18 +149,6 @@ static class Canalmovil
             var p = st.PorCurp(q.R("curp"));
             return p?.Telefono == null ? NoContent() : J(new { curp = p.Curp, numTelefono = p.Telefono, correoElectronico = p.Correo });
         });
-        r.Post(H, "/apimobile-utilerias/v3/imagenes/{curp}", q =>
-        {
-            var curp = (q.B("cveCurp") ?? q.R("curp"))?.Trim().ToUpperInvariant();
-            if (st.PorCurp(curp) == null || string.IsNullOrEmpty(q.B("imagen"))) return J(new { code = "400", description = "CURP o imagen no válidas." }, 400);
-            st.fotos[curp] = q.B("imagen");
-            return NoContent();
-        });
-        r.Get(H, "/apimobile-utilerias/v3/imagenes/{curp}", q =>
-        {
-            var curp = q.R("curp")?.Trim().ToUpperInvariant();
-            return st.fotos.TryGetValue(curp ?? "", out var img) ? J(new { cvecurp = curp, imagen = img }) : NoContent();
-        });
     }
 
     /// <summary>NSS by CURP. One body serves both readers: ServiceClient (persona present = found,

@@ -88,17 +88,6 @@ static class Movil
             var slots = modulos.Length == 0 ? new List<object>() : Slots(st, c, modulos, Fecha(q.Q("fecha")) ?? DateTime.Today.AddDays(1));
             return slots.Count == 0 ? NoContent() : J(new { codigoError = "0", mensajeError = "", listaDisponibles = slots });
         });
-
-        // #28, #29 old proxies (no caller in the app).
-        r.Get(H, "/consultarUMF/Proxy_Services/ConsultarUMFAsignacionRest", q =>
-        {
-            var c = st.ClinicasPorCp(q.Q("cp")?.Trim()).FirstOrDefault();
-            return c == null ? J(new { respuesta = new { estatus = "FAIL", codigo = "201", descripcion = "No existen Inmuebles para los criterios indicados." } })
-                             : J(new { respuesta = new { estatus = "OK", codigo = "0", descripcion = "", clave = c.Clave, nombre = c.Nombre, domicilio = c.Domicilio } });
-        });
-        r.Get(H, "/consultarCatalogo/Proxy_Services/ConsultarCatalogoRest", q => q.Q("idCatalogo") == "12"
-            ? J(new { respuesta = new { codigo = "0", descripcion = st.D.VersionApp, aviso = st.D.AvisoApp } })
-            : J(new { respuesta = new { codigo = "1", descripcion = "Catálogo no encontrado." } }));
     }
 
     /// <summary>Validity of an NSS with the family group (RespuestaValidity / GrupoFamiliar).</summary>

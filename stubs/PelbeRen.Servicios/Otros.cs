@@ -125,10 +125,6 @@ static class Otros
             return p == null ? J(new { message = "No se encontró información para la CURP." }, 404)
                              : J(new { curp = p.Curp, nss = st.TitularDe(p).Nss, conDerechoSm = p.ConDerechoSm == "SI" ? "SI" : "NO" });
         });
-
-        // ---- store version (#56; no caller) ----
-        r.Get("itunes.apple.com", "/lookup", q =>
-            J(new { resultCount = 1, results = new[] { new { bundleId = q.Q("bundleId"), version = st.D.VersionApp } } }));
     }
 
     static IResult Listado(List<string> nombres) =>

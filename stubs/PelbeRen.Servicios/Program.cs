@@ -8,7 +8,6 @@ using System.Text.Json.Nodes;
 using System.Text.RegularExpressions;
 using Microsoft.AspNetCore.Hosting.Server;
 using Microsoft.AspNetCore.Hosting.Server.Features;
-using Microsoft.AspNetCore.WebUtilities;
 
 namespace PelbeRen.Servicios;
 
@@ -125,7 +124,6 @@ public sealed class Req
     public string Q(string name) { var v = C.Request.Query[name]; return v.Count == 0 ? null : v.ToString(); }
     public string B(string name) => Http.S(Body, name);
     public string H(string name) { var v = C.Request.Headers[name]; return v.Count == 0 ? null : v.ToString(); }
-    public string Form(string name) => QueryHelpers.ParseQuery(Text).TryGetValue(name, out var v) ? v.ToString() : null;
     /// <summary>The raw rest of the path after a marker, e.g. the Base64 text after ".../esvigente/".</summary>
     public string Tail(string marker)
     {

@@ -83,29 +83,6 @@ static class Rpci
                 : Array.Empty<object>();
             return J(new { nss = p.Nss, notificaciones = lista, message = "" });
         });
-
-        // #39 contribution weeks v2 (no caller): a token for the NSS, then the report with a Base64 PDF.
-        const string qa = "msamid-semcotizadas-qa.cloudapps.drarono.gob.mx";
-        r.Post(qa, "/msamid-semanascotizadas/v2/certificacion/autenticacion", q =>
-        {
-            var p = st.PorNss(q.Form("nss") ?? q.B("nss"));
-            if (p == null) return J(new { token = (string)null, mensaje = "NSS no registrado." }, 401);
-            var token = Guid.NewGuid().ToString("N");
-            st.tokensSemanas.Add(token);
-            return J(new { token = "Bearer " + token });
-        });
-        r.Post(qa, "/msamid-semanascotizadas/v2/certificacion/consultaSemanas", q =>
-        {
-            var token = q.H("Authorization")?.Replace("Bearer ", "").Trim();
-            if (token == null || !st.tokensSemanas.Remove(token)) return J(new { totalSemanas = 0, reporte = (string)null, mensaje = "Token no válido." }, 401);
-            var p = st.PorNss(q.B("nss"));
-            if (p == null || p.Curp != q.B("curp")?.Trim().ToUpperInvariant())
-                return J(new { totalSemanas = 0, reporte = (string)null, mensaje = "No se encontró información con los datos proporcionados." });
-            var lineas = new List<string> { "CONSTANCIA DE SEMANAS COTIZADAS", p.NombreCompleto, $"NSS {p.Nss}   CURP {p.Curp}",
-                                            $"Semanas cotizadas: {p.Semanas}", $"Fecha de emisión: {DateTime.Today:dd/MM/yyyy}" };
-            if (q.B("conDetalle") == "true") lineas.AddRange(p.Rpci.Patrones.Select(x => $"Patrón {x.RazonSocial} ({x.RegistroPatronal})"));
-            return J(new { totalSemanas = p.Semanas, reporte = Convert.ToBase64String(MakePdf(lineas.ToArray())), mensaje = "" });
-        });
     }
 
     static (Persona, IResult) Suscrito(Store st, string nss)

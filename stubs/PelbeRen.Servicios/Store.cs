@@ -46,7 +46,6 @@ public class MensajeChkt { public string Titulo, Dh, Nodh; }
 
 public class Datos
 {
-    public string VersionApp, AvisoApp;
     public List<Persona> Personas = new();
     public List<Clinica> Clinicas = new();
     public List<string> Estados = new(), Instituciones = new(), Escolaridades = new(), Parentescos = new();
@@ -95,7 +94,6 @@ public class Store
     internal readonly List<Tramite> tramites = new();
     internal readonly List<Correo> correos = new();
     internal readonly List<Sms> sms = new();
-    internal readonly Dictionary<string, string> fotos = new();
     internal readonly HashSet<string> tokensSemanas = new();
     internal readonly List<RegistroVF> registrosVF = new();
     internal readonly Dictionary<string, JsonObject> personasVF = new();
@@ -146,7 +144,6 @@ public class Store
     public IReadOnlyList<Tramite> Tramites => Snap(tramites);
     public IReadOnlyList<Correo> Correos => Snap(correos);
     public IReadOnlyList<Sms> SmsPendientes => Snap(sms);
-    public IReadOnlyDictionary<string, string> Fotos { get { lock (this) return new Dictionary<string, string>(fotos); } }
     public IReadOnlyList<RegistroVF> RegistrosVF => Snap(registrosVF);
     public IReadOnlyList<JsonObject> PersonasVF => Snap(personasVF.Values);
     public IReadOnlyList<string> EventosVF => Snap(eventosVF);

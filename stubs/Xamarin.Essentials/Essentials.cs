@@ -1,6 +1,6 @@
 // Stand-in for the device part of Xamarin.Essentials (its netstandard build throws off-device): only
-// the members the app calls. Launcher, Browser and PhoneDialer print what they were asked to open
-// and keep it in their Opened lists; nothing is opened.
+// the members the app calls. Launcher, Browser and PhoneDialer print what they were asked to open;
+// Launcher also keeps it in its Opened list; nothing is opened.
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
@@ -16,41 +16,27 @@ namespace Xamarin.Essentials
 
         public static Task OpenAsync(string uri)
         {
-            Record.Add(Opened, "Launcher", uri);
+            lock (Opened)
+                Opened.Add(uri);
+            Console.WriteLine($"[Launcher] Open {uri}");
             return Task.CompletedTask;
         }
     }
 
     public static class Browser
     {
-        /// <summary>Addresses asked to open, in order.</summary>
-        public static readonly List<string> Opened = new List<string>();
-
         public static Task OpenAsync(Uri uri, BrowserLaunchOptions options) => OpenAsync(uri.OriginalString, options);
 
         public static Task OpenAsync(string uri, BrowserLaunchOptions options)
         {
-            Record.Add(Opened, "Browser", uri);
+            Console.WriteLine($"[Browser] Open {uri}");
             return Task.CompletedTask;
         }
     }
 
     public static class PhoneDialer
     {
-        /// <summary>Numbers asked to dial, in order.</summary>
-        public static readonly List<string> Opened = new List<string>();
-
-        public static void Open(string number) => Record.Add(Opened, "PhoneDialer", number);
-    }
-
-    static class Record
-    {
-        public static void Add(List<string> list, string who, string what)
-        {
-            lock (list)
-                list.Add(what);
-            Console.WriteLine($"[{who}] Open {what}");
-        }
+        public static void Open(string number) => Console.WriteLine($"[PhoneDialer] Open {number}");
     }
 
     public class BrowserLaunchOptions

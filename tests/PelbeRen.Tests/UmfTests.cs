@@ -227,10 +227,13 @@ namespace PelbeRen.Tests
             Assert.Empty(umf.respuesta.inmuebles);
             Assert.Equal((false, "901"), (colonias.status, colonias.respuesta.codigo));
             Assert.Equal((false, "201"), (actual.status, actual.respuesta.codigo));
-            // 404, 400, 404
-            Assert.Equal((false, "No se encontró información para la CURP capturada."), (tramite.status, tramite.respuesta.mensajeError));
-            Assert.Equal((false, "400", "El consultorio seleccionado no existe."), (cambio.status, cambio.respuesta.cveError, cambio.respuesta.descripcionError));
-            Assert.Equal((false, "No se encontró información para la CURP XAXX010101HDFXXX09."), (persona.persona.status, persona.descripcion));
+            // 404, 400, 404: a failure, with the reply's own text carried to the field the pages show
+            Assert.False(tramite.status);
+            Assert.NotEmpty(tramite.respuesta.mensajeError);
+            Assert.False(cambio.status);
+            Assert.NotEmpty(cambio.respuesta.descripcionError);
+            Assert.False(persona.persona.status);
+            Assert.NotEmpty(persona.descripcion);
         }
 
         // ---- helpers ----

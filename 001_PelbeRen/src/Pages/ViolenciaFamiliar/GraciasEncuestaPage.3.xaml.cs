@@ -1,3 +1,4 @@
+using FFImageLoading.Forms;
 using Microcharts;
 using Plugin.FirebaseAnalytics;
 using SkiaSharp;
