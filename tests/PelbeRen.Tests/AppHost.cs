@@ -113,14 +113,22 @@ namespace PelbeRen.Tests
             Host.Run(async () => { master.IsPresented = true; master.menuPage.Menu.NotifyRowTapped(row); });
         }
 
-        /// <summary>Opens Salud in the side menu and taps its row with the title.</summary>
-        public static void HealthMenu(string title)
+        /// <summary>Opens Salud in the side menu.</summary>
+        public static NuevoMenuSalud HealthMenu()
         {
             Menu("Salud");
-            var salud = WaitFor<NuevoMenuSalud>();
+            return WaitFor<NuevoMenuSalud>();
+        }
+
+        /// <summary>Taps the health-menu row with the title.</summary>
+        public static void HealthItem(NuevoMenuSalud salud, string title)
+        {
             int row = salud.MenuItemsSalud.ToList().FindIndex(i => i.Title == title);
             Host.Run(async () => salud.listaview.NotifyRowTapped(row));
         }
+
+        /// <summary>Opens Salud in the side menu and taps its row with the title.</summary>
+        public static void HealthMenu(string title) => HealthItem(HealthMenu(), title);
 
         /// <summary>Runs a view model's command on the main thread, as its button would.</summary>
         public static void Run(System.Windows.Input.ICommand command, object parameter = null) =>

@@ -67,7 +67,7 @@ namespace PelbeRen.Tests
             AppHost.Home();
             Assert.Equal(new[] { "Salud", "Tramita", "Ubica", "Revista Familia DRARONO", "Información" }, MenuItems().Select(i => i.Title));
 
-            var salud = HealthMenu();
+            var salud = AppHost.HealthMenu();
             Assert.Equal(new[] { typeof(HomePage), typeof(NuevoMenuSalud) }, salud.Navigation.NavigationStack.Select(p => p.GetType()));
             Assert.False(Master.IsPresented);
             AppHost.Menu("Tramita");
@@ -124,7 +124,7 @@ namespace PelbeRen.Tests
             }
             HomeAs(Maria);
             Assert.IsType<AgendarCitaPage>(HealthItem("Cita dental"));
-            var salud = HealthMenu();
+            var salud = AppHost.HealthMenu();
             Assert.IsType<HomePage>(Open("Inicio"));
             Assert.True(salud.listaview.IsEnabled);
         }
@@ -416,18 +416,11 @@ namespace PelbeRen.Tests
 
         static List<MasterPageItem> MenuItems() => ((IEnumerable<MasterPageItem>)Master.menuPage.Menu.ItemsSource).ToList();
 
-        static NuevoMenuSalud HealthMenu()
-        {
-            AppHost.Menu("Salud");
-            return AppHost.WaitFor<NuevoMenuSalud>();
-        }
-
         /// <summary>Taps the health-menu row with the title and returns the page that comes up.</summary>
         static Page HealthItem(string title)
         {
-            var salud = HealthMenu();
-            int row = salud.MenuItemsSalud.ToList().FindIndex(i => i.Title == title);
-            return Opened(() => Host.Run(async () => salud.listaview.NotifyRowTapped(row)));
+            var salud = AppHost.HealthMenu();
+            return Opened(() => AppHost.HealthItem(salud, title));
         }
 
         static Page Informacion(string boton)
