@@ -186,12 +186,14 @@ public class Store
         foreach (var c in D.Clinicas) { var u = Unidad(c, id); if (u != null) return (c, u); }
         return (null, null);
     }
-    /// <summary>Clinics serving a postal code: those in it, else those in the municipality of its neighbourhoods.</summary>
+    /// <summary>Clinics serving a postal code: those in it, else those in the municipality of its neighbourhoods;
+    /// a value that is no known postal code is a name search (the name search sends it the same way).</summary>
     public List<Clinica> ClinicasPorCp(string cp)
     {
         var list = D.Clinicas.Where(c => c.Cp == cp).ToList();
         if (list.Count > 0) return list;
         var mun = D.Colonias.Where(c => c.Cp == cp).Select(c => c.Estado + c.Municipio).ToHashSet();
+        if (mun.Count == 0) return D.Clinicas.Where(c => cp != null && c.Nombre.Contains(cp, StringComparison.OrdinalIgnoreCase)).ToList();
         return D.Clinicas.Where(c => mun.Contains(c.Estado + c.Municipio)).ToList();
     }
     public string EstadoNombre(string cve) => int.TryParse(cve, out var i) && i >= 1 && i <= D.Estados.Count ? D.Estados[i - 1] : null;

@@ -158,6 +158,17 @@ namespace PelbeRen.Tests
             var vm = (ViewModels.ConsultarInmueblesCP.ResultadosConsultaUMFCPViewModel)resultados.BindingContext;
             AppHost.Run(vm.ComoLlegarCommand, vm.UMF.inmuebles[0]);
             Assert.Contains($"open: https://www.google.com/maps/dir/Current+Location/{vm.UMF.inmuebles[0].latitud},{vm.UMF.inmuebles[0].longitud}", Host.Log);
+
+            AppHost.Menu("Ubica");
+            AppHost.WaitFor<MainMenuUbicaPage>();
+            AppHost.Tap("Inmueble por nombre");
+            AppHost.WaitFor<ConsultaInmueblesNombre>();
+            Type("Nombre del inmueble", "UMF");
+            Alert(() => AppHost.Tap("Buscar"), "Ingresa un inmueble válido.");
+            Type("Nombre del inmueble", "valle");
+            AppHost.Tap("Buscar");
+            AppHost.WaitFor<ResultadosConsultaUMFPage>();
+            Assert.Equal("UMF 28 DEL VALLE", AppHost.Shown());
         }
 
         [Fact]

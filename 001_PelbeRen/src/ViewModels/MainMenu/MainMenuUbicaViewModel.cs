@@ -52,6 +52,11 @@ namespace PelbeRen.ViewModels.MainMenu
             {
               await _navigation.PushAsync(new PelbeRen.Pages.ConsultaInmueblesCP.ConsultaInmueblesCpPage());
             });
+
+            InmuebleNombrePageCommand = new Command(async () =>
+            {
+              await _navigation.PushAsync(new PelbeRen.Pages.ConsultaInmueblesCP.ConsultaInmueblesNombre());
+            });
         }
     }
 }
