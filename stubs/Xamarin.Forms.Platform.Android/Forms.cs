@@ -121,7 +121,8 @@ namespace Xamarin.Forms.Platform.Android
                     if (condition()) return true;
                     var left = end - DateTime.UtcNow;
                     if (left <= TimeSpan.Zero) return false;
-                    if (queue.TryTake(out Action action, idleStops ? timeout : left))
+                    // Work that ends off the main thread posts nothing here, so the condition is looked at again at least every 50 ms.
+                    if (queue.TryTake(out Action action, idleStops ? timeout : (left < TimeSpan.FromMilliseconds(50) ? left : TimeSpan.FromMilliseconds(50))))
                     {
                         action();
                         if (idleStops) end = DateTime.UtcNow + timeout;

@@ -71,6 +71,7 @@ namespace PelbeRen.Tests
             AppHost.Run(vm.ContinuarCommand);
 
             AppHost.WaitFor<ChktBienvenidaPage>();
+            AppHost.Pump(() => Vm<ChktBienvenidaPageViewModel>().IsWaiting);
             Assert.Contains("19119102034", AppHost.Shown());
             var a = AppHost.Server.Store.PacienteChkt(hector);
             Assert.Equal(("hector.herrera@correo.example", "8115550102"), (a.Email, a.TelefonoCel));
