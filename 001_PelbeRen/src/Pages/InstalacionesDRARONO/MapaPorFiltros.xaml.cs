@@ -16,10 +16,5 @@ namespace PelbeRen.Pages
             InitializeComponent();
             BindingContext = new InstalacionesPageViewModel(this, Navigation);
         }
-
-        protected override void OnAppearing()
-        {
-            ((InstalacionesPageViewModel)BindingContext).CargarInstalaciones();
-        }
     }
 }

@@ -54,6 +54,8 @@ namespace PelbeRen.ViewModels.InstalacionesDRARONO
             _page = page;
             _navigation = navigation;
             _localStorage = DependencyService.Get<ILocalStorage>();
+            // Both facility pages (InstalacionesPage, MapaPorFiltros) reload on each appearance.
+            page.Appearing += (sender, e) => CargarInstalaciones();
         }
 
         private List<ItemsInmueble> _instalaciones = new List<ItemsInmueble>();
@@ -64,10 +66,10 @@ namespace PelbeRen.ViewModels.InstalacionesDRARONO
         }
 
         /// <summary>
-        /// Run on each appearance: the facilities around the device whose kind is in the saved
-        /// filter. Every entry opens the same filter page, which saves InstalacionesFilters.
+        /// The facilities around the device whose kind is in the saved filter. Every entry opens
+        /// the same filter page, which saves InstalacionesFilters.
         /// </summary>
-        public async void CargarInstalaciones()
+        private async void CargarInstalaciones()
         {
             _appModel = _localStorage.ReadLocalData();
             var respuesta = await ServiceClient.GetInstalacionesAsync();
