@@ -62,6 +62,8 @@ namespace PelbeRen.Classes.Menu
 
             Content.Children.Add(GridIcon);
             Content.Children.Add(Grid);
+            grid.Content = Content;
+            grid.IsVisible = true;
             View = grid;
         }
 
