@@ -566,7 +566,7 @@ namespace PelbeRen.Classes
                     "application/json");
                 HttpResponseMessage response = null;
 
-                response = httpClient.PostAsync(uri, stringContent).GetAwaiter().GetResult();
+                response = await httpClient.PostAsync(uri, stringContent).ConfigureAwait(false);
 
                 using (response.Content)
                 {
@@ -2792,6 +2792,11 @@ namespace PelbeRen.Classes
                         result = new RECISuscrito();
                         result.message = "El NSS indicado ya cuenta con una suscripción activa";
                     }
+                    else if (content.Contains("StatusCode: 2"))
+                    {
+                        result = new RECISuscrito();
+                        result.suscrito = true;
+                    }
                     else
                     {
                         result = new RECISuscrito();
@@ -3129,12 +3134,16 @@ namespace PelbeRen.Classes
                 var respuesta = new InfoViolencia();
                 string content = "";
                 int intentos = 0;
-                // Repeats the request with no delay and no limit until the body is non-null and
-                // contains neither error text. A service that keeps failing keeps this loop
-                // running.
+                // Repeats the request with no delay while the result is not yet available. A null
+                // body or the internal-error text ends it with null.
                 while (intentos <= 0)
                 {
                     content = await GetRequestAsync(ServiciosRest.Servicios.FinalizarEncuestaVF, parameters);
+
+                    if (content == null || content.Contains("Ocurrío un error interno al procesar los datos"))
+                    {
+                        return null;
+                    }
 
                     if (content!= null && !content.Contains("Ocurrío un error interno al procesar los datos") && !content.Contains("No se puede obtener el resultado de la encuesta idRegistroCuestionario"))
                     {
@@ -3185,7 +3194,12 @@ namespace PelbeRen.Classes
                 {
                     content = await GetRequestAsync(ServiciosRest.Servicios.FinalizarGradoViolenciaVF, parameters);
 
-                    // A null content throws here, which ends the loop through the catch.
+                    if (content == null || content.Contains("Ocurrió un error interno al procesar los datos"))
+                    {
+                        return new ResultadoViolencia();
+                    }
+
+                    // A null content or the internal-error text ends the loop with an empty result.
                     if (!content.Contains("Ocurrió un error interno al procesar los datos") && !content.Contains("No se puede obtener el resultado de la encuesta idRegistroCuestionario"))
                     {
                         respuesta = JsonConvert.DeserializeObject<ResultadoViolencia>(content);
