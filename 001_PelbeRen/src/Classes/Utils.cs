@@ -30,9 +30,9 @@ namespace PelbeRen.Classes
         public static bool ShowMessageOkCancelAsync(string message)
         {
             bool resp = false;
-            Device.BeginInvokeOnMainThread(() =>
+            Device.BeginInvokeOnMainThread(async () =>
             {
-                resp = Application.Current.MainPage.DisplayAlert("DRARONO Digital", message, "Aceptar", "Cancelar").GetAwaiter().GetResult();
+                resp = await Application.Current.MainPage.DisplayAlert("DRARONO Digital", message, "Aceptar", "Cancelar");
 
             });
             return resp;
@@ -62,8 +62,8 @@ namespace PelbeRen.Classes
         }
 
         /// <summary>
-        /// Returns the status read before any prompt or request, even when a request later grants
-        /// the permission, so callers see the pre-request state.
+        /// Returns the status read before any prompt, or the status reported by the request when
+        /// a request is made.
         /// </summary>
         public static async Task<PermissionStatus> CheckPermissions(Permission permission)
         {
@@ -110,6 +110,8 @@ namespace PelbeRen.Classes
             if (requestPermission || (status != PermissionStatus.Granted))
             {
                 var permsResp = await CrossPermissions.Current.RequestPermissionsAsync(permission);
+                if (permsResp.ContainsKey(permission))
+                    status = permsResp[permission];
                 if (permsResp.ContainsKey(permission) && permsResp[permission] != PermissionStatus.Granted)
                 {
                     string title = "DRARONO Digital";
