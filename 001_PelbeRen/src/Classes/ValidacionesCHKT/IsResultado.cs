@@ -17,6 +17,7 @@ namespace PelbeRen.Classes.ValidacionesCHKT
 
         private int edad;
         private int fecha_calculo_cruce;
+        private TaskCompletionSource<bool> _initDone = new TaskCompletionSource<bool>();
 
         /// <summary>
         /// Day counts start at 100, above the 30-day window tested in Resultado, so a questionnaire
@@ -49,7 +50,7 @@ namespace PelbeRen.Classes.ValidacionesCHKT
         {
             try
             {
-                Init(); CalcularUltimoResultados();
+                Init(); await _initDone.Task; CalcularUltimoResultados();
                 calcularEdad(App.global.paciente.fecha_nacimiento, DateTime.Today);
                 // The age check runs first, and only this branch sets Menor20Edad.
                 if (edad < 20)
@@ -95,6 +96,7 @@ namespace PelbeRen.Classes.ValidacionesCHKT
         /// </summary>
         public async void Init()
         {
+            _initDone = new TaskCompletionSource<bool>();
             try
             {
                 _localStorage = DependencyService.Get<ILocalStorage>();
@@ -156,13 +158,17 @@ namespace PelbeRen.Classes.ValidacionesCHKT
             {
                 var x = ex.Message;
             }
+            finally
+            {
+                _initDone.TrySetResult(true);
+            }
         }
 
         /// <summary>
         /// Overwrites a day count only when its questionnaire object exists, so missing ones keep
         /// their defaults. An unparseable ultimo_completado throws out of this method.
         /// </summary>
-        public async void CalcularUltimoResultados()
+        public void CalcularUltimoResultados()
         {
 
             if (App.global.pca != null)
