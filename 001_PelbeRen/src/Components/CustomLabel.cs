@@ -19,9 +19,10 @@ namespace PelbeRen.Components
 
         //*** Event ***
         event EventHandler click;
+        TapGestureRecognizer tap;
         /// <summary>
-        /// Every add attaches a tap recognizer that calls all current handlers; every remove clears
-        /// all recognizers on the label.
+        /// An add attaches the single tap recognizer, when not already attached, that calls all current
+        /// handlers; every remove clears all recognizers on the label.
         /// </summary>
         public event EventHandler Clicked
         {
@@ -31,12 +32,16 @@ namespace PelbeRen.Components
                 {
                     click += value;
 
-                    TapGestureRecognizer tap = new TapGestureRecognizer();
-                    tap.Tapped += (s, e) =>
+                    if (tap == null)
                     {
-                        if (click != null) click(s, e);
-                    };
-                    GestureRecognizers.Add(tap);
+                        tap = new TapGestureRecognizer();
+                        tap.Tapped += (s, e) =>
+                        {
+                            if (click != null) click(s, e);
+                        };
+                    }
+                    if (!GestureRecognizers.Contains(tap))
+                        GestureRecognizers.Add(tap);
                 }
             }
             remove
