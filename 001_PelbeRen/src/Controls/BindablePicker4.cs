@@ -66,7 +66,7 @@ namespace PelbeRen.Controls
 
             // Null keeps the current visible choice. Ids match by text, so a bound 7 finds the
             // item whose Id is "7".
-            if (newvalue != null)
+            if (newvalue != null && picker.ItemsSource != null)
             {
                 var val = picker.ItemsSource.Find(x => x.Id == newvalue.ToString());
                 picker.SelectedIndex = picker.ItemsSource.IndexOf(val);
