@@ -7,11 +7,13 @@ namespace PelbeRen.CustomControls
         /// Defaults to false and binds one-way, so a bound source sets Valid but changes are not
         /// written back.
         /// </summary>
-        public BindableProperty isValid = BindableProperty.Create("Valid",
+        public static readonly BindableProperty ValidProperty = BindableProperty.Create("Valid",
                                                                            typeof(bool),
                                                                            typeof(ChktEntry),
                                                                            false,
                                                                            BindingMode.OneWay);
+
+        public BindableProperty isValid = ValidProperty;
 
         public bool Valid
         {
