@@ -87,7 +87,7 @@ namespace PelbeRen.DataServices
             {
                 lista = new ItemModeloResponse<CensoDiscapacidadViewModel>
                 {
-                    IsError = false,
+                    IsError = true,
                     MensajeError = "Se identificó un problema al intentar guardar el registro, inténtelo más tarde.",
                     Mensaje = string.Empty,
                     Modelo = viewModel
@@ -125,7 +125,7 @@ namespace PelbeRen.DataServices
             {
                 lista = new ItemModeloResponse<PreguntaViewModel>
                 {
-                    IsError = false,
+                    IsError = true,
                     MensajeError = "Se identificó un problema al intentar actualizar la respuesta del registro, inténtelo más tarde.",
                     Mensaje = string.Empty,
                     Modelo = viewModel
@@ -194,7 +194,7 @@ namespace PelbeRen.DataServices
             {
                 respuesta = new ItemModeloResponse<CensoDiscapacidadViewModel>
                 {
-                    IsError = false,
+                    IsError = true,
                     MensajeError = "Se identificó un problema al intentar finalizar el registro, inténtelo más tarde.",
                     Mensaje = string.Empty,
                     Modelo = viewModel
