@@ -11,14 +11,15 @@ namespace PelbeRen.Global
     public class SqliteHelpers
     {
         readonly SQLiteAsyncConnection db;
+        readonly Task tableReady;
 
         public SqliteHelpers(string dbPath)
         {
             try
             {
                 db = new SQLiteAsyncConnection(dbPath);
-                // Not awaited, so the table may not exist yet when the first query runs.
-                db.CreateTableAsync<Magazine_Carousel>();
+                // Each query awaits this before it runs, so the table exists first.
+                tableReady = db.CreateTableAsync<Magazine_Carousel>();
             }
             catch (Exception e)
             {
@@ -30,22 +31,25 @@ namespace PelbeRen.Global
         /// <summary>
         /// Always inserts a new row, so saving an item twice stores it twice.
         /// </summary>
-        public Task<int> SaveMagazine(Magazine_Carousel magazines)
+        public async Task<int> SaveMagazine(Magazine_Carousel magazines)
         {
-            return db.InsertAsync(magazines);
+            await tableReady;
+            return await db.InsertAsync(magazines);
         }
 
-        public Task<List<Magazine_Carousel>> ListMagazine()
+        public async Task<List<Magazine_Carousel>> ListMagazine()
         {
-            return db.Table<Magazine_Carousel>().ToListAsync();
+            await tableReady;
+            return await db.Table<Magazine_Carousel>().ToListAsync();
         }
 
         /// <summary>
         /// Removes all cached carousel rows. Returns the number deleted.
         /// </summary>
-        public Task<int> DeleteMagazine()
+        public async Task<int> DeleteMagazine()
         {
-            return db.DeleteAllAsync<Magazine_Carousel>();
+            await tableReady;
+            return await db.DeleteAllAsync<Magazine_Carousel>();
         }
 
     }
