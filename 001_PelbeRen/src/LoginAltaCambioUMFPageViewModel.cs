@@ -133,6 +133,8 @@ namespace PelbeRen
                 // see the same flow.
                 _appModel.InfoAltaCambioUMF.modoLogin = AppEnumerators.ModoLogin.AltaCambioClinica;
                 
+                try
+                {
                 ResPersona nssRes = await ServiceClient.GetNSSAsync(_appModel.InfoAltaCambioUMF.CURP, _appModel.InfoAltaCambioUMF.correo);
                 IsRunning = false;
 
@@ -183,6 +185,12 @@ namespace PelbeRen
                     Utils.ShowMessageAsync(nssRes.descripcion);
                 }
                 #endregion
+                }
+                catch (Exception)
+                {
+                    IsRunning = false;
+                    Utils.ShowMessageAsync("No fue posible completar la operación. Intenta más tarde.");
+                }
                 // Saves on every path past the registration check, including failures, so the
                 // cleared patient and the entered values persist.
                 _localStorage.SaveLocalData(_appModel);
