@@ -128,9 +128,7 @@ namespace PelbeRen
                     else
                     {
                         ResPersona personaNSS = await ServiceClient.GetNSSAsync(CURP, CorreoElectronico);
-                        // personaNSS.persona is read before the null check on personaNSS, so a
-                        // null response throws before that check runs.
-                        if (personaNSS.persona.status && personaNSS != null)
+                        if (personaNSS != null && personaNSS.persona != null && personaNSS.persona.status)
                         {
                             _appModel.InfoSesion.CURP = CURP;
                             _appModel.InfoSesion.Correo = CorreoElectronico;
@@ -160,8 +158,8 @@ namespace PelbeRen
                             }
                             DatosPersonaNSS = new List<string>();
                         }
-                        else if (personaNSS.descripcion.ToUpper().Contains("LOS DATOS REGISTRADOS EN EL DRARONO ASOCIADOS A LA CURP") ||
-                         personaNSS.descripcion.ToUpper().Contains("LA PERSONA NO CUENTA CON NSS"))
+                        else if (personaNSS?.descripcion != null && (personaNSS.descripcion.ToUpper().Contains("LOS DATOS REGISTRADOS EN EL DRARONO ASOCIADOS A LA CURP") ||
+                         personaNSS.descripcion.ToUpper().Contains("LA PERSONA NO CUENTA CON NSS")))
                         {
                             PromptResult Result = new PromptResult(true, "");
                             Result = await Dialogs.PromptAsync(new PromptConfig
@@ -193,7 +191,7 @@ namespace PelbeRen
                         }
                         else
                         {
-                            Utils.ShowMessageAsync(personaNSS.descripcion);
+                            Utils.ShowMessageAsync(personaNSS?.descripcion ?? "Servicio temporalmente no disponible. Intenta más tarde.");
                             SetPageState(AppEnumerators.PageStateEnum.Waiting);
                         }
                     }
@@ -327,7 +325,7 @@ namespace PelbeRen
                                         if (!NSS)
                                             await _navigation.PushAsync(new ObtenerCitasPage(AppEnumerators.ModoLogin.MisCitas));
                                         else
-                                            await _navigation.PushAsync(new ObtenerCitasPage(AppEnumerators.ModoLogin.MisCitas));
+                                            await _navigation.PushAsync(new ObtenerCitasPage(AppEnumerators.ModoLogin.MisCitasNSS));
                                     }
                                 }
                                 else if(rv.codigoError == "10051")
