@@ -41,9 +41,16 @@ namespace PelbeRen.Pages.Discapacitados
             // The three catalogs are loaded one after another into the shared view model, and the
             // selections are reset to index 0. This is async void, so the constructor does not
             // wait for it. BindingContext is set only after all three loads finish.
-            App.censoDiscapacidadViewModel.Instituciones = await ObtenerCatalogoInstituciones();
-            App.censoDiscapacidadViewModel.Escolaridad = await ObtenerCatalogoEscolaridad();
-            App.censoDiscapacidadViewModel.Parentesco = await ObtenerCatalogoParentesco();
+            try
+            {
+                App.censoDiscapacidadViewModel.Instituciones = await ObtenerCatalogoInstituciones();
+                App.censoDiscapacidadViewModel.Escolaridad = await ObtenerCatalogoEscolaridad();
+                App.censoDiscapacidadViewModel.Parentesco = await ObtenerCatalogoParentesco();
+            }
+            catch (Exception)
+            {
+                await DisplayAlert("DRARONO Digital", "No fue posible obtener los catálogos. Verifica tu conexión e intenta de nuevo.", "Aceptar");
+            }
             App.censoDiscapacidadViewModel.InstitucionSeleccionada = 0;
             App.censoDiscapacidadViewModel.ParentescoSeleccionado = 0;
             App.censoDiscapacidadViewModel.EscolaridadSeleccionada = 0;
@@ -250,6 +257,8 @@ namespace PelbeRen.Pages.Discapacitados
             btnIniciar.IsEnabled = false;
 
 
+            try
+            {
             if (App.censoDiscapacidadViewModel.EsEncuestaDeOtraPersona)
             {
                 // Answering for another person with the signed-in user's own CURP is rejected. The
@@ -355,9 +364,13 @@ namespace PelbeRen.Pages.Discapacitados
                 App.censoDiscapacidadViewModel.NombreDiscapacitado = App.censoDiscapacidadViewModel.NombreUsuarioSesion;
                 await IniciarEncuesta(curpConsulta);
             }
+            }
+            catch (Exception)
+            {
+                await DisplayAlert("DRARONO Digital", "No fue posible completar la consulta. Intenta de nuevo más tarde.", "Aceptar");
+            }
 
-            // This reset runs after every branch, but an exception in an await above would skip it
-            // and leave the button disabled.
+            // This reset runs after every branch, including when an await above throws.
             waitActivity.IsRunning = false;
             waitActivity.IsVisible = false;
             btnIniciar.IsEnabled = true;
