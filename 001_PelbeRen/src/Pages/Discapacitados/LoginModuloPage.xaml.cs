@@ -113,6 +113,11 @@ namespace PelbeRen.Pages.Discapacitados
                             App.censoDiscapacidadViewModel.ExisteSesionUsuario = true;
                             App.censoDiscapacidadViewModel.FechaNacimiento = serviciosNSS.respuesta.persona.fechaNacimiento;
                             await Navigation.PushAsync(new InicioRegistroPage());
+                            actIniciar.IsVisible = false;
+                            actIniciar.IsRunning = false;
+                            btnIniciar.IsEnabled = true;
+                            entryCURP.IsEnabled = true;
+                            entryCorreo.IsEnabled = true;
                         }
                         else
                         {
@@ -143,6 +148,11 @@ namespace PelbeRen.Pages.Discapacitados
                                     App.censoDiscapacidadViewModel.ExisteSesionUsuario = true;
                                     App.censoDiscapacidadViewModel.FechaNacimiento = renapo.persona.fechaNacimiento;
                                     await Navigation.PushAsync(new InicioRegistroPage(), true);
+                                    actIniciar.IsVisible = false;
+                                    actIniciar.IsRunning = false;
+                                    btnIniciar.IsEnabled = true;
+                                    entryCURP.IsEnabled = true;
+                                    entryCorreo.IsEnabled = true;
                                     
                                 }
                                 else
@@ -225,6 +235,11 @@ namespace PelbeRen.Pages.Discapacitados
                         App.censoDiscapacidadViewModel.FechaNacimiento = serviciosNSS.respuesta.persona.fechaNacimiento;
                         App.censoDiscapacidadViewModel.NombreUsuarioSesion = serviciosNSS.respuesta.persona.nombre + " " + serviciosNSS.respuesta.persona.primerApellido + " " + serviciosNSS.respuesta.persona.segundoApellido;
                         await Navigation.PushAsync(new InicioRegistroPage());
+                        actIniciar.IsVisible = false;
+                        actIniciar.IsRunning = false;
+                        btnIniciar.IsEnabled = true;
+                        entryCURP.IsEnabled = true;
+                        entryCorreo.IsEnabled = true;
                     }
                     else
                     {
