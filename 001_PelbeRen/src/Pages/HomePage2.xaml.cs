@@ -77,7 +77,7 @@ namespace PelbeRen.Pages
                 // then decides whether anything is saved.
                 await Task.WhenAny(x, Task.Delay(25000, timeTask.Token)).ContinueWith(t =>
                 {
-                    if (!x.IsCompleted)
+                    if (x.Status != TaskStatus.RanToCompletion)
                     {
                         noData = true;                     
                         return;
