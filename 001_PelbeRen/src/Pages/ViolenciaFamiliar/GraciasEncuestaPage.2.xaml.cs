@@ -143,10 +143,10 @@ namespace PelbeRen.Pages.ViolenciaFamiliar
                                 }
                             }
 
-                            // Seven risk answers selects chest_3. Three to six selects chest_2.
-                            // Zero to two, or more than seven, falls through to the default chest.
+                            // Seven or more risk answers selects chest_3. Three to six selects chest_2.
+                            // Zero to two falls through to the default chest.
                             // For example, 5 gives chest_2 and 2 gives the default.
-                            if (preguntasRespondidas == 7)
+                            if (preguntasRespondidas >= 7)
                             {
                                 imagenResultadoEncuesta.Source = "ve_detector_treasure_chest_3.png";
                                 labelMensaje.Text = "Si alguna vez la estás pasando mal acércate con personal de salud, no vayas sola y en caso de creerlo prudente puedes llamar o pedirles te los apuntén en caso de no contar con eso por el momento.";
@@ -184,7 +184,7 @@ namespace PelbeRen.Pages.ViolenciaFamiliar
                     }
                 }
 
-                if (preguntasRespondidas == 7)
+                if (preguntasRespondidas >= 7)
                 {
                     imagenResultadoEncuesta.Source = "ve_detector_treasure_chest_3.png";
                     labelMensaje.Text = "Si alguna vez la estás pasando mal acércate con personal de salud, no vayas sola y en caso de creerlo prudente puedes llamar o pedirles te los apuntén en caso de no contar con eso por el momento.";
@@ -246,8 +246,8 @@ namespace PelbeRen.Pages.ViolenciaFamiliar
 
             chart.ValueLabelOrientation = Orientation.Vertical;
 
-            // The chart background uses the same ChartAccent colour as the first bar.
-            chart.BackgroundColor = SkiaSharp.SKColor.Parse(ApplicationResource.ChartAccent);
+            // The chart background is white so both bars stand out.
+            chart.BackgroundColor = SkiaSharp.SKColors.White;
 
             return chart;
         }
