@@ -23,6 +23,7 @@ namespace PelbeRen.Pages.ViolenciaFamiliar
 		#region [-- Attributes --]
 
 		int NumeroResultados = 0;
+		Task _tareaMensaje;
 		readonly HttpHelper<CatVFResultadosModel> _httpHelperResultados;
 		readonly HttpHelper<CatVFPreguntasModel> _httpHelperPreguntas;
 
@@ -48,8 +49,11 @@ namespace PelbeRen.Pages.ViolenciaFamiliar
 			};
 			(grafica3.Parent.Parent as Layout<View>)?.Children.Add(_swipeImage);
 
-			Task.Run(async () => await GenerarGraficaResultados(gridGraficas));
-			Task.Run(async () => await ObtenerMensajeConsejos());
+			MainThread.BeginInvokeOnMainThread(() =>
+			{
+				_tareaMensaje = ObtenerMensajeConsejos();
+				_ = GenerarGraficaResultados(gridGraficas);
+			});
 		}
 
         protected override void OnAppearing()
@@ -68,8 +72,8 @@ namespace PelbeRen.Pages.ViolenciaFamiliar
 		private async Task ObtenerMensajeConsejos()
 		{
 			var resultadosEncuesta = Generic.convertStringToList(Constants.PREGRESULTADO);
-			// Throws if the "Id" property was never set, and this method runs in a fire-and-forget
-			// Task.Run, so the exception goes unobserved and no message is shown.
+			// Throws if the "Id" property was never set, and this method runs as a fire-and-forget
+			// task, so the exception goes unobserved and no message is shown.
 			var requestString = Constants.REQUEST_USER_URL + Application.Current.Properties["Id"].ToString();
 
 			var resultados = await _httpHelperResultados.GetArrayAsync(requestString);
@@ -85,14 +89,12 @@ namespace PelbeRen.Pages.ViolenciaFamiliar
 												.Where(x => x.respuesta_rb == 1 && x.respuesta_cb == false).Count();
 			}
 
-			// NumeroResultados is also read by GenerarGraficaResultados on another task, and
-			// nothing orders the two, so the risk image can be picked before this count is filled
-			// in.
+			// NumeroResultados is also read by GenerarGraficaResultados, which waits for this
+			// task before picking the risk image.
 			var nivelRiesgo = await _httpHelperPreguntas.GetArrayAsync(Constants.URL_BASE_VF + "preguntas");
 
 			// Chooses the message whose numero_respuestas equals the count exactly, so a count
-			// with no matching row leaves the label empty. This text is set from a background
-			// thread.
+			// with no matching row leaves the label empty. This text is set on the main thread.
 			labelMensaje.Text = nivelRiesgo?.Where(x => x.numero_respuestas == NumeroResultados).Select(x => x.mensaje).FirstOrDefault();
 		}
 		//Genera las graficas de simbolos con los datos de la API
@@ -256,6 +258,7 @@ namespace PelbeRen.Pages.ViolenciaFamiliar
 				};
 
 				//Dependiendo del grado de riesgo, mostrará la imagen que le corresponde 
+				await Task.WhenAny(_tareaMensaje);
 				if (NumeroResultados >= 32)
 				{
 					byte[] newSource=Generic.GetBytes31();
