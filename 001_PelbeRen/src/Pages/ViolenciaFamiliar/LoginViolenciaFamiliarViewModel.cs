@@ -36,7 +36,7 @@ namespace PelbeRen.Pages.ViolenciaFamiliar
         private void Setup(INavigation navigation)
         {
             _localStorage = DependencyService.Get<ILocalStorage>();
-            _appModel = _localStorage.ReadLocalData();
+            _appModel = _localStorage.ReadLocalData() ?? new AppModel();
             // Saved credentials prefill the form only when the stored session asked to be
             // remembered.
             if (_appModel != null && _appModel.InfoSesion != null && _appModel.InfoSesion.RecordarSesion)
