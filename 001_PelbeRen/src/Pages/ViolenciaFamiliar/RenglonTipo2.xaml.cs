@@ -163,6 +163,7 @@ namespace PelbeRen.Pages.ViolenciaFamiliar
             if (label.ClassId.ToLower() == "c1_si")
             {
                 this.GridX.IsVisible = true; // Se muestra los campos
+                this.GridX.HeightRequest = 100; // Mostrar todos los campos
             }
 
         }
