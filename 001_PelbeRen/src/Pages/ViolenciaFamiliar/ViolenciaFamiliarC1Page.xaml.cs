@@ -18,6 +18,7 @@ namespace PelbeRen.Pages.ViolenciaFamiliar
     public partial class ViolenciaFamiliarC1Page : ContentPage
     {
         int _id_nuevo_cuestionario = 0;
+        Task _tareaIniciarEncuesta = Task.CompletedTask;
         private ILocalStorage _localStorage;
         AppModel _appModel;
 
@@ -32,9 +33,8 @@ namespace PelbeRen.Pages.ViolenciaFamiliar
 
         Encuesta _encuesta = new Encuesta();
         /// <summary>
-        /// The constructor starts three async tasks and never awaits them, so they run in parallel.
-        /// Loading the questions, registering the user and starting the questionnaire can finish in
-        /// any order, and an exception in any of them goes unobserved.
+        /// The constructor starts loading the questions, and in parallel registers the user and then
+        /// starts the questionnaire, in that order. The submit button waits for the second chain.
         /// </summary>
         public ViolenciaFamiliarC1Page()
         {
@@ -44,12 +44,22 @@ namespace PelbeRen.Pages.ViolenciaFamiliar
             InitializeComponent();
 
             CargarDatosIniciales();
-            PrepararUsuario();
 
-            // The questionnaire can start before PrepararUsuario has registered a new user. If the
-            // start call fails or returns null, _id_nuevo_cuestionario stays 0 and that 0 is what
-            // the answers are sent with.
-            InciarEncuesta();
+            // The questionnaire starts only after PrepararUsuario has finished. If the start call
+            // fails or returns null, _id_nuevo_cuestionario stays 0 and submission is refused.
+            _tareaIniciarEncuesta = PrepararEIniciarEncuesta();
+        }
+
+        private async Task PrepararEIniciarEncuesta()
+        {
+            try
+            {
+                await PrepararUsuario();
+                await InciarEncuesta();
+            }
+            catch (Exception)
+            {
+            }
         }
 
         /// <summary>
@@ -264,6 +274,18 @@ namespace PelbeRen.Pages.ViolenciaFamiliar
                 || Respuesta9.idRespuesta <= 0)
             {
                 await Xamarin.Forms.Application.Current.MainPage.DisplayAlert("Aviso", "Es necesario completar toda la información", "Ok");
+                return;
+            }
+
+            await _tareaIniciarEncuesta;
+            if (_id_nuevo_cuestionario == 0)
+            {
+                _tareaIniciarEncuesta = PrepararEIniciarEncuesta();
+                await _tareaIniciarEncuesta;
+            }
+            if (_id_nuevo_cuestionario == 0)
+            {
+                await Xamarin.Forms.Application.Current.MainPage.DisplayAlert("Aviso", "No se pudo procesar la solicitud", "Ok");
                 return;
             }
 
