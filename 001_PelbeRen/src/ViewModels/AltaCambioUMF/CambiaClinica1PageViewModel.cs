@@ -7,6 +7,7 @@ using Plugin.FirebaseAnalytics;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading.Tasks;
 using System.Windows.Input;
 using Xamarin.Forms;
 
@@ -96,6 +97,8 @@ namespace PelbeRen.ViewModels.AltaCambioUMF
                     {
                         IsRunning = true;
 
+                        try
+                        {
                         await ServiceClient.GetColoniasAsync(CodigoPostal).ContinueWith(async (respuesta) =>
                         {
                             if (respuesta.Result.status)
@@ -156,7 +159,13 @@ namespace PelbeRen.ViewModels.AltaCambioUMF
                                 IsRunning = false;
                                 await Utils.ShowMessageAsync(respuesta.Result.respuesta.descripcion);
                             }
-                        });
+                        }, TaskScheduler.FromCurrentSynchronizationContext()).Unwrap();
+                        }
+                        catch (Exception)
+                        {
+                            IsRunning = false;
+                            await Utils.ShowMessageAsync("Se presentó un problema al consultar la información del servicio.");
+                        }
                     }
                     SetPageState(AppEnumerators.PageStateEnum.Waiting);
                 }
@@ -311,13 +320,13 @@ namespace PelbeRen.ViewModels.AltaCambioUMF
 
                 // The state and municipality come from the neighborhood record returned with the
                 // postal code, not from a separate choice by the member.
-                var estadoClave = m_ColoniasItems.Find(x => x.cveColonia == SelectedColoniaClave).cveEstado;
+                var estadoClave = m_ColoniasItems.Find(x => x.cveColonia == SelectedColoniaClave)?.cveEstado;
                 var estadoSeleccionado = Estados.Find(x => x.Id == estadoClave);
-                SelectedEstadoClave = estadoSeleccionado.Id;
+                SelectedEstadoClave = estadoSeleccionado?.Id;
 
-                var municipioClave = m_ColoniasItems.Find(x => x.cveColonia == SelectedColoniaClave).cveMunicipio;
+                var municipioClave = m_ColoniasItems.Find(x => x.cveColonia == SelectedColoniaClave)?.cveMunicipio;
                 var municpioSelecciondo = Municipios.Find(x => x.Id == municipioClave);
-                SelectedMunicipioClave = municpioSelecciondo.Id;
+                SelectedMunicipioClave = municpioSelecciondo?.Id;
             }
         }
 
