@@ -1,4 +1,5 @@
 using System;
+using System.Threading.Tasks;
 using System.Windows.Input;
 using Xamarin.Forms;
 using PelbeRen.Entities;
@@ -236,8 +237,8 @@ namespace PelbeRen.ViewModels.AltaCambioUMF
             try
             {
                 SetPageState(AppEnumerators.PageStateEnum.Processing);
-                // The continuation can run off the UI thread, so the property setters below raise
-                // change notifications from that thread. A faulted request makes response.Result
+                // The continuation is scheduled on the caller's synchronization context, so the property
+                // setters below raise change notifications on the UI thread. A faulted request makes response.Result
                 // throw inside the continuation, and the await surfaces that to the catch block
                 // below.
                 await ServiceClient.GetUMFActualAsync(_appModel.InfoSesion.NSS).ContinueWith(response =>
@@ -280,7 +281,7 @@ namespace PelbeRen.ViewModels.AltaCambioUMF
                         _localStorage.SaveLocalData(_appModel);
 
                     }
-                });
+                }, TaskScheduler.FromCurrentSynchronizationContext());
             }
             catch
             {
