@@ -161,8 +161,8 @@ namespace PelbeRen.ViewModels.CHKT
 
             if (mensajes != null)
             {
-                // data[0] is read with no length check, so an empty data array throws.
-                if (mensajes.data[0] != null)
+                // data[0] is read only when the data array has at least one element.
+                if (mensajes.data.Length != 0 && mensajes.data[0] != null)
                 {
                     // The message is cached locally only when the server returns one.
                     _appModel.mensajesCHKT = mensajes;
