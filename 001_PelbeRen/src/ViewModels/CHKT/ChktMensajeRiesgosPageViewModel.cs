@@ -162,32 +162,30 @@ namespace PelbeRen.ViewModels.CHKT
 
             ChktPacienteCuestionarioL b = await ChktServices.GetPacienteCuestionario(App.global.paciente.getId(), "000000000000000000000014").ConfigureAwait(false);
 
-            // The null test is on App.global.pcd, not on the local pcd just fetched, so a null
-            // response here would throw on pcd.data.
-            if (App.global.pcd != null && pcd.data.Length != 0)
+            // The null test is on each response just fetched, so a null response is skipped.
+            if (pcd != null && pcd.data.Length != 0)
             {
                 ultimo_diabetes = DiasTranscurridos(Convert.ToDateTime(pcd.data[0].ultimo_completado));
             }
-            if (App.global.pch != null && pch.data.Length != 0)
+            if (pch != null && pch.data.Length != 0)
             {
                 ultimo_hipertension = DiasTranscurridos(Convert.ToDateTime(pch.data[0].ultimo_completado));
             }
-            if (App.global.pccm != null && pccm.data.Length != 0)
+            if (pccm != null && pccm.data.Length != 0)
             {
                 ultimo_cancermama = DiasTranscurridos(Convert.ToDateTime(pccm.data[0].ultimo_completado));
             }
-            if (App.global.pccp != null && pccp.data.Length != 0)
+            if (pccp != null && pccp.data.Length != 0)
             {
                 ultimo_cancerprostata = DiasTranscurridos(Convert.ToDateTime(pccp.data[0].ultimo_completado));
             }
-            if (App.global.cccr != null && cccr.data.Length != 0)
+            if (cccr != null && cccr.data.Length != 0)
             {
                 ultimo_cancercolon = DiasTranscurridos(Convert.ToDateTime(cccr.data[0].ultimo_completado));
             }
 
-            // The previous colorectal questionnaire is stored in b, but the guard checks
-            // App.global.pccr.
-            if (App.global.pccr != null && b.data.Length != 0)
+            // The previous colorectal questionnaire is stored in b, and the guard checks b.
+            if (b != null && b.data.Length != 0)
             {
                 ultimo_previocancercr = DiasTranscurridos(Convert.ToDateTime(b.data[0].ultimo_completado));
             }
@@ -306,7 +304,10 @@ namespace PelbeRen.ViewModels.CHKT
             }
             else
             {
-                await Application.Current.MainPage.DisplayAlert("CHKT En línea", "No se pudo comunicar con el servidor. Verifique su conexión a internet o intente más tarde.", "Aceptar");
+                Device.BeginInvokeOnMainThread(async () =>
+                {
+                    await Application.Current.MainPage.DisplayAlert("CHKT En línea", "No se pudo comunicar con el servidor. Verifique su conexión a internet o intente más tarde.", "Aceptar");
+                });
             }
             IsRunning = false;
             SetPageState(AppEnumerators.PageStateEnum.Waiting);
