@@ -221,7 +221,10 @@ namespace PelbeRen.ViewModels.CHKT
             }
             else
             {
-                await Application.Current.MainPage.DisplayAlert("CHKT En línea", "No se pudo comunicar con el servidor. Verifique su conexión a internet o intente más tarde.", "Aceptar");
+                Device.BeginInvokeOnMainThread(async () =>
+                {
+                    await Application.Current.MainPage.DisplayAlert("CHKT En línea", "No se pudo comunicar con el servidor. Verifique su conexión a internet o intente más tarde.", "Aceptar");
+                });
             }
             IsRunning = false;
             SetPageState(AppEnumerators.PageStateEnum.Waiting);
