@@ -94,8 +94,8 @@ namespace PelbeRen.ViewModels.CHKTCuestionarios
 
         /// <summary>
         /// Returns null at once when the server gives nothing. The retry dialog runs later on the
-        /// main thread, and its result is assigned to a local the caller no longer sees, so the
-        /// caller must handle null itself.
+        /// main thread, and a retry reloads the whole page through LoadPage, so the caller must
+        /// handle null itself.
         /// </summary>
         async Task<ChktCuestionario> CargaCuestionario(string id)
         {
@@ -110,7 +110,7 @@ namespace PelbeRen.ViewModels.CHKTCuestionarios
                         "No se pudo cargar información del servidor. Verifique su conexión a internet o intente más tarde.",
                         "Reintentar", "Volver"))
                     {
-                        cuestionario = await CargaCuestionario(id);
+                        LoadPage();
                     }
                     else
                     {
