@@ -92,7 +92,7 @@ namespace PelbeRen.ViewModels.CHKTCuestionarios
 
         /// <summary>
         /// Returns null at once when the server gives nothing. The retry dialog runs afterwards,
-        /// and its result never reaches the caller.
+        /// and a retry reloads the whole page through LoadPage.
         /// </summary>
         async Task<ChktCuestionario> CargaCuestionario(string id)
         {
@@ -107,7 +107,7 @@ namespace PelbeRen.ViewModels.CHKTCuestionarios
                         "No se pudo cargar información del servidor. Verifique su conexión a internet o intente más tarde.",
                         "Reintentar", "Volver"))
                     {
-                        cuestionario = await CargaCuestionario(id);
+                        LoadPage();
                     }
                     else
                     {
@@ -176,7 +176,7 @@ namespace PelbeRen.ViewModels.CHKTCuestionarios
             SetPageState(AppEnumerators.PageStateEnum.Processing);
             IsRunning = true;
             Task<ChktPacienteCuestionario> tpc = ChktServices.PostPacienteCuestionario(pc);
-            await tpc;
+            ChktPacienteCuestionario rpc = await tpc;
             //Cruzar
             String parameters = string.Format("?cancercr_alcohol={0}&cancercr_carnes={1}&cancercr_diagnosticado={2}&cancercr_familiares={3}&cancercr_verduras={4}&calcular=1",
                 pbebidasCCR, pcarnesCCR, pintestinoCCR, pfamiliaresCCR, pverdurasCCR);
@@ -184,8 +184,18 @@ namespace PelbeRen.ViewModels.CHKTCuestionarios
                     App.global.paciente.getId(),
                     App.global.paciente.base_cruce.id,
                     parameters);
-            await tbc;
+            BaseCruce rbc = await tbc;
             IsRunning = false;
+            if (rpc == null || rbc == null)
+            {
+                CancerColon_vm = true;
+                SetPageState(AppEnumerators.PageStateEnum.Waiting);
+                await Xamarin.Forms.Application.Current.MainPage.DisplayAlert(
+                        "CHKT En Línea",
+                        "No se pudieron guardar sus respuestas. Verifique su conexión a internet o intente más tarde.",
+                        "Aceptar");
+                return;
+            }
 
             // Marks the questionnaire sequence as finished for the rest of the session.
             App.global.ContinuarCuestionarios = false;
