@@ -112,8 +112,8 @@ namespace PelbeRen.ViewModels.CHKTCuestionarios
             ChktCuestionario resultado = await ChktServices.GetCuestionario(id);
             if (resultado == null)
             {
-                // Dialogs must be shown on the UI thread. This call does not wait for the user's
-                // choice.
+                // Dialogs must be shown on the UI thread. This call waits for the user's choice.
+                var eleccion = new TaskCompletionSource<ChktCuestionario>();
                 Device.BeginInvokeOnMainThread(async () =>
                 {
                     bool answer = await Application.Current.MainPage.DisplayAlert(
@@ -122,15 +122,17 @@ namespace PelbeRen.ViewModels.CHKTCuestionarios
                     );
                     if (answer)
                     {
-                        resultado = await CargaCuestionario(id);
+                        eleccion.SetResult(await CargaCuestionario(id));
                     }
                     else
                     {
                         // Choosing "Volver" leaves the page, because the questions cannot be shown
                         // without the server data.
                         await this.inavigation.PopAsync();
+                        eleccion.SetResult(null);
                     }
                 });
+                resultado = await eleccion.Task;
             }
             return resultado;
         }
@@ -186,8 +188,17 @@ namespace PelbeRen.ViewModels.CHKTCuestionarios
             IsRunning = true;
 
             // The result record needs the id the server gives the new patient-questionnaire, so it
-            // must be posted after this call. A null response here throws.
+            // must be posted after this call. A null response stops the save here.
             ChktPacienteCuestionario pcuestionario = await ChktServices.PostPacienteCuestionario(pacuestionario);
+            if (pcuestionario == null)
+            {
+                CancerMama = true;
+                IsRunning = false;
+                SetPageState(AppEnumerators.PageStateEnum.Waiting);
+                await Application.Current.MainPage.DisplayAlert("CHKT En Línea",
+                    "No se pudo cargar información del servidor. Verifique su conexión a internet o intente más tarde.", "Aceptar");
+                return;
+            }
             await ChktServices.PostResultados(new Resultados
             {
                 fecha_completado = DateTime.Now.ToString("u"),
