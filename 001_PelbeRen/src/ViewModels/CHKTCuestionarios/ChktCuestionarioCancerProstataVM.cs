@@ -121,7 +121,7 @@ namespace PelbeRen.ViewModels.CHKTCuestionarios
                     );
                     if (answer)
                     {
-                        resultado = await CargaCuestionario(id);
+                        LoadPage();
                     }
                     else
                     {
