@@ -96,9 +96,8 @@ namespace PelbeRen.ViewModels.CHKTCuestionarios
         }
 
         /// <summary>
-        /// Returns null at once when the first fetch fails. The retry dialog runs on the main
-        /// thread after this method has already returned, so the value a retry loads is assigned
-        /// only to the local variable and never reaches the caller.
+        /// When the first fetch fails, it waits for the retry dialog on the main thread and
+        /// returns what the retry loads, or null when the patient chooses to go back.
         /// </summary>
         private async Task<ChktCuestionario> CargaCuestionario(String id)
         {
@@ -106,6 +105,7 @@ namespace PelbeRen.ViewModels.CHKTCuestionarios
             if (cuestionario == null)
             {
                 //Reintentos por conexión a internet
+                var reintento = new TaskCompletionSource<ChktCuestionario>();
                 Device.BeginInvokeOnMainThread(async () =>
                 {
 
@@ -114,15 +114,17 @@ namespace PelbeRen.ViewModels.CHKTCuestionarios
                     bool resultado = await Application.Current.MainPage.DisplayAlert("CHKT En línea", "No se pudo cargar información del servidor. Verifique su conexión a internet o intente más tarde.", "Reintentar", "Volver");
                     if (resultado)
                     {
-                        cuestionario = await CargaCuestionario(id);
+                        reintento.SetResult(await CargaCuestionario(id));
                     }
                     else
                     {
+                        reintento.SetResult(null);
                         await inavigation.PopAsync();
                     }
 
 
                 });
+                cuestionario = await reintento.Task;
 
             }
 
@@ -179,8 +181,15 @@ namespace PelbeRen.ViewModels.CHKTCuestionarios
             IsRunning = true;
             // The completion record has to be posted before the results, because the results are
             // keyed by the id the server returns for it. If the post fails and cpc or cpc.data is
-            // null, the next lines throw inside an async void method.
+            // null, the page goes back to waiting and the patient is told to try again.
             ChktPacienteCuestionario cpc = await ChktServices.PostPacienteCuestionario(pc);
+            if (cpc == null || cpc.data == null)
+            {
+                IsRunning = false;
+                SetPageState(AppEnumerators.PageStateEnum.Waiting);
+                await Application.Current.MainPage.DisplayAlert("CHKT En Línea", "No se pudo guardar la información en el servidor. Verifique su conexión a internet o intente más tarde.", "Aceptar");
+                return;
+            }
 
             Resultados c = new Resultados();
             c.fecha_completado = DateTime.Now.ToString("u");
@@ -575,21 +584,24 @@ namespace PelbeRen.ViewModels.CHKTCuestionarios
             if (cuestionario == null)
             {
                 //Reintentos por conexión a internet
+                var reintento = new TaskCompletionSource<ChktCuestionario>();
                 Device.BeginInvokeOnMainThread(async () =>
                 {
 
                     bool resultado = await Application.Current.MainPage.DisplayAlert("CHKT En línea", "No se pudo cargar información del servidor. Verifique su conexión a internet o intente más tarde.", "Reintentar", "Volver");
                     if (resultado)
                     {
-                        cuestionario = await CargaCuestionario(id);
+                        reintento.SetResult(await CargaCuestionario(id));
                     }
                     else
                     {
+                        reintento.SetResult(null);
                         await inavigation.PopAsync();
                     }
 
 
                 });
+                cuestionario = await reintento.Task;
 
             }
 
@@ -635,6 +647,13 @@ namespace PelbeRen.ViewModels.CHKTCuestionarios
             SetPageState(AppEnumerators.PageStateEnum.Processing);
             IsRunning = true;
             ChktPacienteCuestionario cpc = await ChktServices.PostPacienteCuestionario(pc);
+            if (cpc == null || cpc.data == null)
+            {
+                IsRunning = false;
+                SetPageState(AppEnumerators.PageStateEnum.Waiting);
+                await Application.Current.MainPage.DisplayAlert("CHKT En Línea", "No se pudo guardar la información en el servidor. Verifique su conexión a internet o intente más tarde.", "Aceptar");
+                return;
+            }
 
             Resultados c = new Resultados();
             c.fecha_completado = DateTime.Now.ToString("u");
