@@ -91,12 +91,12 @@ namespace PelbeRen.ViewModels.CHKTCuestionarios
             if (cuestionario == null)
             {
                 // The alert is queued and not awaited, so this call returns null at once. A
-                // retry's result lands only in the captured local and never reaches the caller.
+                // retry reloads the whole page, which assigns the new result to icuestionario.
                 Device.BeginInvokeOnMainThread(async () =>
                 {
                     if (await App.Current.MainPage.DisplayAlert("CHKT En línea", "No se pudo cargar información del servidor. Verifique su conexión a internet o intente más tarde.", "Reintentar", "Volver"))
                     {
-                        cuestionario = await CargaCuestionario(id);
+                        LoadPage();
                     }
                     else
                     {
@@ -121,8 +121,7 @@ namespace PelbeRen.ViewModels.CHKTCuestionarios
             icuestionario = await CargaCuestionario("000000000000000000000003");
 
             // A null here means the first download failed and the retry/back alert was only
-            // queued. The page stays in Processing and the texts stay empty, because a later retry
-            // result is never assigned back to icuestionario.
+            // queued. The page stays in Processing until a retry reloads it.
             if (icuestionario == null)
             {
                 return;
