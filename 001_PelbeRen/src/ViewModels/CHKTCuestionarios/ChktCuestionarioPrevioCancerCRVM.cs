@@ -82,17 +82,20 @@ namespace PelbeRen.ViewModels.CHKTCuestionarios
 
             if (cuestionario == null)
             {
+                var reintento = new TaskCompletionSource<ChktCuestionario>();
                 Device.BeginInvokeOnMainThread(async () =>
                 {
                     if (await App.Current.MainPage.DisplayAlert("CHKT En línea", "No se pudo cargar información del servidor. Verifique su conexión a internet o intente más tarde.", "Reintentar", "Volver"))
                     {
-                        cuestionario = await CargaCuestionario(id);
+                        reintento.SetResult(await CargaCuestionario(id));
                     }
                     else
                     {
                         await inavigation.PopAsync();
+                        reintento.SetResult(null);
                     }
                 });
+                cuestionario = await reintento.Task;
             }
             return cuestionario;
         }
