@@ -66,9 +66,8 @@ namespace PelbeRen.ViewModels.CHKTFase4
             vTextoExtra = bTextoExtra;
 
             Setup(navigation);
-            // "Yes" sends the answer "1.0" for the first question's field name. There is no
-            // try/catch and no null check on the reply, so a null response is saved and passed on
-            // to the navigation.
+            // "Yes" sends the answer "1.0" for the first question's field name. If the call fails
+            // or the reply is empty, the stored patient is kept and the page stays where it is.
             SiPageCommand = new Command(async () =>
             {
                 //contestar a cuestionario
@@ -84,8 +83,16 @@ namespace PelbeRen.ViewModels.CHKTFase4
                 _appModel.pacienteCHKT.cuestionarioContestado = cuestionarioContestado;
                 _localStorage.SaveLocalData(_appModel);
                 //enviar respuesta
-                var resp = await ServiceClient.ChktNavegacion(_appModel.pacienteCHKT);
-                _appModel.pacienteCHKT = resp;
+                try
+                {
+                    var resp = await ServiceClient.ChktNavegacion(_appModel.pacienteCHKT);
+                    if (resp?.paciente == null) return;
+                    _appModel.pacienteCHKT = resp;
+                }
+                catch (Exception)
+                {
+                    return;
+                }
                 _localStorage.SaveLocalData(_appModel);
 
                 Page npPage1 = Classes.CHKTFase4.NavegacionCHKT.Navegacion();
@@ -107,8 +114,16 @@ namespace PelbeRen.ViewModels.CHKTFase4
                 _appModel.pacienteCHKT.cuestionarioContestado = cuestionarioContestado;
                 _localStorage.SaveLocalData(_appModel);
                 //enviar respuesta
-                var resp = await ServiceClient.ChktNavegacion(_appModel.pacienteCHKT);
-                _appModel.pacienteCHKT = resp;
+                try
+                {
+                    var resp = await ServiceClient.ChktNavegacion(_appModel.pacienteCHKT);
+                    if (resp?.paciente == null) return;
+                    _appModel.pacienteCHKT = resp;
+                }
+                catch (Exception)
+                {
+                    return;
+                }
                 _localStorage.SaveLocalData(_appModel);
 
                 Page npPage1 = Classes.CHKTFase4.NavegacionCHKT.Navegacion();
