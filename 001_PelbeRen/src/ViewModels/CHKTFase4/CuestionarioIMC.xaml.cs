@@ -150,13 +150,13 @@ namespace PelbeRen.ViewModels.CHKTFase4
                     _appModel.pacienteCHKT.cuestionarioContestado = cuestionarioContestado;
                     _localStorage.SaveLocalData(_appModel);
 
-                    // The reply is stored even if it is null; the screen only moves on when it is
-                    // not null.
+                    // The reply replaces the stored patient only when it carries one (a failed
+                    // call brings an empty reply); the screen only moves on then.
                     var resp = await ServiceClient.ChktNavegacion(_appModel.pacienteCHKT);
-                    _appModel.pacienteCHKT = resp;
+                    _appModel.pacienteCHKT = resp?.paciente != null ? resp : _appModel.pacienteCHKT;
                     _localStorage.SaveLocalData(_appModel);
 
-                    if (resp != null)
+                    if (resp?.paciente != null)
                     {
                         //load data in model
                         _appModel.pacienteCHKT = resp;
