@@ -386,14 +386,14 @@ switch (contador)
 				// which page NavegacionCHKT opens.
 				PacienteChkt navegacion = await Classes.ServiceClient.ChktNavegacion(_appModel.pacienteCHKT);
 				
-				// Stored and saved before the null check, so a null reply also replaces
-				// pacienteCHKT locally.
-				_appModel.pacienteCHKT = navegacion;	
+				// Stored and saved before the null check; a reply without the patient (a failed
+				// call) keeps the current pacienteCHKT locally.
+				_appModel.pacienteCHKT = navegacion?.paciente != null ? navegacion : _appModel.pacienteCHKT;	
 				
 				_localStorage.SaveLocalData(_appModel);
 
-				// On a null reply no page is opened and the screen stays where it is.
-				if (navegacion != null)
+				// On such a reply no page is opened and the screen stays where it is.
+				if (navegacion?.paciente != null)
 				{
 
 					_appModel.pacienteCHKT = navegacion;
@@ -420,6 +420,14 @@ switch (contador)
 			catch (Exception e)
 			{
 				var error = e.Message;
+				SetPageState(PageStateEnum.Waiting);
+				try
+				{
+					await Xamarin.Forms.Application.Current.MainPage.DisplayAlert("CHKT En línea", "Ocurrió un error, intente de nuevo.", "Aceptar");
+				}
+				catch (Exception)
+				{
+				}
 			}
 		}
 
