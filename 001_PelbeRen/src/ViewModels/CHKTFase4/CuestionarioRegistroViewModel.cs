@@ -118,7 +118,7 @@ namespace PelbeRen.ViewModels.CHKTFase4
 
                     enombre = _appModel.pacienteCHKT.paciente.nomNombre;
                     eapaterno = _appModel.pacienteCHKT.paciente.refApellidoPaterno;
-                    eamaterno = _appModel.pacienteCHKT.paciente.refApellidoMaterno;
+                    eamaterno = _appModel.pacienteCHKT.paciente.refApellidoMaterno ?? "";
                     // The stored date is parsed with the es-MX culture, so day comes before month,
                     // for example "05/03/1990" is 5 March 1990.
                     efnacimiento =
@@ -214,12 +214,12 @@ namespace PelbeRen.ViewModels.CHKTFase4
                     _appModel.pacienteCHKT.cuestionarioContestado = respuestaC;
                     ilocalStorage.SaveLocalData(_appModel);
                     PacienteChkt paciente = await ServiceClient.ChktNavegacion(_appModel.pacienteCHKT);
-                    // The service result is stored and saved even when it is null, which replaces
-                    // pacienteCHKT in local storage with null.
-                    _appModel.pacienteCHKT = paciente;
+                    // The service result replaces pacienteCHKT only when it carries the patient, so
+                    // the stored one is kept when the call fails or returns nothing.
+                    _appModel.pacienteCHKT = paciente?.paciente != null ? paciente : _appModel.pacienteCHKT;
                     ilocalStorage.SaveLocalData(_appModel);
 
-                    if (paciente != null)
+                    if (paciente?.paciente != null)
                     {
                         _appModel.pacienteCHKT = paciente;
                         ilocalStorage.SaveLocalData(_appModel);
@@ -230,6 +230,11 @@ namespace PelbeRen.ViewModels.CHKTFase4
                         await inavigation.PushAsync(continuarCHKT);
 
                         SetPageState(AppEnumerators.PageStateEnum.Waiting);
+                    }
+                    else
+                    {
+                        await App.Current.MainPage.DisplayAlert("CHKT En Línea",
+                            "No fue posible continuar, intente de nuevo", "Aceptar");
                     }
                 }
             }
