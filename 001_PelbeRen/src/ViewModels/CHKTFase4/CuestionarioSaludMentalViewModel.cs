@@ -149,12 +149,12 @@ namespace PelbeRen.ViewModels.CHKTFase4
                     _localStorage.SaveLocalData(_appModel);
                     
 	                PacienteChkt paciente = await ServiceClient.ChktNavegacion(_appModel.pacienteCHKT);
-                    // A null reply is stored and saved as well, and in that case the screen does
-                    // not navigate.
-                    _appModel.pacienteCHKT = paciente;
+                    // A reply without the patient (a failed call) keeps the stored state, and in
+                    // that case the screen does not navigate.
+                    _appModel.pacienteCHKT = paciente?.paciente != null ? paciente : _appModel.pacienteCHKT;
                     _localStorage.SaveLocalData(_appModel);
 
-                    if (paciente != null)
+                    if (paciente?.paciente != null)
                     {
                         _appModel.pacienteCHKT = paciente;
                         _localStorage.SaveLocalData(_appModel);
