@@ -55,9 +55,11 @@ namespace PelbeRen.ViewModels.CHKTFase4
             ContinuarCommand = new Command(async () =>
             {
 
-                // The reply is stored without a null check, so a failed call saves a null
-                // pacienteCHKT before navigation tries to run.
+                // When the call brings no reply, the stored pacienteCHKT is kept and the
+                // page stays where it is.
                 var response = await ServiceClient.ChktNavegacion(_appModel.pacienteCHKT);
+                if (response?.paciente == null)
+                    return;
 
 
 
