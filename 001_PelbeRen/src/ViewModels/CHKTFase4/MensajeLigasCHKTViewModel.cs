@@ -80,20 +80,31 @@ namespace PelbeRen.ViewModels.CHKTFase4
                 GarbagePageCollector.RemoveAllPages(navigation);
             });
 
-            // The reply is saved without a null check before the next page is built, as on the
-            // other message screens.
+            // The reply is saved only when it carries the patient, before the next page is built.
             ContinuarCommand = new Command(async () =>
             {
                 SetPageState(AppEnumerators.PageStateEnum.Processing);
-                var response = await ServiceClient.ChktNavegacion(_appModel.pacienteCHKT);
+                try
+                {
+                    var response = await ServiceClient.ChktNavegacion(_appModel.pacienteCHKT);
 
-                _appModel.pacienteCHKT = response;
-                _localStorage.SaveLocalData(_appModel);
-                var page = NavegacionCHKT.Navegacion();
+                    if (response?.paciente != null)
+                    {
+                        _appModel.pacienteCHKT = response;
+                        _localStorage.SaveLocalData(_appModel);
+                        var page = NavegacionCHKT.Navegacion();
 
-                await inavigation.PushAsync(page);
-
-                SetPageState(AppEnumerators.PageStateEnum.Waiting);
+                        await inavigation.PushAsync(page);
+                    }
+                }
+                catch (Exception exp)
+                {
+                    var messageEx = exp.Message;
+                }
+                finally
+                {
+                    SetPageState(AppEnumerators.PageStateEnum.Waiting);
+                }
             });
 
 
