@@ -398,6 +398,11 @@ namespace PelbeRen.ViewModels
             catch (Exception ex)
             {
                 string _err = ex.Message;
+                Device.BeginInvokeOnMainThread(async () =>
+                {
+                    await Xamarin.Forms.Application.Current.MainPage.DisplayAlert("CHKT En línea", "No se pudo cargar información del servidor. Verifique su conexión a internet o intente más tarde.", "Aceptar");
+                    SetPageState(AppEnumerators.PageStateEnum.Waiting);
+                });
             }
 
         }
@@ -469,7 +474,7 @@ namespace PelbeRen.ViewModels
                     App.recordatorio.consultorio = App.global.cita_enfermeria.data.consultorio;
                     App.recordatorio.detalles = App.global.cita_enfermeria.data.detalles;
                 }
-                else if (App.global.status_notificacion == NotificacionStatusEnum.PrimeraVisita)
+                else if (App.global.status_notificacion == NotificacionStatusEnum.PrimeraVisita && App.global.paciente.recordatorio != null)
                 {
                     // The "u" format gives a universal sortable string such as "2024-03-15
                     // 08:30:00Z". It does not convert time zones, so the local value is simply
@@ -478,13 +483,13 @@ namespace PelbeRen.ViewModels
                     App.recordatorio.consultorio = App.global.paciente.recordatorio.consultorio;
                     App.recordatorio.detalles = App.global.paciente.recordatorio.detalles;
                 }
-                else if (App.global.status_notificacion == NotificacionStatusEnum.CitaLaboratorio)
+                else if (App.global.status_notificacion == NotificacionStatusEnum.CitaLaboratorio && App.global.paciente.recordatorio != null)
                 {
                     App.recordatorio.fecha = App.global.paciente.recordatorio.fecha.ToString("u");
                     App.recordatorio.consultorio = App.global.paciente.recordatorio.consultorio;
                     App.recordatorio.detalles = App.global.paciente.recordatorio.detalles;
                 }
-                else if (App.global.status_notificacion == NotificacionStatusEnum.CitaMedico)
+                else if (App.global.status_notificacion == NotificacionStatusEnum.CitaMedico && App.global.paciente.recordatorio != null)
                 {
                     App.recordatorio.fecha = App.global.paciente.recordatorio.fecha.ToString("u");
                     App.recordatorio.consultorio = App.global.paciente.recordatorio.consultorio;
@@ -492,7 +497,7 @@ namespace PelbeRen.ViewModels
                 }
 
                 // The reminder can be null here, and then no alert or overwrite happens. Note that
-                // the status branches above dereference it without this check.
+                // the status branches above check it themselves before reading it.
                 if (App.global.paciente.recordatorio != null)
                 {
                     if (App.global.paciente.recordatorio.alertas)
@@ -724,6 +729,11 @@ namespace PelbeRen.ViewModels
             catch(Exception _ex)
             {
                 string _err = _ex.Message;
+                Device.BeginInvokeOnMainThread(() =>
+                {
+                    Utils.ShowMessage("No se pudo cargar información del servidor. Verifique su conexión a internet o intente más tarde.");
+                    SetPageState(AppEnumerators.PageStateEnum.Waiting);
+                });
             }
         }
 
