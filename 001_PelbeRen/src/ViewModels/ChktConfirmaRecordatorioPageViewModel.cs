@@ -64,10 +64,11 @@ namespace PelbeRen.ViewModels
 
             if (App.global.paciente.recordatorio == null)
             {
-                // An empty reminder is created before the POST so the lines that copy the server
-                // result have an object to fill.
-                App.global.paciente.recordatorio = new Recordatorio();
+                // An empty reminder is created after a successful POST so the lines that copy the
+                // server result have an object to fill.
                 result = await ChktServices.PostRecordatorio(App.recordatorio.paciente_id, App.recordatorio);
+                if (result.data != null)
+                    App.global.paciente.recordatorio = new Recordatorio();
             }
             else
             {
@@ -108,9 +109,13 @@ namespace PelbeRen.ViewModels
             // =======================================
             // Actualizar estatus de herramienta CHKT
             // =======================================
-            if (App.global.status_notificacion == Enumerators.NotificacionStatusEnum.StatusInicial)
+            if (result.data == null)
             {
-                // The step moves on even when the save failed. Each "programar" step goes to its
+                // A failed save keeps the current step so a retry repeats it.
+            }
+            else if (App.global.status_notificacion == Enumerators.NotificacionStatusEnum.StatusInicial)
+            {
+                // The step moves on only when the save worked. Each "programar" step goes to its
                 // appointment step, and every other step returns to PrimeraVisita.
                 App.global.status_notificacion = Enumerators.NotificacionStatusEnum.PrimeraVisita;
             }
