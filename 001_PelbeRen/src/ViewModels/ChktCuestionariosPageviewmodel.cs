@@ -189,28 +189,31 @@ namespace PelbeRen.ViewModels
         }
 
         /// <summary>
-        /// Fetches one questionnaire by id. When the server returns null, this method returns null
-        /// at once, and the caller stops filling the page. The retry-or-back alert is only queued
-        /// on the main thread and is answered after this method has already returned.
+        /// Fetches one questionnaire by id. When the server returns null, the retry-or-back alert
+        /// is queued on the main thread and this method waits for the answer. A retry returns the
+        /// reloaded questionnaire. "Volver" returns null, and the caller stops filling the page.
         /// </summary>
         private async Task<ChktCuestionario> CargaCuestionario(string id)
         {
             ChktCuestionario respuesta = await ChktServices.GetCuestionario(id);
             if (respuesta == null)
             {
+                var espera = new TaskCompletionSource<ChktCuestionario>();
                 Device.BeginInvokeOnMainThread(async () => {
                     if (await Application.Current.MainPage.DisplayAlert("CHKT En línea", "No se pudo cargar información del servidor. Verifique su conexión a internet o intente más tarde.", "Reintentar", "Volver"))
                     {
-                        // The reload happens inside the queued lambda. Its result goes only to the
-                        // local `respuesta`, after the outer method has returned.
-                        respuesta = await CargaCuestionario(id);
+                        // The reload happens inside the queued lambda. Its result is handed back
+                        // to the waiting outer call.
+                        espera.SetResult(await CargaCuestionario(id));
                     }
                     else
                     {
                         // Choosing "Volver" leaves this page instead of waiting.
                         await inavigation.PopAsync();
+                        espera.SetResult(null);
                     }                    
                 });
+                respuesta = await espera.Task;
             }
             return respuesta;
         }
@@ -902,7 +905,7 @@ namespace PelbeRen.ViewModels
                         App.@global.ContinuarCuestionarios = false;
                         Descripcion = "No hay más cuestionarios";
                         await App.Current.MainPage.DisplayAlert("CHKT En Línea", "Sus respuestas se han almacenado correctamente.", "Aceptar");
-                        await inavigation.PushAsync(new ChktMensajeResultadoPage(false));
+                        await inavigation.PushAsync(new ChktMensajeResultadoPage(true, true));
                     }
                     else
                     {
@@ -914,6 +917,11 @@ namespace PelbeRen.ViewModels
             }
             else if (cancerprostata_vm == true)
             {
+                if ((pvejigaCP_vm == -1) || (porinarCP_vm == -1) || (pdetenerCP_vm == -1) || (pdemorarCP_vm == -1) || (pdebilCP_vm == -1) || (pesforzarseCP_vm == -1) || (plevantadoCP_vm == -1))
+                {
+                    await App.Current.MainPage.DisplayAlert("CHKT En Línea", "Conteste todas las preguntas", "Aceptar");
+                    return;
+                }
                 cancerprostata_vm = false;
                 PacienteCuestionario cuestionario = new PacienteCuestionario();
                 cuestionario.paciente_id = App.@global.paciente.getId();
@@ -1101,9 +1109,9 @@ namespace PelbeRen.ViewModels
                 respuestaPrevio = 1;
                 cancerprostata_vm = false;
                 cancermama_vm = false;
-                previocancer_vm = false;
                 MensajeCancer = true;
                 Continuar();
+                previocancer_vm = false;
                 App.@global.CuestionarioCancerProstataPrevio = true;
                 App.@global.CuestionarioCancerMamaPrevio = true;
             }
