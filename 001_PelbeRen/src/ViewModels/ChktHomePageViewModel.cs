@@ -269,14 +269,15 @@ namespace PelbeRen.ViewModels
                     }
                 }
 
-                // The page returns to Waiting only on the success path; the catch leaves it in
-                // Processing.
+                // The page returns to Waiting here on the success path; the catch also returns it
+                // to Waiting.
                 this.SetPageState(AppEnumerators.PageStateEnum.Waiting);
             }
             catch (Exception ex)
             {
                 var message = ex.Message;
                 btnAgendarVisible = true;
+                this.SetPageState(AppEnumerators.PageStateEnum.Waiting);
             }
         }
 
