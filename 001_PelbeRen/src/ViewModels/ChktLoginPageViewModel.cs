@@ -352,11 +352,17 @@ namespace PelbeRen.ViewModels
                 }
                 catch
                 {
-                    // The generic unavailability message is shown only when no service description
-                    // was received. Otherwise the exception ends the attempt without a message.
+                    // The generic unavailability message is shown when no service description was
+                    // received. Otherwise a general error message is shown and the form is reset.
                     if (App.global.personaCHKT == null || String.IsNullOrEmpty(App.global.personaCHKT.descripcion))
                     {
                         await Application.Current.MainPage.DisplayAlert("CHKT En línea", "Por el momento los servicios CHKT no se encuentran disponibles, inténtalo más tarde.", "Aceptar");
+                        IsRunning = false;
+                        SetPageState(AppEnumerators.PageStateEnum.Waiting);
+                    }
+                    else
+                    {
+                        await Application.Current.MainPage.DisplayAlert("CHKT En línea", "Ocurrió un error al procesar la información, inténtalo más tarde.", "Aceptar");
                         IsRunning = false;
                         SetPageState(AppEnumerators.PageStateEnum.Waiting);
                     }
