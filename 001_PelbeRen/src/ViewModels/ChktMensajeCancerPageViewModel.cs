@@ -6,6 +6,7 @@ using PelbeRen.Entities;
 using PelbeRen.Classes;
 using Plugin.FirebaseAnalytics;
 using System.Collections.Generic;
+using System.Linq;
 using PelbeRen.Interfaces;
 
 namespace PelbeRen.ViewModels
@@ -123,10 +124,10 @@ namespace PelbeRen.ViewModels
             bProgramaRecordatorioVisible = false;
             bContinuarCuestionariosVisible = false;
             mensaje = await ChktServices.GetMensaje(App.global.msj);
-            if (mensaje != null)
+            if (mensaje != null && mensaje.data.Any())
             {
                 // The text is cached and shown only when the first entry exists. An empty data
-                // array throws here rather than reaching the alert.
+                // array goes to the alert below.
                 if (mensaje.data[0] != null)
                 {
                     _appModel.mensajesCHKT = mensaje;
