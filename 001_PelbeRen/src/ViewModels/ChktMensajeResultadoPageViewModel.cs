@@ -596,7 +596,10 @@ namespace PelbeRen.ViewModels
                         {
                             // Only when both responses are null does this branch show the
                             // connection alert. It does not navigate away.
-                            await Application.Current.MainPage.DisplayAlert("CHKT En línea", "No se pudo comunicar con el servidor. Verifique su conexión a internet o intente más tarde.", "Aceptar");
+                            Device.BeginInvokeOnMainThread(async () =>
+                            {
+                                await Application.Current.MainPage.DisplayAlert("CHKT En línea", "No se pudo comunicar con el servidor. Verifique su conexión a internet o intente más tarde.", "Aceptar");
+                            });
                         }
                     }
                 }
