@@ -106,7 +106,7 @@ namespace PelbeRen.ViewModels
                 App.global.cita_enfermeria.data = new Entities.ChktCita();
                 App.global.cita_enfermeria.data.consultorio = App.global.paciente.consultorio;
                 App.global.cita_enfermeria.data.detalles = "";
-                App.global.cita_enfermeria.data.fecha = DateTime.Now.ToString();
+                App.global.cita_enfermeria.data.fecha = DateTime.Now.ToString("yyyy-MM-dd'T'HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture);
             }
             // Added to a date's midnight to make the limit inclusive of that whole day.
             TimeSpan horaFinalDiaLocal = new(23, 59, 59);
