@@ -135,9 +135,11 @@ namespace PelbeRen.ViewModels
             // record; sex and birth date come from the ID code alone.
             if (string.IsNullOrEmpty(App.global.personaCHKT.persona.nss) && !App.global.personaCHKT.persona.status)
             {
+                string curpSesion = string.IsNullOrEmpty(App.global.paciente.curp) ? _appModel.InfoSesion.CURP : App.global.paciente.curp;
+
                 // Character 11 of the ID code (index 10) holds the sex letter; "M" maps to Mujer
                 // and any other letter to Hombre.
-                if (App.global.paciente.curp.Substring(10, 1) == "M")
+                if (curpSesion.Substring(10, 1) == "M")
                     SelectedSexo = "Mujer";
                 else
                     SelectedSexo = "Hombre";
@@ -145,7 +147,7 @@ namespace PelbeRen.ViewModels
                 // Characters 5 to 10 hold the birth date as yyMMdd, for example "850314" gives 14
                 // March 1985. The two-digit year is expanded by the invariant calendar's century
                 // rule, and a code shorter than 10 characters makes Substring throw.
-                efnacimiento = Convert.ToDateTime(DateTime.ParseExact(App.global.paciente.curp.Substring(4, 6), "yyMMdd", System.Globalization.CultureInfo.InvariantCulture));
+                efnacimiento = Convert.ToDateTime(DateTime.ParseExact(curpSesion.Substring(4, 6), "yyMMdd", System.Globalization.CultureInfo.InvariantCulture));
 
             }
             else
