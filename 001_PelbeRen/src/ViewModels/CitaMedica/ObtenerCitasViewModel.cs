@@ -317,7 +317,7 @@ namespace PelbeRen.ViewModels.CitaMedica
                             await _navigation.PushAsync(new HomePage());
                         }
                     }
-                    else
+                    else if (!noData && !respNull)
                     {
                         Utils.ShowMessageAsync("Servicio temporalmente no disponible. Intenta más tarde.");
                         await _navigation.PushAsync(new HomePage());
@@ -334,8 +334,8 @@ namespace PelbeRen.ViewModels.CitaMedica
             }
             finally
             {
-                // Runs after the body as well, so a timeout or null result shows its message and
-                // pushes HomePage in addition to any earlier navigation.
+                // Runs after the body as well; a timeout or null result shows its message and
+                // pushes HomePage only here.
                 if (noData)
                 {
                     Utils.ShowMessageAsync("El servidor esta tardando mas de lo normal. Intenta más tarde.");
