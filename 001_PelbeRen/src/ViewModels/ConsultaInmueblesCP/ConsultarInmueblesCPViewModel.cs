@@ -196,9 +196,11 @@ namespace PelbeRen.ViewModels.ConsultaInmueblesCP
                 GarbagePageCollector.RemoveAllPages(navigation);
             });
 
-            // There is no try/catch here, so a failed call leaves the page in Processing.
+            // A failed call is caught below and returns the page to Waiting.
             BuscarCommand = new Command(async (b) =>
             {
+                try
+                {
                     // Names shorter than 5 characters or containing a point are rejected before
                     // the page goes busy. A null name would throw.
                     if (NombreInmueble.Length < 5 || NombreInmueble.Contains("."))
@@ -227,6 +229,13 @@ namespace PelbeRen.ViewModels.ConsultaInmueblesCP
                         Utils.ShowMessageAsync("Es necesario capturar un nombre de inmueble.");
                     }
                     SetPageState(AppEnumerators.PageStateEnum.Waiting);
+                }
+                catch (Exception ex)
+                {
+                    string error = ex.Message;
+                    Utils.ShowMessage("El servidor esta tardando más de lo normal. Intenta más tarde.");
+                    SetPageState(AppEnumerators.PageStateEnum.Waiting);
+                }
             });
         }
 
