@@ -180,9 +180,9 @@ namespace PelbeRen.ViewModels.Discapacitados
                     MostrarOrigenDificultad = false;
                 } else
                 {
-                    // Any real difficulty other than 4 needs an origin too, so the question stays
-                    // unanswered until an origin above 0 is chosen.
-                    EsRespondida = false;
+                    // Any real difficulty other than 4 needs an origin too, so the question counts
+                    // as answered only while an origin above 0 is selected.
+                    EsRespondida = respuestaOrigenDificultad > 0;
                     MostrarOrigenDificultad = true;
 
                 }
