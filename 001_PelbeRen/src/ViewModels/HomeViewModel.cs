@@ -140,8 +140,7 @@ namespace PelbeRen.ViewModels
                             model.idImagen = item.idImagen;
                             model.imgOut = item.imgOut;
                             // imgOut must be valid Base64; a null or malformed value throws here,
-                            // and the catch below then silently ends the whole load, leaving the
-                            // menu unbuilt.
+                            // and the catch below then ends the carousel load and builds the menu.
                             byte[] Base64Stream = Convert.FromBase64String(item.imgOut);
                             // The factory runs each time the image is loaded, so it returns a new
                             // stream over the same decoded bytes instead of one stream that would
@@ -210,13 +209,16 @@ namespace PelbeRen.ViewModels
 
                     }
                 }
-                // The menu is built only after the carousel work completes; if anything above
-                // throws, the catch swallows it and Options is never set.
+                // The menu is built after the carousel work completes; if anything above
+                // throws, the catch logs it and builds the menu instead.
                 InitAsync();
 
             }catch (Exception ex)
             {
                 var message = ex.Message;
+                System.Diagnostics.Debug.WriteLine(ex);
+                if (Options == null)
+                    InitAsync();
             }
             Acr.UserDialogs.UserDialogs.Instance.HideLoading(); 
         }
