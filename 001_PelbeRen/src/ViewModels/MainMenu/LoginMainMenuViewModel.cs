@@ -134,6 +134,7 @@ namespace PelbeRen.ViewModels.MainMenu
                     if (persona.persona.status)
                     {
                         _appModel.InfoSesion.Correo= CorreoElectronico;
+                        _appModel.InfoSesion.RecordarSesion = RecordarSesion;
                         _appModel.InfoSesion.CURP = CURP;
                         _appModel.InfoSesion.NSS = persona.persona.nss;
                         _appModel.InfoSesion.PersonaNombre = string.Format("{0} {1} {2}", persona.persona.nombre, persona.persona.primerApellido, persona.persona.segundoApellido);
