@@ -492,9 +492,12 @@ namespace PelbeRen.ViewModels.MainMenu
             _appModel = _localStorage.ReadLocalData();
 
             Citas respCitas = await ServiceClient.CitasAsync(_appModel.InfoSesion.NSS.Substring(0,10),"1");
-            _appModel.citasCarnet = respCitas;
-            _appModel.citasCarnet.fechaupdt = DateTime.Today.ToString();
-            _localStorage.SaveLocalData(_appModel);
+            if (respCitas != null)
+            {
+                _appModel.citasCarnet = respCitas;
+                _appModel.citasCarnet.fechaupdt = DateTime.Today.ToString();
+                _localStorage.SaveLocalData(_appModel);
+            }
             return respCitas;
 
         }
