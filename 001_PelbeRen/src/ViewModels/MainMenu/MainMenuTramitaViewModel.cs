@@ -60,7 +60,7 @@ namespace PelbeRen.ViewModels.MainMenu
 
             ConsultaNSSPageCommand = new Command(async () =>
             {
-                if (string.IsNullOrEmpty(_appModel.InfoSesion.NSS))
+                if (string.IsNullOrEmpty(_appModel?.InfoSesion?.NSS))
                 {
                     await _navigation.PushAsync(new ConsultaCURPPage(AppEnumerators.ModoLogin.ObtenConsultaNSS, AppEnumerators.Acceso.Normal));
                 }
@@ -71,7 +71,7 @@ namespace PelbeRen.ViewModels.MainMenu
             });
             VigenciaPageCommand = new Command(async () =>
             {
-                if (string.IsNullOrEmpty(_appModel.InfoSesion.NSS))
+                if (string.IsNullOrEmpty(_appModel?.InfoSesion?.NSS))
                 {
                     await _navigation.PushAsync(new ConsultaCURPPage(AppEnumerators.ModoLogin.ConsultaVigencia, AppEnumerators.Acceso.Normal));
                 }
@@ -82,7 +82,7 @@ namespace PelbeRen.ViewModels.MainMenu
             });
             AltaClinicaPageCommand = new Command(async () =>
             {
-                if (string.IsNullOrEmpty(_appModel.InfoSesion.NSS))
+                if (string.IsNullOrEmpty(_appModel?.InfoSesion?.NSS))
                 {
                     await _navigation.PushAsync(new ConsultaCURPPage(AppEnumerators.ModoLogin.AltaCambioClinica, AppEnumerators.Acceso.Normal));
                 }
@@ -94,7 +94,7 @@ namespace PelbeRen.ViewModels.MainMenu
 
             RPCIPageCommand = new Command(async () =>
             {
-                if (string.IsNullOrEmpty(_appModel.InfoSesion.NSS))
+                if (string.IsNullOrEmpty(_appModel?.InfoSesion?.NSS))
                 {
                     await _navigation.PushAsync(new ConsultaCURPPage(AppEnumerators.ModoLogin.RPCI, AppEnumerators.Acceso.Normal));
                 }
