@@ -99,7 +99,7 @@ namespace PelbeRen.ViewModels.MenuNavegacion
         }
         async void RPCI()
         {
-            if (_appModel != null && string.IsNullOrEmpty(_appModel.InfoSesion.NSS))
+            if (_appModel == null || string.IsNullOrEmpty(_appModel.InfoSesion.NSS))
             {
                 await navigation.PushAsync(new ConsultaCURPPage(AppEnumerators.ModoLogin.RPCI, AppEnumerators.Acceso.Normal));
             }
