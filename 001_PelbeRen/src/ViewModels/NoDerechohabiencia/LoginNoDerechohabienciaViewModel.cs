@@ -170,11 +170,12 @@ namespace PelbeRen.ViewModels.NoDerechohabiencia
                     {
                         // Matching is done on the upper-cased description, so the service text's
                         // casing does not matter, but its wording must stay the same.
-                        if (persona.descripcion.ToUpper().Contains("LA PERSONA NO CUENTA CON NSS")) 
+                        if (!string.IsNullOrEmpty(persona.descripcion) && persona.descripcion.ToUpper().Contains("LA PERSONA NO CUENTA CON NSS")) 
                         {
-                            // A person without an NSS is still saved, with the NSS left as it was,
+                            // A person without an NSS is still saved, with the NSS cleared,
                             // so the info page can show the no-coverage view and offer the
                             // certificate.
+                            _appModel.InfoSesion.NSS = string.Empty;
                             _appModel.InfoSesion.PersonaNombre = string.Format("{0} {1} {2}", persona.persona.nombre, persona.persona.primerApellido, persona.persona.segundoApellido);
                             _appModel.RespuestaPersona.respuesta = new ResPersona();
                             _appModel.RespuestaPersona.respuesta.persona = persona.persona;
@@ -184,13 +185,13 @@ namespace PelbeRen.ViewModels.NoDerechohabiencia
 
                             await _navigation.PushAsync(new NoDerechohabienciaInfoPage());
                         }
-                        else if (persona.descripcion.ToUpper().Contains("LOS DATOS REGISTRADOS EN EL DRARONO ASOCIADOS A LA CURP"))
+                        else if (!string.IsNullOrEmpty(persona.descripcion) && persona.descripcion.ToUpper().Contains("LOS DATOS REGISTRADOS EN EL DRARONO ASOCIADOS A LA CURP"))
                         {
                             Utils.ShowMessageAsync("Los datos registrados en el DRARONO asociados a la CURP presentan inconsistencias. Para resolverlos acude a tu Subdelegación. Más información al 800 000 00 00");
                         }
                         else
                         {
-                            Utils.ShowMessageAsync(persona.descripcion);
+                            Utils.ShowMessageAsync(string.IsNullOrEmpty(persona.descripcion) ? "Ocurrió un error, intenta más tarde." : persona.descripcion);
                         }
                     }
                     
