@@ -137,15 +137,25 @@ namespace PelbeRen.ViewModels.NoDerechohabiencia
                 // without escaping.
                 var uri = new Uri(URL_CONSTANCIA + string.Format("nombre={0}&apPaterno={1}&apMaterno={2}&fecNacimiento={3}&desEntidadNac={4}&sexo={5}&nss=NO%20APLICA&curp={6}", _appModel.RespuestaPersona.respuesta.persona.nombre, _appModel.RespuestaPersona.respuesta.persona.primerApellido, _appModel.RespuestaPersona.respuesta.persona.segundoApellido, _appModel.RespuestaPersona.respuesta.persona.fechaNacimiento.Substring(8, 2) + "/" + _appModel.RespuestaPersona.respuesta.persona.fechaNacimiento.Substring(5, 2) + "/" + _appModel.RespuestaPersona.respuesta.persona.fechaNacimiento.Substring(0, 4), _appModel.InfoSesion.CURP.Substring(11, 2), _appModel.RespuestaPersona.respuesta.persona.sexo == "H" ? "HOMBRE" : "MUJER", _appModel.InfoSesion.CURP));
                 var httpClient = new HttpClient();
-                var streamAsync = await httpClient.GetStreamAsync(uri);
-                // The response is copied into memory first because SaveAndView takes the whole
-                // stream.
-                using (var stream = new MemoryStream())
+                try
                 {
-                    await streamAsync.CopyToAsync(stream);
-                    await CrossXamarinFormsSaveOpenPDFPackage.Current.SaveAndView("ConstanciaNoDerechohabiencia_"+date+".pdf", "application/pdf", stream, PDFOpenContext.InApp);
+                    var streamAsync = await httpClient.GetStreamAsync(uri);
+                    // The response is copied into memory first because SaveAndView takes the whole
+                    // stream.
+                    using (var stream = new MemoryStream())
+                    {
+                        await streamAsync.CopyToAsync(stream);
+                        await CrossXamarinFormsSaveOpenPDFPackage.Current.SaveAndView("ConstanciaNoDerechohabiencia_"+date+".pdf", "application/pdf", stream, PDFOpenContext.InApp);
+                    }
                 }
-                SetPageState(AppEnumerators.PageStateEnum.Waiting);
+                catch (Exception)
+                {
+                    Utils.ShowMessage("No fue posible descargar la constancia, intente más tarde.");
+                }
+                finally
+                {
+                    SetPageState(AppEnumerators.PageStateEnum.Waiting);
+                }
             });
         }
 
