@@ -172,11 +172,11 @@ namespace PelbeRen.ViewModels.NuevoViolenciaFamiliar
 
                             _localStorage.SaveLocalData(_appModel);
                         }
-                        else if (
+                        else if (res_persona.descripcion != null && (
                             res_persona.descripcion.ToUpper().Contains("LOS DATOS REGISTRADOS EN EL DRARONO ASOCIADOS A LA CURP")
                             || res_persona.descripcion.ToUpper().Contains("LA PERSONA NO CUENTA CON NSS")
                             || res_persona.descripcion.Contains("The server encountered an unexpected condition which prevented it from fulfilling the request")
-                            )
+                            ))
                         {
                             _appModel.InfoSesion.CURP = CURP;
                             _appModel.InfoSesion.Correo = CorreoElectronico;
@@ -184,7 +184,7 @@ namespace PelbeRen.ViewModels.NuevoViolenciaFamiliar
                         }
                         else
                         {
-                            Utils.ShowMessageAsync(res_persona.descripcion);
+                            Utils.ShowMessageAsync(res_persona.descripcion ?? "No fue posible validar tus datos. Intenta más tarde.");
                             SetPageState(AppEnumerators.PageStateEnum.Waiting);
                             return;
                         }
