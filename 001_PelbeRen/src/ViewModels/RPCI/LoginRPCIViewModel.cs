@@ -76,6 +76,8 @@ namespace PelbeRen.ViewModels.RPCI
                     return;
                 }
                 SetPageState(PageStateEnum.Processing);
+                try
+                {
                     // A result of 1 sends the user back home without going through the NSS lookup
                     // below.
                     int st = await res.ValidaResgistroArco(CURP, CorreoElectronico);
@@ -157,9 +159,15 @@ namespace PelbeRen.ViewModels.RPCI
                                 }
                             }
                             // Waiting is restored only on this path; the result-1 path leaves the
-                            // page after going home, and a failed call leaves it in Processing.
+                            // page after going home, and a failed call restores it in the handler below.
                             SetPageState(PageStateEnum.Waiting);
                         }
+                }
+                catch (System.Exception)
+                {
+                    Utils.ShowMessageAsync("Ocurrió un error al consultar el servicio. Intenta más tarde.");
+                    SetPageState(PageStateEnum.Waiting);
+                }
             });
         }
         #endregion
