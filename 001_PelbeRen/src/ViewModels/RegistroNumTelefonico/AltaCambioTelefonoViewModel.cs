@@ -103,9 +103,9 @@ namespace PelbeRen.ViewModels.RegistroNumTelefonico
                             }
                             else
                             {
-                                // When the code cannot be sent, the stored number is cleared, not
-                                // the pending one.
-                                _appModel.InfoSesion.numTel = "";
+                                // When the code cannot be sent, the pending number is cleared, not
+                                // the stored one.
+                                _appModel.InfoSesion.numTelNew = "";
                                 _localStorage.SaveLocalData(_appModel);
                                 var aux = Utils.ShowMessageAsync("Servicio temporalmente no disponible. Intenta más tarde.").ConfigureAwait(false);
                             }
