@@ -129,14 +129,14 @@ namespace PelbeRen.ViewModels.SemanasCotizadas
                         await _navigation.PushAsync(new SemanasCotizadasInfoPage());
                     }
                    
-                    else if(personaRes.descripcion.ToUpper().Contains("LOS DATOS REGISTRADOS EN EL DRARONO ASOCIADOS A LA CURP"))
+                    else if(!string.IsNullOrEmpty(personaRes.descripcion) && personaRes.descripcion.ToUpper().Contains("LOS DATOS REGISTRADOS EN EL DRARONO ASOCIADOS A LA CURP"))
                     {
                         Utils.ShowMessageAsync("Los datos registrados en el DRARONO asociados a la CURP presentan inconsistencias."
                             + " Para resolverlos acude a tu Subdelegación. Más información al 800 000 00 00");
                     }
                     else
                     {
-                        Utils.ShowMessageAsync(personaRes.descripcion);
+                        Utils.ShowMessageAsync(string.IsNullOrEmpty(personaRes.descripcion) ? "Ocurrió un error, intenta más tarde." : personaRes.descripcion);
                     }
 
                 }
