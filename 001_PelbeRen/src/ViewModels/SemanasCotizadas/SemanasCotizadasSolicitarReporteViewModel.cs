@@ -116,8 +116,9 @@ namespace PelbeRen.ViewModels.SemanasCotizadas
             }
             catch
             {
-                // Any failure gets this timeout message and the state stays Processing.
+                // Any failure gets this timeout message and the state returns to Waiting.
                 Utils.ShowMessageAsync("El servidor esta tardando más de lo normal. Intenta más tarde.");
+                SetPageState(AppEnumerators.PageStateEnum.Waiting);
             }
         }
         public bool repDetallado
