@@ -45,9 +45,8 @@ namespace PelbeRen.Classes.ValidacionesCHKT
         /// </summary>
         public bool Resultado()
         {
-            // CalcularUltimoResultados is async void but contains no await, so it runs to
-            // completion synchronously before the checks.
-            CalcularUltimoResultados();
+            // A completion date that cannot be parsed yields false, as in IsResultado.
+            try { CalcularUltimoResultados(); } catch (Exception) { return false; }
             if ((!App.global.diag_Diabetes && ultimo_diabetes <= 30)
                            || (!App.global.diag_Hipertension && ultimo_hipertension <= 30)
                            || ((App.global.paciente.sexo == "Mujer") && !App.global.diag_CancerMama && ultimo_cancermama <= 30)
@@ -60,7 +59,7 @@ namespace PelbeRen.Classes.ValidacionesCHKT
 
             return false;
         }
-        public async void CalcularUltimoResultados()
+        public void CalcularUltimoResultados()
         {
             if (App.global.pca != null)
             {
