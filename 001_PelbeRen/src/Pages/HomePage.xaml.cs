@@ -71,7 +71,7 @@ namespace PelbeRen.Pages
                 // later.
                 await Task.WhenAny(timeoutTask, Task.Delay(25000, cts.Token)).ContinueWith((t) =>
                 {
-                    if (!timeoutTask.IsCompleted)
+                    if (timeoutTask.Status != TaskStatus.RanToCompletion)
                     {
                         noData = true;
                     }
