@@ -84,26 +84,29 @@ namespace PelbeRen.ViewModels.CHKTCuestionarios
         }
 
         /// <summary>
-        /// Returns null straight away when loading fails; the retry or pop runs later on the main
-        /// thread, and its result never reaches the caller.
+        /// When loading fails, waits for the retry-or-back alert: a retry returns the reloaded
+        /// questionnaire, "Volver" pops the page and returns null.
         /// </summary>
         private async Task<ChktCuestionario> CargaCuestionario(string id)
         {
             ChktCuestionario cuestionario = await ChktServices.GetCuestionario(id);
             if (cuestionario == null)
             {
+                var reintento = new TaskCompletionSource<ChktCuestionario>();
                 Device.BeginInvokeOnMainThread(async () =>
                 {
                     if (await Application.Current.MainPage.DisplayAlert("CHKT En línea", "No se pudo cargar información del servidor. Verifique su conexión a internet o intente más tarde.", "Reintentar", "Volver"))
                     {
-                        cuestionario = await CargaCuestionario(id);
+                        reintento.SetResult(await CargaCuestionario(id));
                     }
                     else
                     {
                         await inavigation.PopAsync();
+                        reintento.SetResult(null);
                     }
 
                 });
+                cuestionario = await reintento.Task;
             }
             return cuestionario;
         }
