@@ -297,12 +297,11 @@ namespace PelbeRen.ViewModels.CHKTFase4
 
                     var response = await ServiceClient.ChktNavegacion(_appModel.pacienteCHKT);
 
-                    // The reply is stored before the null check. A null reply therefore replaces
-                    // pacienteCHKT with null in storage.
-                    _appModel.pacienteCHKT = response;
+                    // A reply without the patient (a failed call) keeps the stored pacienteCHKT.
+                    _appModel.pacienteCHKT = response?.paciente != null ? response : _appModel.pacienteCHKT;
                     _localStorage.SaveLocalData(_appModel);
 
-                    if (response != null)
+                    if (response?.paciente != null)
                     {
                         _appModel.pacienteCHKT = response;
                         _localStorage.SaveLocalData(_appModel);
