@@ -514,13 +514,13 @@ namespace PelbeRen.ViewModels.CHKTFase4
                     _appModel.pacienteCHKT.cuestionarioContestado = cuestionarioContestado;
                     _localStorage.SaveLocalData(_appModel);
 
-                    // The service reply replaces pacienteCHKT and is saved even when it is null;
-                    // the null check below only decides whether to move to the next step.
+                    // A reply without the patient (a failed call) keeps the stored pacienteCHKT;
+                    // the check below decides whether to move to the next step.
                     var resp = await ServiceClient.ChktNavegacion(_appModel.pacienteCHKT);
-                    _appModel.pacienteCHKT = resp;
+                    _appModel.pacienteCHKT = resp?.paciente != null ? resp : _appModel.pacienteCHKT;
                     _localStorage.SaveLocalData(_appModel);
 
-                    if (resp != null)
+                    if (resp?.paciente != null)
                     {
                         //load data in model
                         _appModel.pacienteCHKT = resp;
