@@ -56,7 +56,11 @@ namespace PelbeRen.ViewModels.CHKTFase4
             {
                 SetPageState(AppEnumerators.PageStateEnum.Processing);
                 var response = await ServiceClient.ChktNavegacion(_appModel.pacienteCHKT);
-
+                if (response?.paciente == null)
+                {
+                    SetPageState(AppEnumerators.PageStateEnum.Waiting);
+                    return;
+                }
                 _appModel.pacienteCHKT = response;
                 _localStorage.SaveLocalData(_appModel);
                 var page = NavegacionCHKT.Navegacion();
