@@ -89,6 +89,11 @@ namespace PelbeRen.ViewModels.CHKTFase4
                     // saved at once, so the flag checked below is the server's value, not the one
                     // just set.
                     PacienteChkt pacienteCHKT = await ServiceClient.ChktNavegacion(_appModel.pacienteCHKT);
+                    if (pacienteCHKT?.paciente == null)
+                    {
+                        SetPageState(AppEnumerators.PageStateEnum.Waiting);
+                        return;
+                    }
                     _appModel.pacienteCHKT= pacienteCHKT;
                     _localStorage.SaveLocalData(_appModel);
 
