@@ -33,6 +33,17 @@ namespace PelbeRen.Tests
             Assert.Contains(Maria, AppHost.Shown());
             var sesion = new LocalStorage().ReadLocalData().InfoSesion;
             Assert.Equal((Maria, MariaNss, MariaCorreo), (sesion.CURP, sesion.NSS, sesion.Correo));
+
+            // On her first visit with no reminder booked yet, the welcome still finishes loading.
+            var a = AppHost.Server.Store.PacienteChkt(Maria);
+            a.Estatus = "primeraVisita";
+            try
+            {
+                Login(Maria, MariaCorreo);
+                AppHost.WaitFor<ChktBienvenidaPage>();
+                AppHost.Pump(() => Vm<ChktBienvenidaPageViewModel>().IsWaiting);
+            }
+            finally { a.Estatus = "statusInicial"; }
         }
 
         [Fact]

@@ -85,6 +85,10 @@ namespace PelbeRen.Tests
             Assert.Equal("04007812078", Vm.NSS);
             var sesion = new LocalStorage().ReadLocalData().InfoSesion;
             Assert.Equal(("04007812078", Jose, "jose.martinez@correo.example"), (sesion.NSS, sesion.CURP, sesion.Correo));
+
+            // Back on the sign-in page, it takes input again.
+            Host.Run(async () => await AppHost.Top.Navigation.PopAsync());
+            Assert.True(AppHost.WaitFor<LoginModuloPage>().FindByName<Button>("btnIniciar").IsEnabled);
         }
 
         [Fact]
