@@ -14,7 +14,7 @@ static class Canalmovil
     public static void Map(Rutas r)
     {
         var st = r.St;
-        // #1, #2 and #67 (the disability module asks api.example for the same route).
+        // NSS by CURP, also the ARCO request (the disability module asks api.example for the same route).
         r.Get(H + " api.example", "/apimobile-listablanca/v3/derechohabientes/{curp}", q => NssPorCurp(st, q));
         r.Get(H, "/mscmov-blanca-borrar-arco/v1/amt/obtenerListaBlanca/{curp}", q =>
         {
@@ -29,7 +29,7 @@ static class Canalmovil
                 ? J(new { code = "200", description = "Registro eliminado de la lista blanca." })
                 : J(new { code = "404", description = "La CURP no se encuentra en la lista blanca." }, 404));
 
-        // #5-#9 catalogues and clinics.
+        // Catalogues and clinics.
         r.Get(H, "/apimobile-catalogos/v3/umfs", q => q.Q("tipoOperacion") == "consultarParaAltaCambioUmf" ? Inmuebles(st, q) : UmfsPorCp(st, q));
         r.Get(H, "/apimobile-catalogos/v3/colonias", q =>
         {
@@ -45,7 +45,7 @@ static class Canalmovil
             return list.Count == 0 ? NoContent() : J(list.Select(m => new { cveMunicipio = m.Cve, descripcion = m.Nombre }));
         });
 
-        // #10 assigned clinic; #12-#14 NSS assignment, clinic registration and change; #11 procedure check.
+        // Assigned clinic; NSS assignment, clinic registration and change; procedure check.
         r.Get(H, "/apimobile-derechohabiente/v3/derechohabientes/{nss}", q =>
         {
             var p = st.PorNss(q.R("nss"));
@@ -64,7 +64,7 @@ static class Canalmovil
         });
         r.Post(H, "/apimobile-tramite/v3/tramites/{tramite}", q => ValidarTramite(st, q));
 
-        // #15, #17 e-mails (the app counts only a 204 as sent); #16 validity.
+        // E-mails (the app counts only a 204 as sent); validity.
         r.Post(H, "/apimobile-utilerias/v3/utilerias", q =>
         {
             var p = st.PorCurp(q.B("curp"));
@@ -95,10 +95,10 @@ static class Canalmovil
                            vigenteHasta = (si ? DateTime.Today.AddMonths(2) : DateTime.Today.AddMonths(-1)).ToString("dd/MM/yyyy") });
         });
 
-        // #18 facilities around a point.
+        // Facilities around a point.
         r.Get(H, "/apiMobile/v1/inmuebles", q => Instalaciones(st, q));
 
-        // #19 contribution weeks, v3: a token, then the report request (sent by e-mail).
+        // Contribution weeks, v3: a token, then the report request (sent by e-mail).
         const string sc = "/mscmov-semcotizadas/msamid-semanascotizadas/v3/certificacion/";
         r.Post(H, sc + "getToken", q =>
         {
@@ -117,7 +117,7 @@ static class Canalmovil
             return J(new { clave = "00", mensaje = $"Tu reporte de semanas cotizadas fue enviado a {q.B("correo")}." });
         });
 
-        // #57-#60 phone token, registered phone and photo (paths as ServiciosRest builds them).
+        // Phone token, registered phone and photo (paths as ServiciosRest builds them).
         r.Post(H, "/apimobile-token/v3/tokens", q =>
         {
             var id = q.B("identificador")?.Trim();

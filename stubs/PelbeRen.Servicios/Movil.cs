@@ -15,7 +15,7 @@ static class Movil
     public static void Map(Rutas r)
     {
         var st = r.St;
-        // #20 and #68 (the disability module asks api.example for the same route).
+        // Validity and family group (the disability module asks api.example for the same route).
         r.Get(H + " api.example", Osb + "esvigente/{**datos}", q => EsVigente(st, Pseudo(q.Tail("/esvigente/"))));
         r.Get(H, Osb + "consultadisponibilidad/{**datos}", q =>
         {
@@ -71,7 +71,7 @@ static class Movil
             st.canceladas.Add(cita);
             return J(new { codigoError = "0", mensajeError = "La cita fue cancelada." });
         });
-        // #27 unit name by budget key (plain parameter, not Base64).
+        // Unit name by budget key (plain parameter, not Base64).
         r.Get(H, Osb + "presupuestalUnidad/{cve}", q =>
         {
             var c = st.PorClave(q.R("cve"));
@@ -79,7 +79,7 @@ static class Movil
                              : J(new { codigoError = "0", descError = "", descPresupuestal = c.Nombre });
         });
 
-        // #26 preventive-medicine / dental agenda: success is a body WITHOUT "respuesta"; 204 when nothing is free.
+        // Preventive-medicine / dental agenda: success is a body WITHOUT "respuesta"; 204 when nothing is free.
         r.Get(H, "/api-agenda/v1/citas", q =>
         {
             var c = st.PorClave(q.Q("cvePresupuestal"));

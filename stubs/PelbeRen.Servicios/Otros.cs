@@ -12,7 +12,7 @@ static class Otros
     public static void Map(Rutas r)
     {
         var st = r.St;
-        // ---- HPV (#53-#55) ----
+        // ---- HPV ----
         const string vph = "msvph-consulta-apmid-prod.cloudapps.drarono.gob.mx";
         r.Get(vph, "/msvph-consulta/v1/vph/validanss/{nss}", q =>
         {
@@ -39,7 +39,7 @@ static class Otros
                            resultadoPDF = Convert.ToBase64String(MakePdf("RESULTADO DE LA PRUEBA DE VPH", p.NombreCompleto, $"Folio {v.Folio}", $"Fecha {v.Fecha}", $"Resultado: {v.Resultado}")) });
         });
 
-        // ---- disability census on api.example (#61-#66, #69; #67 and #68 are mapped with their hosts) ----
+        // ---- disability census on api.example (its person and validity routes are mapped with their hosts) ----
         const string api = "api.example";
         r.Get(api, "/Instituciones/api/catalogos/get-instituciones", q => Listado(st.D.Instituciones));
         r.Get(api, "/Escolaridad/api/catalogos/get-escolaridades", q => Listado(st.D.Escolaridades));
@@ -94,7 +94,7 @@ static class Otros
                           nss = p.Nss ?? "", primerApellido = p.PrimerApellido, segundoApellido = p.SegundoApellido, sexo = p.Sexo } });
         });
 
-        // ---- carousel and magazines (#71, #72) ----
+        // ---- carousel and magazines ----
         r.Get("carousel-cms.example", "/apmid-cms/v1/carrusel/consultarCarrusels", q =>
         {
             var hoy = DateTime.Today.ToString("yyyy-MM-dd");
@@ -106,7 +106,7 @@ static class Otros
             J(st.D.Revistas.OrderByDescending(x => x.Anio).ThenByDescending(x => Array.IndexOf(Store.Meses, x.Mes))
                 .Select(x => new { idRevista = x.Id, edicion = x.Edicion, mes = x.Mes, anio = x.Anio, descripcion = x.Descripcion, link = x.Link, imgOut = x.Img })));
 
-        // ---- certificate of no entitlement (#70) ----
+        // ---- certificate of no entitlement ----
         const string ws = "/mscmov-derechohabiencia-rest/derechohabiencia/v1/ws/";
         r.Get("mobile-api.example", ws + "obtenerConstanciaExpose", q =>
         {

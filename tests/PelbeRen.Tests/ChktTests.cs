@@ -21,7 +21,7 @@ namespace PelbeRen.Tests
     {
         const string Maria = "LOHG850721MDFPRD04", MariaNss = "12038512344", MariaCorreo = "maria.lopez@correo.example";
 
-        // ---- J1 login, J2 registration, J11 privacy notice ----
+        // ---- login, registration, privacy notice ----
 
         [Fact]
         public void LoginByCurpAndEmailOpensTheWelcomeWithTheSession()
@@ -105,7 +105,7 @@ namespace PelbeRen.Tests
             AppHost.WaitFor<ChktLoginPage>();
         }
 
-        // ---- J3 welcome, J4 pregnancy question, J6 messages, J7 home, J8 charts ----
+        // ---- welcome, pregnancy question, messages, home, charts ----
 
         [Fact]
         public void WelcomeShowsTheSessionThenSendsAWomanWithoutDiagnosesToThePregnancyQuestion()
@@ -180,7 +180,7 @@ namespace PelbeRen.Tests
             Assert.Contains("centro de salud", AppHost.Shown());
         }
 
-        // ---- J5 risk questionnaires ----
+        // ---- risk questionnaires ----
 
         [Fact]
         public void ManAnswersEveryRiskQuestionnaireAndGetsHisRisks()
@@ -230,7 +230,7 @@ namespace PelbeRen.Tests
             Assert.Equal(("86", "Ninguno", "2", "3"), (a.Respuestas["peso"], a.Respuestas["padresH"], a.Respuestas["levantadoCPR"], a.Respuestas["cancercr_verduras"]));
         }
 
-        // ---- J9 reminders ----
+        // ---- reminders ----
 
         [Fact]
         public void PatientWithHerDiagnosesSeesHerResultAndBooksHerLabReminder()
@@ -267,7 +267,7 @@ namespace PelbeRen.Tests
             Assert.Equal((dia.ToString("yyyyMMdd"), "citaLaboratorio"), (a.FechaAtencionLab, a.Estatus));
         }
 
-        // ---- J10 server-driven flow for 15-19 year olds ----
+        // ---- server-driven flow for 15-19 year olds ----
 
         [Fact]
         public void TeenagerGoesThroughTheServerDrivenCheckUpToHerResultsByEmail()
