@@ -517,8 +517,6 @@ namespace PelbeRen.ViewModels.CHKTFase4
                     // A reply without the patient (a failed call) keeps the stored pacienteCHKT;
                     // the check below decides whether to move to the next step.
                     var resp = await ServiceClient.ChktNavegacion(_appModel.pacienteCHKT);
-                    _appModel.pacienteCHKT = resp?.paciente != null ? resp : _appModel.pacienteCHKT;
-                    _localStorage.SaveLocalData(_appModel);
 
                     if (resp?.paciente != null)
                     {

@@ -83,16 +83,9 @@ namespace PelbeRen.ViewModels.CHKTFase4
                 _appModel.pacienteCHKT.cuestionarioContestado = cuestionarioContestado;
                 _localStorage.SaveLocalData(_appModel);
                 //enviar respuesta
-                try
-                {
-                    var resp = await ServiceClient.ChktNavegacion(_appModel.pacienteCHKT);
-                    if (resp?.paciente == null) return;
-                    _appModel.pacienteCHKT = resp;
-                }
-                catch (Exception)
-                {
-                    return;
-                }
+                var resp = await ServiceClient.ChktNavegacion(_appModel.pacienteCHKT);
+                if (resp?.paciente == null) return;
+                _appModel.pacienteCHKT = resp;
                 _localStorage.SaveLocalData(_appModel);
 
                 Page npPage1 = Classes.CHKTFase4.NavegacionCHKT.Navegacion();
@@ -114,16 +107,9 @@ namespace PelbeRen.ViewModels.CHKTFase4
                 _appModel.pacienteCHKT.cuestionarioContestado = cuestionarioContestado;
                 _localStorage.SaveLocalData(_appModel);
                 //enviar respuesta
-                try
-                {
-                    var resp = await ServiceClient.ChktNavegacion(_appModel.pacienteCHKT);
-                    if (resp?.paciente == null) return;
-                    _appModel.pacienteCHKT = resp;
-                }
-                catch (Exception)
-                {
-                    return;
-                }
+                var resp = await ServiceClient.ChktNavegacion(_appModel.pacienteCHKT);
+                if (resp?.paciente == null) return;
+                _appModel.pacienteCHKT = resp;
                 _localStorage.SaveLocalData(_appModel);
 
                 Page npPage1 = Classes.CHKTFase4.NavegacionCHKT.Navegacion();

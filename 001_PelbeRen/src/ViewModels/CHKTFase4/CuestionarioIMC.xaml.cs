@@ -153,8 +153,6 @@ namespace PelbeRen.ViewModels.CHKTFase4
                     // The reply replaces the stored patient only when it carries one (a failed
                     // call brings an empty reply); the screen only moves on then.
                     var resp = await ServiceClient.ChktNavegacion(_appModel.pacienteCHKT);
-                    _appModel.pacienteCHKT = resp?.paciente != null ? resp : _appModel.pacienteCHKT;
-                    _localStorage.SaveLocalData(_appModel);
 
                     if (resp?.paciente != null)
                     {

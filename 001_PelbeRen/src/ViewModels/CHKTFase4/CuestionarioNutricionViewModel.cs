@@ -385,14 +385,9 @@ switch (contador)
 				// The service returns the patient state for the next step; that state decides
 				// which page NavegacionCHKT opens.
 				PacienteChkt navegacion = await Classes.ServiceClient.ChktNavegacion(_appModel.pacienteCHKT);
-				
-				// Stored and saved before the null check; a reply without the patient (a failed
-				// call) keeps the current pacienteCHKT locally.
-				_appModel.pacienteCHKT = navegacion?.paciente != null ? navegacion : _appModel.pacienteCHKT;	
-				
-				_localStorage.SaveLocalData(_appModel);
 
-				// On such a reply no page is opened and the screen stays where it is.
+				// A reply without the patient (a failed call) keeps the current pacienteCHKT;
+				// then no page is opened and the screen stays where it is.
 				if (navegacion?.paciente != null)
 				{
 

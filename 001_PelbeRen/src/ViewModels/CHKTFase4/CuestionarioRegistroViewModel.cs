@@ -216,9 +216,6 @@ namespace PelbeRen.ViewModels.CHKTFase4
                     PacienteChkt paciente = await ServiceClient.ChktNavegacion(_appModel.pacienteCHKT);
                     // The service result replaces pacienteCHKT only when it carries the patient, so
                     // the stored one is kept when the call fails or returns nothing.
-                    _appModel.pacienteCHKT = paciente?.paciente != null ? paciente : _appModel.pacienteCHKT;
-                    ilocalStorage.SaveLocalData(_appModel);
-
                     if (paciente?.paciente != null)
                     {
                         _appModel.pacienteCHKT = paciente;

@@ -151,9 +151,6 @@ namespace PelbeRen.ViewModels.CHKTFase4
 	                PacienteChkt paciente = await ServiceClient.ChktNavegacion(_appModel.pacienteCHKT);
                     // A reply without the patient (a failed call) keeps the stored state, and in
                     // that case the screen does not navigate.
-                    _appModel.pacienteCHKT = paciente?.paciente != null ? paciente : _appModel.pacienteCHKT;
-                    _localStorage.SaveLocalData(_appModel);
-
                     if (paciente?.paciente != null)
                     {
                         _appModel.pacienteCHKT = paciente;

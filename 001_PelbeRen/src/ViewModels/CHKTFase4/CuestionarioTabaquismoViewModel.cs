@@ -298,9 +298,6 @@ namespace PelbeRen.ViewModels.CHKTFase4
                     var response = await ServiceClient.ChktNavegacion(_appModel.pacienteCHKT);
 
                     // A reply without the patient (a failed call) keeps the stored pacienteCHKT.
-                    _appModel.pacienteCHKT = response?.paciente != null ? response : _appModel.pacienteCHKT;
-                    _localStorage.SaveLocalData(_appModel);
-
                     if (response?.paciente != null)
                     {
                         _appModel.pacienteCHKT = response;
