@@ -2751,7 +2751,8 @@ namespace PelbeRen.Classes
 
                     string content = await GetRequestAsync(ServiciosRest.Servicios.RECISuscripcion, page);
 
-                    result = JsonConvert.DeserializeObject<RECISuscrito>(content);
+                    // An empty body parses to null; the callers read the reply's fields.
+                    result = JsonConvert.DeserializeObject<RECISuscrito>(content) ?? new RECISuscrito();
 
                 }
                 catch (WebException e)

@@ -370,7 +370,7 @@ namespace PelbeRen.Pages
             else if (menu.Title == "Incapacidad por Maternidad")
             {
                 List<object> url = new List<object>();
-                url.Add("http://tspi.example/maternidad-web-movil/incapacidad/registro");
+                url.Add("https://tspi.example/maternidad-web-movil/incapacidad/registro");
 
                 displayPage = (Page)Activator.CreateInstance(typeof(COVID.WebViewPage), url[0]);
                 Detail = new NavigationPage(displayPage);
@@ -424,15 +424,16 @@ namespace PelbeRen.Pages
                     else
                     {
                         // The registration page opens only when the message matches this exact
-                        // text; any other unsubscribed message leaves displayPage null when the
-                        // NavigationPage is built below.
+                        // text; any other unsubscribed message leaves displayPage null, and the
+                        // current page stays, as in the other RPCI entries.
                         if (modelReciSuscrito.message == "El trabajador no se encuentra suscrito al programa RECI")
                         {
                             displayPage = (Page)Activator.CreateInstance(typeof(RPCI.RegistroRPCIPage));
                         }
                     }
                 }
-                Detail = new NavigationPage(displayPage);
+                if (displayPage != null)
+                    Detail = new NavigationPage(displayPage);
             }
             else if (menu.Title == "Registro de discapacidad")
             {

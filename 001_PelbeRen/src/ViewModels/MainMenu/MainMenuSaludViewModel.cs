@@ -78,7 +78,7 @@ namespace PelbeRen.ViewModels.MainMenu
 
             MaternidadPageCommand = new Command(() =>
             {
-                _navigation.PushAsync(new WebViewPage("http://maternidad.example/maternidad-web-movil/incapacidad/registro"));
+                _navigation.PushAsync(new WebViewPage("https://maternidad.example/maternidad-web-movil/incapacidad/registro"));
             });
 
             CarnetOncologiaPageCommand = new Command(async () =>
