@@ -320,12 +320,12 @@ namespace PelbeRen.ViewModels
                                             Utils.ShowMessage("Los datos registrados en el DRARONO asociados a la CURP presentan inconsistencias. Para resolverlos acude a tu subdelegación. Más información al 800 555 01 00");
                                             _appModel.InfoSesion.CURP = curp;
                                             _appModel.InfoSesion.Correo = email;
-                                            // The NSS and name are cleared so that later checks on
-                                            // InfoSesion.NSS skip the insured-only menu refresh.
-                                            // The user still continues to the patient lookup.
+                                            // The NSS, name and person are cleared so that later
+                                            // checks on InfoSesion.NSS skip the insured-only menu
+                                            // refresh. The user still continues to the patient lookup.
                                             _appModel.InfoSesion.NSS = "";
                                             _appModel.InfoSesion.PersonaNombre = "";
-                                            _appModel.RespuestaPersona = null;
+                                            _appModel.RespuestaPersona = new RespuestaPersona();
                                             ilocalStorage.SaveLocalData(_appModel);
                                             PacienteCHKT();
                                             master.menuPage.Menu.ItemsSource = new MenuListData(true);//para expediente CHKT

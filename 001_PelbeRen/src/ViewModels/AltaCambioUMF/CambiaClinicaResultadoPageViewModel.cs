@@ -288,7 +288,7 @@ namespace PelbeRen.ViewModels.AltaCambioUMF
 
             ResPersona respuestaNSS = await ServiceClient.GetNSSAsync(_appModel.InfoSesion.CURP, _appModel.InfoSesion.Correo);
             // On failure RespuestaPersona keeps its earlier value, and the name lines below read
-            // from it.
+            // from it; with none cached they show no name.
             if (respuestaNSS.persona.status)
             {
                 _appModel.RespuestaPersona = new RespuestaPersona();
@@ -300,9 +300,9 @@ namespace PelbeRen.ViewModels.AltaCambioUMF
             ButtonVisible = false;
             TituloPageResultado = "Alta/Cambio Clínica";
             string varNombre, varPaterno, varMaterno;
-            varNombre = _appModel.RespuestaPersona.respuesta.persona.nombre;
-            varPaterno = _appModel.RespuestaPersona.respuesta.persona.primerApellido;
-            varMaterno = _appModel.RespuestaPersona.respuesta.persona.segundoApellido;
+            varNombre = _appModel.RespuestaPersona.respuesta.persona?.nombre;
+            varPaterno = _appModel.RespuestaPersona.respuesta.persona?.primerApellido;
+            varMaterno = _appModel.RespuestaPersona.respuesta.persona?.segundoApellido;
             NombreCompleto = varNombre + " " + varPaterno + " " + varMaterno;
 
             string varCURP = _appModel.RespuestaPersona.curp;
@@ -348,9 +348,9 @@ namespace PelbeRen.ViewModels.AltaCambioUMF
             }
             ButtonVisible = true;
             string varNombre, varPaterno, varMaterno;
-            varNombre = _appModel.RespuestaPersona.respuesta.persona.nombre;
-            varPaterno = _appModel.RespuestaPersona.respuesta.persona.primerApellido;
-            varMaterno = _appModel.RespuestaPersona.respuesta.persona.segundoApellido;
+            varNombre = _appModel.RespuestaPersona.respuesta.persona?.nombre;
+            varPaterno = _appModel.RespuestaPersona.respuesta.persona?.primerApellido;
+            varMaterno = _appModel.RespuestaPersona.respuesta.persona?.segundoApellido;
             NombreCompleto = varNombre + " " + varPaterno + " " + varMaterno;
             string varCURP = _appModel.InfoSesion.CURP;
             CURP = "CURP: " + varCURP;
@@ -406,9 +406,9 @@ namespace PelbeRen.ViewModels.AltaCambioUMF
                 }
                 ButtonVisible = true;
                 string varNombre, varPaterno, varMaterno;
-                varNombre = _appModel.RespuestaPersona.respuesta.persona.nombre;
-                varPaterno = _appModel.RespuestaPersona.respuesta.persona.primerApellido;
-                varMaterno = _appModel.RespuestaPersona.respuesta.persona.segundoApellido;
+                varNombre = _appModel.RespuestaPersona.respuesta.persona?.nombre;
+                varPaterno = _appModel.RespuestaPersona.respuesta.persona?.primerApellido;
+                varMaterno = _appModel.RespuestaPersona.respuesta.persona?.segundoApellido;
                 NombreCompleto = _appModel.InfoSesion.PersonaNombre;
                 string varCURP = _appModel.InfoSesion.CURP;
                 CURP = "CURP: " + varCURP;
