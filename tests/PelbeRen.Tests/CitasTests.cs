@@ -101,6 +101,15 @@ namespace PelbeRen.Tests
             Assert.Equal("ANA SOFIA TORRES DIAZ", Assert.Single(persona.Beneficiarios).Name);
             var sesion = new LocalStorage().ReadLocalData().InfoSesion;
             Assert.Equal((AnaNss, AnaCurp, AnaCorreo), (sesion.NSS, sesion.CURP, sesion.Correo));
+
+            // Once signed in, the CURP page hands on to the person choice, which reads the stored session.
+            Host.Run(() => AppHost.Top.Navigation.PushAsync(new ConsultaCURPPage(Classes.AppEnumerators.ModoLogin.AgendarCita, Classes.AppEnumerators.Acceso.Normal)));
+            // It is pushed while the CURP page is itself being pushed, so it is looked for on the stack.
+            AppHost.Pump(() => AppHost.Top.Navigation.NavigationStack.LastOrDefault() is AgendarCitaPage p && p.BindingContext != persona);
+            persona = Vm<AgendarCitaViewModel>(AppHost.Top.Navigation.NavigationStack.Last());
+            AppHost.Pump(() => persona.Beneficiarios != null);
+            Host.Run(async () => persona.SelectedBeneficiario = AnaCurp);
+            Assert.Equal(AnaCurp, persona.CURP);
         }
 
         [Fact]

@@ -179,8 +179,8 @@ namespace PelbeRen.ViewModels.CitaMedica
 
 
         /// <summary>
-        /// This overload never sets DatosPersonaNSS, so any path that indexes it (the service call,
-        /// OnBeneficiarioChanged, NextPage) throws unless the field is set elsewhere.
+        /// This overload takes DatosPersonaNSS from the stored session, in the order the other
+        /// callers pass it: NSS, ID code, email.
         /// </summary>
         public AgendarCitaViewModel(INavigation navigation, AppEnumerators.ModoLogin modo, IUserDialogs dialogs, AppEnumerators.Acceso acceso) : base(dialogs)
         {
@@ -190,6 +190,8 @@ namespace PelbeRen.ViewModels.CitaMedica
             analytics?.LogEvent("Seleccion_Titular_Beneficiario");
             //Registro de analytics
             Plugin.FirebaseAnalytics.CrossFirebaseAnalytics.Current.SetCurrentScreen("Seleccion_Titular_Beneficiario", "Page");
+            var sesion = DependencyService.Get<ILocalStorage>().ReadLocalData().InfoSesion;
+            DatosPersonaNSS = new List<string> { sesion.NSS, sesion.CURP, sesion.Correo };
 
             Setup(navigation);
 
@@ -469,8 +471,7 @@ namespace PelbeRen.ViewModels.CitaMedica
             else
             {
                 CURPVisible = false;
-                // Throws if DatosPersonaNSS is null, as after CerrarCommand or with the shorter
-                // constructor.
+                // Throws if DatosPersonaNSS is null, as after CerrarCommand.
                 CURP = DatosPersonaNSS[1].ToString();
             }
         }
