@@ -34,6 +34,14 @@ namespace PelbeRen.Tests
 
         public static TimeSpan Wait = TimeSpan.FromSeconds(30);
 
+        /// <summary>Runs the steps with the services out of reach (a closed port on this machine), then brings them back.</summary>
+        public static void Offline(Action steps)
+        {
+            string servicios = AppConstants.WebApiUri;
+            AppConstants.WebApiUri = "http://127.0.0.1:9/";
+            try { steps(); } finally { AppConstants.WebApiUri = servicios; }
+        }
+
         static void Start()
         {
             lock (gate)

@@ -323,6 +323,20 @@ namespace PelbeRen.Tests
 
             Host.Run(async () => picker.SelectedIndex = 1);
             AppHost.Pump(() => AppHost.Shown().Contains("Resultado: POSITIVO."));
+
+            // With the service out of reach, a sample's detail and then the list are said to fail.
+            AppHost.Offline(() =>
+            {
+                mark = Host.Log.Count;
+                Host.Run(async () => picker.SelectedIndex = 0);
+                Said(mark, "Servicio temporalmente no disponible. Intenta más tarde.");
+                Host.Run(() => AppHost.Top.Navigation.PopAsync());
+                AppHost.WaitFor<VPHMenuPage>();
+                mark = Host.Log.Count;
+                AppHost.Tap("Resultados");
+                AppHost.WaitFor<ResultadosVPHPage>();
+                Said(mark, "Servicio temporalmente no disponible. Intenta más tarde.");
+            });
         }
 
         [Fact]

@@ -151,7 +151,7 @@ namespace PelbeRen.ViewModels.VPH
                 Fechas = pickerList;
 
                 // Index 0 is the newest sample after the sort; an empty result list makes
-                // pickerList[0] throw, and the empty catch leaves the page as it is.
+                // pickerList[0] throw, and the catch says the service failed.
                 selectedIndex = 0;
                 // The downloaded list is kept in local storage together with the rest of the app
                 // model.
@@ -162,33 +162,42 @@ namespace PelbeRen.ViewModels.VPH
             }
             catch (Exception)
             {
+                Utils.ShowMessageAsync("Servicio temporalmente no disponible. Intenta más tarde.");
+                SetPageState(AppEnumerators.PageStateEnum.Waiting);
             }
         }
 
         /// <summary>
-        /// No try/catch here: a failed detail request surfaces as an unhandled exception from an
-        /// async void method.
+        /// A failed detail request (an empty detail has no message) is said, as in CargarResultados.
         /// </summary>
         public async void MuestraResultado(string folio)
         {
-            SetPageState(AppEnumerators.PageStateEnum.Processing);
-            var detalle = await ServiceClient.ObtenerDetalleResultado(folio);
-            txtResultado = "Resultado: " + detalle.resultado;
-            if (Device.RuntimePlatform == "Android")
+            try
             {
-                txtMensajeDroid = detalle.resultadoStr;
-                // Adds an empty paragraph after every closing </p> on Android only, spacing the
-                // paragraphs of the HTML message.
-                txtMensajeDroid = txtMensajeDroid.Replace("</p>", "</p><p>&nbsp;</p>");
-                visibleMensajeDroid = true;
+                SetPageState(AppEnumerators.PageStateEnum.Processing);
+                var detalle = await ServiceClient.ObtenerDetalleResultado(folio);
+                txtResultado = "Resultado: " + detalle.resultado;
+                if (Device.RuntimePlatform == "Android")
+                {
+                    txtMensajeDroid = detalle.resultadoStr;
+                    // Adds an empty paragraph after every closing </p> on Android only, spacing the
+                    // paragraphs of the HTML message.
+                    txtMensajeDroid = txtMensajeDroid.Replace("</p>", "</p><p>&nbsp;</p>");
+                    visibleMensajeDroid = true;
+                }
+                else
+                {
+                    txtMensajeiOS = detalle.resultadoStr;
+                    visibleMensajeiOS = true;
+                }
+                visibleResultado = true;
+                SetPageState(AppEnumerators.PageStateEnum.Waiting);
             }
-            else
+            catch (Exception)
             {
-                txtMensajeiOS = detalle.resultadoStr;
-                visibleMensajeiOS = true;
+                Utils.ShowMessageAsync("Servicio temporalmente no disponible. Intenta más tarde.");
+                SetPageState(AppEnumerators.PageStateEnum.Waiting);
             }
-            visibleResultado = true;
-            SetPageState(AppEnumerators.PageStateEnum.Waiting);
         }
 
         List<PickerItem> pickerList;
