@@ -301,6 +301,14 @@ namespace PelbeRen.Tests
             var q1 = (PreguntaViewModel)pagina.BindingContext;
             Assert.Equal((1, 2, 1), (q1.NumeroPregunta, pagina.FindByName<Picker>("DificultadPicker").SelectedIndex, pagina.FindByName<Picker>("OrigenDificultadPicker").SelectedIndex));
             Assert.True(siguiente.IsEnabled);
+
+            // An answer the service does not store keeps its question; a second tap while one is saved is not taken.
+            AppHost.Offline(() => Alerta("Siguiente", "Se identificó un problema al intentar registrar su respuesta."));
+            Assert.Same(q1, pagina.BindingContext);
+            Host.Run(async () => { ((IButtonController)siguiente).SendClicked(); ((IButtonController)siguiente).SendClicked(); });
+            AppHost.Pump(() => pagina.BindingContext != q1);
+            AppHost.Settle();
+            Assert.Equal(2, ((PreguntaViewModel)pagina.BindingContext).NumeroPregunta);
         }
 
         // ---- helpers ----

@@ -106,7 +106,9 @@ namespace PelbeRen.Pages.Discapacitados
 
         private async void SiguienteButton_Clicked(object sender, EventArgs e)
         {
-            // The indicator is hidden again at the end of the handler, whichever branch ran.
+            // A tap while the indicator runs (the answer is still being saved) is ignored. The
+            // indicator is hidden again at the end of the handler, whichever branch ran.
+            if (activityBTN.IsRunning) return;
             activityBTN.IsVisible = true;
             activityBTN.IsRunning = true;
 
@@ -129,29 +131,32 @@ namespace PelbeRen.Pages.Discapacitados
                     //para que en este caso la id institucion no tenga el valor por default, afecta el primer registro
                     App.censoDiscapacidadViewModel.InstitucionSeleccionada += 1;
 
-                    await RegistrarEncuesta();
+                    var guardada = await RegistrarEncuesta();
 
                     // The increment is undone after the save, so the shared view model keeps its
                     // original InstitucionSeleccionada between answers.
                     App.censoDiscapacidadViewModel.InstitucionSeleccionada -= 1;
 
-
-                    numeroPregunta = numeroPregunta + 1;
-
-                    var preguntaSiguiente = App.censoDiscapacidadViewModel.Preguntas[numeroPregunta - 1];
-
-                    MarcarRespuesta(preguntaSiguiente);
-
-                    BindingContext = preguntaSiguiente;
-
-                    // Swapping the pickers' ItemsSource pushed -1 into the question just left;
-                    // its saved flags give its answer back.
-                    MarcarRespuesta(pregunta);
-
-                    // Reaching the last question changes the button caption to "Finalizar".
-                    if (numeroPregunta == App.censoDiscapacidadViewModel.Preguntas.Count)
+                    // An answer the service did not store keeps the user on its question.
+                    if (guardada)
                     {
-                        SiguienteButton.Text = "Finalizar";
+                        numeroPregunta = numeroPregunta + 1;
+
+                        var preguntaSiguiente = App.censoDiscapacidadViewModel.Preguntas[numeroPregunta - 1];
+
+                        MarcarRespuesta(preguntaSiguiente);
+
+                        BindingContext = preguntaSiguiente;
+
+                        // Swapping the pickers' ItemsSource pushed -1 into the question just left;
+                        // its saved flags give its answer back.
+                        MarcarRespuesta(pregunta);
+
+                        // Reaching the last question changes the button caption to "Finalizar".
+                        if (numeroPregunta == App.censoDiscapacidadViewModel.Preguntas.Count)
+                        {
+                            SiguienteButton.Text = "Finalizar";
+                        }
                     }
                 }
             }
@@ -166,11 +171,12 @@ namespace PelbeRen.Pages.Discapacitados
                     //para que en este caso la id institucion no tenga el valor por default, afecta el primer registro
                     App.censoDiscapacidadViewModel.InstitucionSeleccionada += 1;
 
-                    await RegistrarEncuesta();
+                    var guardada = await RegistrarEncuesta();
 
                     App.censoDiscapacidadViewModel.InstitucionSeleccionada -= 1;
 
-                    await Navigation.PushAsync(new EncuestaFinalizadaPage());
+                    if (guardada)
+                        await Navigation.PushAsync(new EncuestaFinalizadaPage());
 
                 }
             }
@@ -180,7 +186,10 @@ namespace PelbeRen.Pages.Discapacitados
 
         }
 
-        private async Task RegistrarEncuesta()
+        /// <summary>
+        /// Saves the current answer; false when the service refused it, after the user was told.
+        /// </summary>
+        private async Task<bool> RegistrarEncuesta()
         {
             EncuestasDataService dataService;
 
@@ -197,12 +206,12 @@ namespace PelbeRen.Pages.Discapacitados
                     respuesta = await dataService.ActualizarRespuesta(pregunta, App.censoDiscapacidadViewModel.Id);
                 }
 
-                // On failure the user is alerted and the method returns without throwing.
+                // On failure the user is alerted and the method returns false without throwing.
                 if (respuesta.IsError)
                 {
                     await this.DisplayAlert("DRARONO Digital", "Se identificó un problema al intentar registrar su respuesta.", "Aceptar");
 
-                    return;
+                    return false;
                 }
 
             }
@@ -230,7 +239,7 @@ namespace PelbeRen.Pages.Discapacitados
                     {
                         await this.DisplayAlert("DRARONO Digital", "Se identificó un problema al intentar continuar con el registro.", "Aceptar");
 
-                        return;
+                        return false;
                     }
                     else
                     {
@@ -241,7 +250,7 @@ namespace PelbeRen.Pages.Discapacitados
                 }
             }
 
-
+            return true;
         }
 
         private void MarcarRespuesta(PreguntaViewModel pregunta)
