@@ -87,9 +87,7 @@ namespace PelbeRen.ViewModels
             }
             catch(Exception e)
             {
-                // InnerException can be null here, in which case this line throws from inside the
-                // catch.
-                string i = e.InnerException.Message;
+                string i = e.InnerException?.Message;
             }
         }
 

@@ -171,12 +171,10 @@ namespace PelbeRen.ViewModels.Revista
                     var obser_List_Revista = List_Revista;
                     Obser_Revista = new ObservableCollection<ModeloRevista>(obser_List_Revista);
                     #endregion
-
-
-                    // The loading dialog is hidden only when the list is non-null; a null response
-                    // leaves it on screen.
-                    Acr.UserDialogs.UserDialogs.Instance.HideLoading();
                 }
+
+                // The loading dialog is hidden whether or not a list came back.
+                Acr.UserDialogs.UserDialogs.Instance.HideLoading();
             }
             catch (Exception e)
             {
