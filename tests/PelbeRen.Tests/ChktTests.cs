@@ -230,6 +230,32 @@ namespace PelbeRen.Tests
             Assert.Equal(("86", "Ninguno", "2", "3"), (a.Respuestas["peso"], a.Respuestas["padresH"], a.Respuestas["levantadoCPR"], a.Respuestas["cancercr_verduras"]));
         }
 
+        [Fact]
+        public void WomanUnder40WhoNeverHadCancerHasHerBreastQuestionnairesCompleted()
+        {
+            const string rosa = "SARR880512MJCNMS03";   // 38; turns 40 in May 2028
+            Bienvenida(rosa, "14108805123", "rosa.sanchez@correo.example");
+            AppHost.WaitFor<ChktEmbarazadaPage>();
+            AppHost.Tap("No");
+            AppHost.Run(Cuestionario<ChktCuestionarioAntecedentes, ChktCuestionarioAntecedentesVM>(v => v.Continuarvisible).ContinuarCommand);
+            var info = Cuestionario<ChktCuestionarioInfoBasica, ChktCuestionarioInfoBasicaVM>(v => v.Continuarvisible);
+            info.ePeso = "60"; info.eEstatura = "160"; info.eCintura = "75";
+            AppHost.Run(info.ContinuarCommand);
+            var dia = Cuestionario<ChktCuestionarioDiabetes, ChktCuestionarioDiabetesVM>(v => v.Continuarvisible);
+            dia.pFamiliaresD = 1; dia.pMedicamentosD = 1; dia.pPruebaD = 1;
+            AppHost.Run(dia.ContinuarCommand);
+            var hip = Cuestionario<ChktCuestionarioHipertension, ChktCuestionarioHipertensionVM>(v => v.Continuarvisible);
+            hip.pFamiliaresH = 1; hip.pPadresH = 3; hip.pFumaH = 1; hip.pPruebaH = 1;
+            AppHost.Run(hip.ContinuarCommand);
+
+            AppHost.Run(Cuestionario<ChktCuestionarioPrevioCancer, ChktCuestionarioPrevioCancerVM>(v => v.NoVisible).NoCommand);
+            AppHost.WaitFor<ChktMensajeResultadoPage>();
+            AppHost.Pump(() => AppHost.Shown().Contains("Tu riesgo de hipertensión arterial es bajo."));
+            var completados = AppHost.Server.Store.PacienteChkt(rosa).Cuestionarios.Select(x => (string)x["cuestionario_id"]);
+            Assert.Contains("000000000000000000000008", completados);
+            Assert.Contains("000000000000000000000009", completados);
+        }
+
         // ---- reminders ----
 
         [Fact]

@@ -353,6 +353,7 @@ namespace PelbeRen.ViewModels.CHKTCuestionarios
                     pc_CMA.ultimo_completado = DateTime.Now.ToString("u");
                     SetPageState(AppEnumerators.PageStateEnum.Processing);
                     IsRunning = true;
+                    await ChktServices.PostPacienteCuestionario(pc_CMA);
                     await ChktServices.GetCruceResponses(App.global.paciente.getId(), App.global.paciente.base_cruce.id, $"?familiaresCPR=0");
 
                     PacienteCuestionario pc_CPR = new PacienteCuestionario();
@@ -361,6 +362,7 @@ namespace PelbeRen.ViewModels.CHKTCuestionarios
                     pc_CPR.ultimo_completado = DateTime.Now.ToString("u");
                     SetPageState(AppEnumerators.PageStateEnum.Processing);
                     IsRunning = true;
+                    await ChktServices.PostPacienteCuestionario(pc_CPR);
                     await ChktServices.GetCruceResponses(App.global.paciente.getId(), App.global.paciente.base_cruce.id, $"?vaciarCPR=0&horasCPR=0&noconstanteCPR=0&demorarCPR=0&urinarioCPR=0&esfuerzoCPR=0&levantadoCPR=0&calcular=1");
                     IsRunning = false;
                 }
@@ -377,6 +379,7 @@ namespace PelbeRen.ViewModels.CHKTCuestionarios
                     pc_CMA.ultimo_completado = DateTime.Now.ToString("u");
                     SetPageState(AppEnumerators.PageStateEnum.Processing);
                     IsRunning = true;
+                    await ChktServices.PostPacienteCuestionario(pc_CMA);
                     await ChktServices.GetCruceResponses(App.global.paciente.getId(), App.global.paciente.base_cruce.id, $"?bolitaCMA=0");
                     //Registra respuesta al segundo cuestionario de cáncer
                     PacienteCuestionario pc_CMA2 = new PacienteCuestionario();
@@ -385,6 +388,7 @@ namespace PelbeRen.ViewModels.CHKTCuestionarios
                     pc_CMA2.ultimo_completado = DateTime.Now.ToString("u");
                     SetPageState(AppEnumerators.PageStateEnum.Processing);
                     IsRunning = true;
+                    await ChktServices.PostPacienteCuestionario(pc_CMA2);
                     await ChktServices.GetCruceResponses(App.global.paciente.getId(), App.global.paciente.base_cruce.id, $"?familiaresCMA=0&estudiosCMA=0&mastografiaCMA=0&menstruacionCMA=0&hormonasCMA=0&calcular=1");
                     IsRunning = false;
                     SetPageState(AppEnumerators.PageStateEnum.Waiting);
