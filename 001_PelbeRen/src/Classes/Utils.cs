@@ -23,33 +23,26 @@ namespace PelbeRen.Classes
             });
         }
         /// <summary>
-        /// resp is read after BeginInvokeOnMainThread returns. Since that only queues the delegate,
-        /// the result reflects the user's choice only if the queued delegate has already run, and
-        /// otherwise stays false.
+        /// Shows the alert on the UI thread; the task gives the user's choice when it is answered.
         /// </summary>
-        public static bool ShowMessageOkCancelAsync(string message)
+        public static Task<bool> ShowMessageOkCancelAsync(string message)
         {
-            bool resp = false;
-            Device.BeginInvokeOnMainThread(async () =>
+            return Device.InvokeOnMainThreadAsync(async () =>
             {
-                resp = await Application.Current.MainPage.DisplayAlert("DRARONO Digital", message, "Aceptar", "Cancelar");
+                return await Application.Current.MainPage.DisplayAlert("DRARONO Digital", message, "Aceptar", "Cancelar");
 
             });
-            return resp;
         }
 
         /// <summary>
-        /// The async lambda assigns resp only after the alert closes, so the value returned here is
-        /// false unless the delegate has already completed.
+        /// Shows the alert on the UI thread; the task gives true for "Si" when it is answered.
         /// </summary>
-        public static bool ShowMessageSiNoAsync(string message)
+        public static Task<bool> ShowMessageSiNoAsync(string message)
         {
-            bool resp = false;
-            Device.BeginInvokeOnMainThread(async () =>
+            return Device.InvokeOnMainThreadAsync(async () =>
             {
-                resp = await Xamarin.Forms.Application.Current.MainPage.DisplayAlert("DRARONO Digital", message, "Si", "No");
+                return await Xamarin.Forms.Application.Current.MainPage.DisplayAlert("DRARONO Digital", message, "Si", "No");
             });
-            return resp;
         }
 
 
