@@ -245,10 +245,12 @@ namespace PelbeRen.ViewModels.NuevoViolenciaFamiliar
                             // The eleventh character of the CURP (index 10) is taken as the sex
                             // code; a CURP shorter than 11 characters throws here.
                             local.sexo = CURP.Substring(10, 1);
-                            // Convert.ToDateTime throws on an unparseable birth date, and a null
-                            // string converts to DateTime.MinValue, which gives an age of about
-                            // two thousand years.
-                            local.edad = calcularEdad(Convert.ToDateTime(res_persona.persona.fechaNacimiento), DateTime.Today);
+                            // Convert.ToDateTime throws on an unparseable birth date. When the
+                            // lookup gave none, the CURP holds it, as it holds the sex: yyMMdd from
+                            // index 4, and at index 16 a digit for the 1900s, a letter for the 2000s.
+                            local.edad = calcularEdad(string.IsNullOrEmpty(res_persona.persona.fechaNacimiento)
+                                ? DateTime.ParseExact((char.IsDigit(CURP[16]) ? "19" : "20") + CURP.Substring(4, 6), "yyyyMMdd", System.Globalization.CultureInfo.InvariantCulture)
+                                : Convert.ToDateTime(res_persona.persona.fechaNacimiento), DateTime.Today);
                             if (res_persona.persona.nss != null && res_persona.persona.nss != string.Empty)
                             {
                                 local.derechoHabiente = 1;
