@@ -438,8 +438,8 @@ namespace PelbeRen.ViewModels.CHKTFase4
         }
 
         /// <summary>
-        /// async void: exceptions cannot reach the caller. They are caught below and dropped, and
-        /// the page state is not reset when that happens.
+        /// async void: exceptions cannot reach the caller. They are caught below, the page state is
+        /// reset and the user is told to try again.
         /// </summary>
         public async void Continuar()
         {
@@ -463,8 +463,8 @@ namespace PelbeRen.ViewModels.CHKTFase4
 
                                 // The selected index goes straight into sdMultirespuesta, so r0 to
                                 // r4 must be valid positions in that question's answer list.
-                                // Otherwise the indexer throws and the whole submit is dropped by
-                                // the catch.
+                                // Otherwise the indexer throws and the catch stops the whole
+                                // submit.
                                 cuestionarioContestado.sdRespuesta.Add(new PelbeRen.Entities.PacienteChkt.SdRespuesta
                                 {
                                     refValor =  _appModel.pacienteCHKT.pantalla.cuestionario.sdPregunta[i].refNombreCampo,
@@ -541,6 +541,8 @@ namespace PelbeRen.ViewModels.CHKTFase4
             catch (Exception e)
             {
                 var error = e.Message;
+                SetPageState(AppEnumerators.PageStateEnum.Waiting);
+                await Application.Current.MainPage.DisplayAlert("CHKT En línea", "Ocurrió un error, intente de nuevo.", "Aceptar");
             }
             
         }

@@ -318,13 +318,14 @@ namespace PelbeRen.ViewModels.CHKTFase4
                     await Application.Current.MainPage.DisplayAlert("CHKT En línea", "Verifique que todas las preguntas han sido contestadas.", "Aceptar");
 
                 }
-                // The state goes back to Waiting on every path except an exception, which is
-                // swallowed after Processing was set.
+                // The state goes back to Waiting on every path; after an exception, in the catch.
                 SetPageState(AppEnumerators.PageStateEnum.Waiting);
             }
             catch (Exception exp)
             {
                 var messageEx = exp.Message;
+                SetPageState(AppEnumerators.PageStateEnum.Waiting);
+                await Application.Current.MainPage.DisplayAlert("CHKT En línea", "Ocurrió un error, intente de nuevo.", "Aceptar");
             }
         }
 
