@@ -27,11 +27,7 @@ namespace PelbeRen.Classes
         /// </summary>
         public static Task<bool> ShowMessageOkCancelAsync(string message)
         {
-            return Device.InvokeOnMainThreadAsync(async () =>
-            {
-                return await Application.Current.MainPage.DisplayAlert("DRARONO Digital", message, "Aceptar", "Cancelar");
-
-            });
+            return Device.InvokeOnMainThreadAsync(() => Application.Current.MainPage.DisplayAlert("DRARONO Digital", message, "Aceptar", "Cancelar"));
         }
 
         /// <summary>
@@ -39,10 +35,7 @@ namespace PelbeRen.Classes
         /// </summary>
         public static Task<bool> ShowMessageSiNoAsync(string message)
         {
-            return Device.InvokeOnMainThreadAsync(async () =>
-            {
-                return await Xamarin.Forms.Application.Current.MainPage.DisplayAlert("DRARONO Digital", message, "Si", "No");
-            });
+            return Device.InvokeOnMainThreadAsync(() => Xamarin.Forms.Application.Current.MainPage.DisplayAlert("DRARONO Digital", message, "Si", "No"));
         }
 
 
