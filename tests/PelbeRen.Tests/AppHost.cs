@@ -28,17 +28,20 @@ namespace PelbeRen.Tests
 
         public static StandInServer Server { get { Start(); return server; } }
 
-        /// <summary>Until the stand-in starts, any request goes to a closed port on this machine.</summary>
+        /// <summary>A closed port on this machine: requests sent there fail at once.</summary>
+        const string Cerrado = "http://127.0.0.1:9/";
+
+        /// <summary>Until the stand-in starts, any request goes to the closed port.</summary>
         [System.Runtime.CompilerServices.ModuleInitializer]
-        internal static void KeepRequestsHere() => Environment.SetEnvironmentVariable("PELBEREN_SERVICIOS", "http://127.0.0.1:9/");
+        internal static void KeepRequestsHere() => Environment.SetEnvironmentVariable("PELBEREN_SERVICIOS", Cerrado);
 
         public static TimeSpan Wait = TimeSpan.FromSeconds(30);
 
-        /// <summary>Runs the steps with the services out of reach (a closed port on this machine), then brings them back.</summary>
+        /// <summary>Runs the steps with the services out of reach (the closed port), then brings them back.</summary>
         public static void Offline(Action steps)
         {
             string servicios = AppConstants.WebApiUri;
-            AppConstants.WebApiUri = "http://127.0.0.1:9/";
+            AppConstants.WebApiUri = Cerrado;
             try { steps(); } finally { AppConstants.WebApiUri = servicios; }
         }
 
