@@ -309,6 +309,13 @@ namespace PelbeRen.Tests
             AppHost.Pump(() => pagina.BindingContext != q1);
             AppHost.Settle();
             Assert.Equal(2, ((PreguntaViewModel)pagina.BindingContext).NumeroPregunta);
+
+            // The service no longer knows the survey and refuses to close it: that is what is said.
+            for (int i = 2; i <= 8; i++) Responde(pagina, 4);
+            AppHost.WaitFor<EncuestaFinalizadaPage>();
+            Encuesta(Ana)["Id"] = 0;
+            Host.QueueAnswer(false);
+            Alerta("Aceptar", "Se identificó un problema al intentar finalizar el registro, inténtelo más tarde.");
         }
 
         // ---- helpers ----

@@ -136,8 +136,8 @@ namespace PelbeRen.DataServices
         }
 
         /// <summary>
-        /// Only a thrown exception, such as a network failure or timeout, gives the error result.
-        /// Otherwise the fixed success payload below is returned, with Modelo false.
+        /// The server's answer is returned; an error status or a thrown exception, such as a
+        /// network failure or timeout, gives the error result.
         /// </summary>
         public async Task<ItemModeloResponse<bool>> CerrarEncuesta(int encuestaId)
         {
@@ -145,11 +145,9 @@ namespace PelbeRen.DataServices
 
             try
             {
-                var str = await clienteHttp.GetAsync($"api/encuestas/get-close-encuesta?encuestaId={encuestaId}");
+                var str = await clienteHttp.GetStringAsync($"api/encuestas/get-close-encuesta?encuestaId={encuestaId}");
 
-                await str.Content.ReadAsStringAsync();
-
-                respuesta = JsonConvert.DeserializeObject<ItemModeloResponse<bool>>("{\"Modelo\":false,\"Mensaje\":\"La encuesta fue finalizada correctamente.\",\"IsError\":false,\"MensajeError\":\"\"}");
+                respuesta = JsonConvert.DeserializeObject<ItemModeloResponse<bool>>(str);
             }
             catch (Exception)
             {
