@@ -170,6 +170,10 @@ namespace PelbeRen.Tests
             Muestra(vistos, "Es necesario completar toda la información");
             Assert.Equal("Violencia Psicológica", cuestionario.lblTipoViolencia);
             Host.Run(async () => cuestionario.selectedPersona1 = "2");
+            // Answers the service does not take keep their type on screen.
+            AppHost.Offline(() => { vistos = AppHost.Dialogs.Count(); AppHost.Tap("Continuar"); Muestra(vistos, "Ocurrió un error interno"); });
+            AppHost.Pump(() => cuestionario.IsWaiting);
+            Assert.Equal("Violencia Psicológica", cuestionario.lblTipoViolencia);
             AppHost.Tap("Continuar");
             AppHost.Pump(() => cuestionario.lblTipoViolencia == "Violencia Física" && cuestionario.IsWaiting);
             var registro = AppHost.Server.Store.RegistrosVF.Last(r => r.Curp == luis);

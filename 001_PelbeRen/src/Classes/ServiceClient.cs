@@ -3110,13 +3110,18 @@ namespace PelbeRen.Classes
         }
 
         /// <summary>
-        /// Any error is swallowed here.
+        /// Only a success returns; an error status or a failed request throws, so the caller does
+        /// not go on as if the answers were saved.
         /// </summary>
         public static async Task EnviarEncuestaVF(RespuestasCuestionario respuestasCuestionario)
         {
             try
             {
                 string content = await PerformPostRequestAsync(ServiciosRest.Servicios.EnviarEncuestaVF, respuestasCuestionario);
+
+                // A success comes back as the status text, a failure as the service's body.
+                if (content.StartsWith("StatusCode: 2"))
+                    return;
 
                 var result = JsonConvert.DeserializeObject(content);
 
@@ -3125,6 +3130,8 @@ namespace PelbeRen.Classes
             {
                 var message = e.Message;
             }
+
+            throw new HttpRequestException("Las respuestas no se registraron.");
         }
 
         public static async Task<InfoViolencia> FinalizarEncuestaVF(int? idRegistroCuestionario)
@@ -3166,12 +3173,18 @@ namespace PelbeRen.Classes
             }
         }
 
+        /// <summary>
+        /// As EnviarEncuestaVF: only a success returns.
+        /// </summary>
         public static async Task EnviarRespuestasVF(CuestionarioGradoViolencia respuestasCuestionario)
         {
             try
             {
 
                 string content = await PerformPostRequestAsync(ServiciosRest.Servicios.EnviarRespuestasVF, respuestasCuestionario);
+
+                if (content.StartsWith("StatusCode: 2"))
+                    return;
 
                 var result = JsonConvert.DeserializeObject(content);               
                
@@ -3181,6 +3194,8 @@ namespace PelbeRen.Classes
             {
                 var message = e.Message;
             }
+
+            throw new HttpRequestException("Las respuestas no se registraron.");
         }
 
         public static async Task<ResultadoViolencia> FinalizarGradoViolenciaVF(int? idRegistroCuestionario)
