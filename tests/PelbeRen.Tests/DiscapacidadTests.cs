@@ -310,8 +310,15 @@ namespace PelbeRen.Tests
             AppHost.Settle();
             Assert.Equal(2, ((PreguntaViewModel)pagina.BindingContext).NumeroPregunta);
 
-            // The service no longer knows the survey and refuses to close it: that is what is said.
-            for (int i = 2; i <= 8; i++) Responde(pagina, 4);
+            // The service no longer knows the survey: neither the answer nor the close is taken as done.
+            for (int i = 2; i <= 7; i++) Responde(pagina, 4);
+            var id = Encuesta(Ana)["Id"].DeepClone();
+            Encuesta(Ana)["Id"] = 0;
+            Host.Run(async () => pagina.FindByName<Picker>("DificultadPicker").SelectedIndex = 4);
+            Alerta(siguiente.Text, "Se identificó un problema al intentar registrar su respuesta.");
+            Assert.Equal(8, ((PreguntaViewModel)pagina.BindingContext).NumeroPregunta);
+            Encuesta(Ana)["Id"] = id;
+            Responde(pagina, 4);
             AppHost.WaitFor<EncuestaFinalizadaPage>();
             Encuesta(Ana)["Id"] = 0;
             Host.QueueAnswer(false);

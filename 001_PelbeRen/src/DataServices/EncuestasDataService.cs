@@ -98,7 +98,8 @@ namespace PelbeRen.DataServices
         }
 
         /// <summary>
-        /// The server's Mensaje is passed through, and the view model is returned as it was given.
+        /// The server's IsError, Mensaje and MensajeError are passed through, and the view model is
+        /// returned as it was given.
         /// </summary>
         public async Task<ItemModeloResponse<PreguntaViewModel>> ActualizarRespuesta(PreguntaViewModel viewModel, int encuestaId)
         {
@@ -115,9 +116,9 @@ namespace PelbeRen.DataServices
 
                 lista = new ItemModeloResponse<PreguntaViewModel>
                 {
-                    IsError = false,
+                    IsError = respuesta.IsError,
                     Mensaje = respuesta.Mensaje,
-                    MensajeError = string.Empty,
+                    MensajeError = respuesta.MensajeError,
                     Modelo = viewModel
                 };
             }
